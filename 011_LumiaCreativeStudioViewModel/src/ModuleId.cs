@@ -1,0 +1,20 @@
+using Lumia.CreativeStudio.FiltersPipeline;
+using Lumia.CreativeStudio.ViewModel.Messages;
+
+namespace Lumia.CreativeStudio.ViewModel
+{
+    public enum ModuleId
+    {
+        /// <summary>
+        /// Set to -1 so that Reframe starts at 0.
+        /// </summary>
+        Undefined = -1,
+        Reframe,
+        Filters,
+        Adjust,
+        Blur,
+        DepthOfField,
+        ColorPop,
+        RedEye
+    };
+}
