@@ -188,7 +188,7 @@ public class NarManifest
             {
                 writer.WriteElementString(XmlTagUseCase, UseCase);
             }
-            if (Images!=null)
+            if (ImagesEx!=null)
             {
                 foreach (var image in ImagesEx)
                 {
@@ -236,17 +236,21 @@ public class NarManifest
     }
 
     /// <summary>
-    /// Moves one node forward and returns its text. An empty element or one whose next node is not
-    /// text gives null.
+    /// Returns the text of the element the reader is on. An empty element gives "" and leaves the
+    /// reader on it; an element whose next node is neither text nor its end gives null.
     /// </summary>
     private string ReadNextTextValue(XmlReader reader)
     {
+        if (reader.IsEmptyElement)
+        {
+            return "";
+        }
         reader.Read();
         if (reader.NodeType == XmlNodeType.Text)
         {
             return reader.Value;
         }
-        return null;
+        return reader.NodeType == XmlNodeType.EndElement ? "" : null;
     }
 
     private void Init()

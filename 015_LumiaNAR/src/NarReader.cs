@@ -154,7 +154,7 @@ public sealed class NarReader : IDisposable
     {
         Tracer.Enter("NarReader.LoadImages");
 		var items = new List<byte[]>();
-        if (manifest.Images!=null)
+        if (manifest.ImagesEx!=null)
         {
 			byte[] data;
 			foreach (var image in manifest.ImagesEx)
@@ -174,7 +174,7 @@ public sealed class NarReader : IDisposable
         // trace.
         Tracer.Enter("NarReader.LoadImages");
 		var items = new List<Image>();
-        if (manifest.Images!=null)
+        if (manifest.ImagesEx!=null)
         {
 			byte[] data;
 			foreach (var image in manifest.ImagesEx)
@@ -298,7 +298,7 @@ public sealed class NarReader : IDisposable
             int f = pool.IndexOf(nameFunc(group[i]));
             if (f<0)
             {
-                Tracer.Print("WARNING! "+group[i]+" not found in nar!");
+                Tracer.Print("WARNING! "+nameFunc(group[i])+" not found in nar!");
                 group.RemoveAt(i);
             }
             else

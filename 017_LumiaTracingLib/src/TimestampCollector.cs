@@ -78,12 +78,15 @@ namespace Lumia.TracingLib
                 }
                 m_timestamps.Insert(0, t);
 
-                // TicksSincePrev also gets the diff, so every entry's delta is increased, not just
-                // the first one's.
+                // Only the first old entry, whose predecessor is now the new start, gets a longer
+                // delta.
                 for (int i = 1; i < m_timestamps.Count; i++)
                 {
                     m_timestamps[i].TicksSinceStart += ticksDiff;
-                    m_timestamps[i].TicksSincePrev += ticksDiff;
+                }
+                if (m_timestamps.Count > 1)
+                {
+                    m_timestamps[1].TicksSincePrev += ticksDiff;
                 }
             }
         }

@@ -1,0 +1,10 @@
+// Stand-in for the Windows Runtime storage enums (Windows.Storage).
+namespace Windows.Storage
+{
+    public enum CreationCollisionOption
+    {
+        GenerateUniqueName,
+        ReplaceExisting,
+        OpenIfExists,
+    }
+}
