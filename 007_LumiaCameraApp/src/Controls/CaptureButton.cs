@@ -117,6 +117,7 @@ namespace Lumia.CameraApp.Controls
         private UIElement pointerGrabber;
         private bool touchActionOn = false;
         private bool m_isLongPressed = false;
+        private EventHandler<object> snapCompleted;
 
         #endregion
 
@@ -539,12 +540,19 @@ namespace Lumia.CameraApp.Controls
             SnapAnimation.From = from;
             SnapAnimation.To = to;
 
-            SnapToNewMode.Begin();
-            SnapToNewMode.Completed += delegate(object s, object args)
+            // One handler per animation: a handler left from an earlier change would apply its
+            // stale mode when this one completes.
+            if (snapCompleted != null)
+            {
+                SnapToNewMode.Completed -= snapCompleted;
+            }
+            snapCompleted = delegate(object s, object args)
             {
                 posY = 0.0;
                 SetMode(newMode);
             };
+            SnapToNewMode.Begin();
+            SnapToNewMode.Completed += snapCompleted;
         }
 
         private void SetupTouchAreas()

@@ -473,7 +473,7 @@ namespace Lumia.CameraApp.Controls
             {
                 targetOffset = 0;
             }
-            if (targetOffset > radius - 340)
+            if (targetOffset > radius - 300)
             {
                 targetOffset = (radius - 300);
             }

@@ -1,0 +1,36 @@
+// Stand-in for the phone's hardware keys (Windows.Phone.UI.Input): the headless host's key command presses them.
+using System;
+
+namespace Windows.Phone.UI.Input
+{
+    public sealed class BackPressedEventArgs
+    {
+        public bool Handled { get; set; }
+    }
+
+    public sealed class CameraEventArgs
+    {
+    }
+
+    public static class HardwareButtons
+    {
+        public static event EventHandler<BackPressedEventArgs> BackPressed;
+
+        public static event EventHandler<CameraEventArgs> CameraHalfPressed;
+
+        public static event EventHandler<CameraEventArgs> CameraPressed;
+
+        public static event EventHandler<CameraEventArgs> CameraReleased;
+
+        internal static void RaiseBackPressed(BackPressedEventArgs e)
+        {
+            BackPressed?.Invoke(null, e);
+        }
+
+        internal static void RaiseCamera(string key)
+        {
+            var handler = key == "CameraHalfPressed" ? CameraHalfPressed : key == "CameraPressed" ? CameraPressed : CameraReleased;
+            handler?.Invoke(null, new CameraEventArgs());
+        }
+    }
+}

@@ -1,0 +1,147 @@
+// Stand-in for the Windows Runtime application start (Windows.UI.Xaml): the headless host runs the app.
+using System;
+using Windows.ApplicationModel.Activation;
+
+namespace Windows.UI.Xaml
+{
+    public delegate void ApplicationInitializationCallback(ApplicationInitializationCallbackParams p);
+
+    public sealed class ApplicationInitializationCallbackParams
+    {
+    }
+
+    public enum ComponentResourceLocation
+    {
+        Application,
+        Nested,
+    }
+
+    public partial class Application
+    {
+        /// <summary>
+        /// Runs the application headless: a window 480 x 800, the dispatcher loop on this thread, and
+        /// the host's commands read from standard input.
+        /// </summary>
+        public static void Start(ApplicationInitializationCallback callback)
+        {
+            Run(callback, Console.In, Console.Out);
+        }
+
+        internal static void Run(ApplicationInitializationCallback callback, System.IO.TextReader input, System.IO.TextWriter output)
+        {
+            Host.HeadlessHost.Run(new Host.RuntimeHostPlatform(), () =>
+            {
+                Window.Current = new Window();
+                callback(new ApplicationInitializationCallbackParams());
+                Current.OnLaunched(new LaunchActivatedEventArgs());
+            }, input, output);
+        }
+
+        protected virtual void OnLaunched(LaunchActivatedEventArgs args)
+        {
+        }
+
+        public void Exit()
+        {
+            Host.UiLoop.Current.Stop();
+        }
+
+        public static void LoadComponent(object component, Uri resourceLocator, ComponentResourceLocation componentResourceLocation)
+        {
+            LoadComponent(component, resourceLocator);
+        }
+    }
+
+    public sealed class Window
+    {
+        private UIElement m_content;
+
+        internal Window()
+        {
+        }
+
+        public static Window Current { get; internal set; }
+
+        public UIElement Content
+        {
+            get { return m_content; }
+            set
+            {
+                if (m_content != null)
+                {
+                    Host.HeadlessHost.RaiseUnloaded(m_content);
+                }
+                m_content = value;
+                Host.Layout.Invalidate();
+                if (value != null)
+                {
+                    Host.UiLoop.Current.Post(() => Host.HeadlessHost.RaiseLoaded(value));
+                }
+            }
+        }
+
+        public Core.CoreDispatcher Dispatcher
+        {
+            get { return Core.CoreDispatcher.Current; }
+        }
+
+        public void Activate()
+        {
+        }
+    }
+
+    public class DispatcherTimer
+    {
+        private object m_timer;
+
+        public event EventHandler<object> Tick;
+
+        public TimeSpan Interval { get; set; }
+
+        public bool IsEnabled
+        {
+            get { return m_timer != null; }
+        }
+
+        public void Start()
+        {
+            Stop();
+            m_timer = Host.UiLoop.Current.AddTimer((long)Interval.TotalMilliseconds, OnTick);
+        }
+
+        public void Stop()
+        {
+            if (m_timer != null)
+            {
+                Host.UiLoop.Current.RemoveTimer(m_timer);
+                m_timer = null;
+            }
+        }
+
+        private void OnTick()
+        {
+            // The timer repeats until stopped.
+            m_timer = Host.UiLoop.Current.AddTimer((long)Interval.TotalMilliseconds, OnTick);
+            Tick?.Invoke(this, null);
+        }
+    }
+}
+
+namespace Windows.ApplicationModel.Activation
+{
+    public sealed class LaunchActivatedEventArgs
+    {
+        public string Arguments { get; } = string.Empty;
+    }
+}
+
+namespace Windows.ApplicationModel
+{
+    public static class DesignMode
+    {
+        public static bool DesignModeEnabled
+        {
+            get { return false; }
+        }
+    }
+}

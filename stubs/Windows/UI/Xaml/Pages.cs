@@ -1,0 +1,115 @@
+// Stand-in for the Windows Runtime pages and navigation (Windows.UI.Xaml.Controls, Windows.UI.Xaml.Navigation).
+using System;
+using System.Collections.Generic;
+using Windows.UI.Xaml.Navigation;
+
+namespace Windows.UI.Xaml.Controls
+{
+    public class Page : UserControl
+    {
+        public Frame Frame { get; internal set; }
+
+        protected virtual void OnNavigatedTo(NavigationEventArgs e)
+        {
+        }
+
+        protected virtual void OnNavigatedFrom(NavigationEventArgs e)
+        {
+        }
+
+        internal void NavigatedTo(NavigationEventArgs e)
+        {
+            OnNavigatedTo(e);
+        }
+
+        internal void NavigatedFrom(NavigationEventArgs e)
+        {
+            OnNavigatedFrom(e);
+        }
+    }
+
+    /// <summary>
+    /// Shows one page at a time; each navigation makes a new page, and going back makes the previous
+    /// page's type again with its parameter.
+    /// </summary>
+    public class Frame : ContentControl
+    {
+        private readonly Stack<NavigationEventArgs> m_backStack = new Stack<NavigationEventArgs>();
+        private NavigationEventArgs m_current;
+
+        public bool CanGoBack
+        {
+            get { return m_backStack.Count > 0; }
+        }
+
+        public bool Navigate(Type sourcePageType)
+        {
+            return Navigate(sourcePageType, null);
+        }
+
+        public bool Navigate(Type sourcePageType, object parameter)
+        {
+            if (m_current != null)
+            {
+                m_backStack.Push(m_current);
+            }
+            Show(new NavigationEventArgs(sourcePageType, parameter, NavigationMode.New));
+            return true;
+        }
+
+        public void GoBack()
+        {
+            if (!CanGoBack)
+            {
+                throw new InvalidOperationException("Nothing to go back to.");
+            }
+            var previous = m_backStack.Pop();
+            Show(new NavigationEventArgs(previous.SourcePageType, previous.Parameter, NavigationMode.Back));
+        }
+
+        private void Show(NavigationEventArgs e)
+        {
+            var old = Content as Page;
+            if (old != null)
+            {
+                old.NavigatedFrom(e);
+            }
+            var page = (Page)Activator.CreateInstance(e.SourcePageType);
+            page.Frame = this;
+            m_current = e;
+            Content = page;
+            page.NavigatedTo(e);
+        }
+    }
+
+    public class CaptureElement : FrameworkElement
+    {
+    }
+}
+
+namespace Windows.UI.Xaml.Navigation
+{
+    public enum NavigationMode
+    {
+        New,
+        Back,
+        Forward,
+        Refresh,
+    }
+
+    public sealed class NavigationEventArgs
+    {
+        internal NavigationEventArgs(Type sourcePageType, object parameter, NavigationMode navigationMode)
+        {
+            SourcePageType = sourcePageType;
+            Parameter = parameter;
+            NavigationMode = navigationMode;
+        }
+
+        public Type SourcePageType { get; }
+
+        public object Parameter { get; }
+
+        public NavigationMode NavigationMode { get; }
+    }
+}

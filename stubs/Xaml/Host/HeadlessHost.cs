@@ -1,0 +1,374 @@
+// Part of the UI stand-in: the headless host. It runs the dispatcher loop on the main thread and reads
+// commands from standard input, one a line, until quit or the end of input; each command prints what
+// it did.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Threading.Tasks;
+
+#if SILVERLIGHT
+namespace System.Windows.Host
+#else
+namespace Windows.UI.Xaml.Host
+#endif
+{
+    /// <summary>
+    /// What differs between the two UI frameworks: the window's content, the page shown, the keys and
+    /// the input events.
+    /// </summary>
+    internal abstract class HostPlatform
+    {
+        public abstract UIElement Root { get; }
+
+        public abstract object CurrentPage { get; }
+
+        /// <summary>
+        /// Whether the element has handlers for the events of the gesture (tap, hold or drag).
+        /// </summary>
+        public abstract bool Handles(UIElement element, string gesture);
+
+        public abstract void Press(UIElement target, Point point);
+
+        public abstract void Move(UIElement target, Point point, Point start);
+
+        public abstract void Release(UIElement target, Point point, Point start);
+
+        public abstract void Tap(UIElement target, Point point);
+
+        public abstract void Hold(UIElement target, Point point);
+
+        public abstract string Key(string key);
+    }
+
+    internal static class HeadlessHost
+    {
+        private const int HoldMilliseconds = 1000;
+        private const int DragSteps = 10;
+
+        private static HostPlatform s_platform;
+
+        /// <summary>
+        /// Starts the loop on this thread, runs start on it, and reads commands from the input until
+        /// quit, the end of input or the application's exit.
+        /// </summary>
+        public static void Run(HostPlatform platform, Action start, TextReader input, TextWriter output)
+        {
+            var loop = UiLoop.Begin();
+            s_platform = platform;
+            Layout.Invalidate();
+            loop.Post(start);
+            var reader = new Thread(() =>
+            {
+                string line;
+                while ((line = input.ReadLine()) != null)
+                {
+                    if (line.Trim().Length == 0)
+                    {
+                        continue;
+                    }
+                    output.WriteLine(Submit(line).Result);
+                    output.Flush();
+                    if (line.Trim() == "quit")
+                    {
+                        return;
+                    }
+                }
+                Submit("quit").Wait();
+            });
+            reader.IsBackground = true;
+            reader.Start();
+            loop.Run(() => Layout.Update(platform.Root));
+        }
+
+        /// <summary>
+        /// Runs one command on the loop's thread; the task gives what it printed.
+        /// </summary>
+        public static Task<string> Submit(string command)
+        {
+            var done = new TaskCompletionSource<string>();
+            UiLoop.Current.Post(async () =>
+            {
+                string result;
+                try
+                {
+                    result = await Execute(command.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+                }
+                catch (Exception e)
+                {
+                    result = "error: " + e.GetType().Name + ": " + e.Message;
+                }
+                done.SetResult(result);
+            });
+            return done.Task;
+        }
+
+        private static Task<string> Execute(string[] words)
+        {
+            string verb = words.Length > 0 ? words[0] : string.Empty;
+            switch (verb)
+            {
+                case "quit":
+                    UiLoop.Current.Stop();
+                    return Task.FromResult("quit");
+                case "wait":
+                    var waited = new TaskCompletionSource<string>();
+                    UiLoop.Current.AddTimer(int.Parse(words[1], CultureInfo.InvariantCulture), () => waited.SetResult("waited " + words[1] + " ms"));
+                    return waited.Task;
+                case "show":
+                    return Task.FromResult(Show());
+                case "key":
+                    return Task.FromResult(s_platform.Key(words[1]));
+            }
+            if (words.Length < 2)
+            {
+                return Task.FromResult("unknown command: " + string.Join(" ", words));
+            }
+            Layout.Update(s_platform.Root);
+            var element = FindInTree(s_platform.Root, words[1]);
+            if (element == null)
+            {
+                return Task.FromResult("no element named " + words[1]);
+            }
+            switch (verb)
+            {
+                case "tap":
+                case "hold":
+                case "drag":
+                    return Gesture(verb, element, words);
+                case "set":
+                    var property = PropertyAccess.FindPath(element, words[2]);
+                    if (property == null)
+                    {
+                        return Task.FromResult(words[1] + " has no property " + words[2]);
+                    }
+                    string value = string.Join(" ", words.Skip(3));
+                    property.Set(Values.Convert(value, property.Type));
+                    return Task.FromResult("set " + words[1] + "." + words[2] + " to " + value);
+                case "select":
+                    var selected = PropertyAccess.Find(element, "SelectedIndex");
+                    if (selected == null)
+                    {
+                        return Task.FromResult(words[1] + " has no selection");
+                    }
+                    selected.Set(int.Parse(words[2], CultureInfo.InvariantCulture));
+                    return Task.FromResult("selected item " + words[2] + " of " + words[1]);
+            }
+            return Task.FromResult("unknown command: " + string.Join(" ", words));
+        }
+
+        private static Task<string> Gesture(string gesture, UIElement element, string[] words)
+        {
+            if (Ancestors(element).Any(e => e.Visibility != Visibility.Visible || !e.IsHitTestVisible))
+            {
+                return Task.FromResult(words[1] + " can't be touched: it is hidden or lets touches through");
+            }
+            // The finger lands in the middle of the parts that answer the gesture, on the topmost of them.
+            var parts = Touchable(element).Where(e => s_platform.Handles(e, gesture)).ToList();
+            var bounds = (parts.Count > 0 ? parts : new List<UIElement> { element }).Select(Layout.BoundsOf).ToList();
+            double left = bounds.Min(b => b.Left), top = bounds.Min(b => b.Top);
+            var point = new Point((left + bounds.Max(b => b.Right)) / 2, (top + bounds.Max(b => b.Bottom)) / 2);
+            var target = parts.LastOrDefault(e => Layout.Contains(e, point)) ?? parts.FirstOrDefault() ?? element;
+            string done = gesture + " " + words[1] + " at " + point + " on " + Describe(target);
+            switch (gesture)
+            {
+                case "tap":
+                    s_platform.Press(target, point);
+                    s_platform.Release(target, point, point);
+                    s_platform.Tap(target, point);
+                    return Task.FromResult(done);
+                case "hold":
+                    s_platform.Press(target, point);
+                    var held = new TaskCompletionSource<string>();
+                    UiLoop.Current.AddTimer(HoldMilliseconds, () =>
+                    {
+                        s_platform.Hold(target, point);
+                        s_platform.Release(target, point, point);
+                        held.SetResult(done);
+                    });
+                    return held.Task;
+                default:
+                    double dx = double.Parse(words[2], CultureInfo.InvariantCulture);
+                    double dy = double.Parse(words[3], CultureInfo.InvariantCulture);
+                    s_platform.Press(target, point);
+                    for (int i = 1; i <= DragSteps; i++)
+                    {
+                        s_platform.Move(target, new Point(point.X + dx * i / DragSteps, point.Y + dy * i / DragSteps), point);
+                    }
+                    s_platform.Release(target, new Point(point.X + dx, point.Y + dy), point);
+                    return Task.FromResult(done + " by " + words[2] + "," + words[3]);
+            }
+        }
+
+        private static IEnumerable<UIElement> Ancestors(UIElement element)
+        {
+            for (; element != null; element = element.VisualParent)
+            {
+                yield return element;
+            }
+        }
+
+        /// <summary>
+        /// The element and what a finger can reach under it, parents before their children.
+        /// </summary>
+        private static IEnumerable<UIElement> Touchable(UIElement element)
+        {
+            if (element.Visibility != Visibility.Visible || !element.IsHitTestVisible)
+            {
+                yield break;
+            }
+            yield return element;
+            foreach (var child in element.VisualChildren)
+            {
+                foreach (var e in Touchable(child))
+                {
+                    yield return e;
+                }
+            }
+        }
+
+        private static string Describe(UIElement element)
+        {
+            var name = (element as FrameworkElement)?.Name;
+            return string.IsNullOrEmpty(name) ? element.GetType().Name : name + " (" + element.GetType().Name + ")";
+        }
+
+        public static FrameworkElement FindInTree(UIElement root, string name)
+        {
+            if (root == null)
+            {
+                return null;
+            }
+            var element = root as FrameworkElement;
+            if (element != null && element.Name == name)
+            {
+                return element;
+            }
+            return root.VisualChildren.Select(child => FindInTree(child, name)).FirstOrDefault(found => found != null);
+        }
+
+        private static string Show()
+        {
+            var page = s_platform.CurrentPage;
+            var lines = new List<string> { page != null ? page.GetType().Name : "(no page)" };
+            if (page is UIElement)
+            {
+                foreach (var child in ((UIElement)page).VisualChildren)
+                {
+                    ShowNamed(child, 1, lines);
+                }
+            }
+            return string.Join(Environment.NewLine, lines);
+        }
+
+        private static void ShowNamed(UIElement element, int depth, List<string> lines)
+        {
+            var fe = element as FrameworkElement;
+            if (fe != null && !string.IsNullOrEmpty(fe.Name))
+            {
+                var line = new string(' ', depth * 2) + fe.Name + ": " + fe.GetType().Name;
+                foreach (var property in new[] { "Text", "Content", "Value", "IsChecked", "Source" })
+                {
+                    var info = fe.GetType().GetProperty(property, BindingFlags.Public | BindingFlags.Instance);
+                    object value = info != null && info.GetIndexParameters().Length == 0 ? info.GetValue(fe) : null;
+                    if (value != null && !(value is UIElement) && value.ToString().Length > 0)
+                    {
+                        line += " " + property.ToLowerInvariant() + "=\"" + Convert.ToString(value, CultureInfo.InvariantCulture) + "\"";
+                    }
+                }
+                if (fe.Visibility == Visibility.Collapsed)
+                {
+                    line += " collapsed";
+                }
+                lines.Add(line);
+                depth++;
+            }
+            foreach (var child in element.VisualChildren)
+            {
+                ShowNamed(child, depth, lines);
+            }
+        }
+
+        /// <summary>
+        /// Marks the element and what it holds as in the window, and raises Loaded on each.
+        /// </summary>
+        public static void RaiseLoaded(UIElement element)
+        {
+            if (element.IsLoaded)
+            {
+                return;
+            }
+            element.IsLoaded = true;
+            (element as FrameworkElement)?.RaiseLoaded();
+            foreach (var child in element.VisualChildren.ToList())
+            {
+                RaiseLoaded(child);
+            }
+        }
+
+        public static void RaiseUnloaded(UIElement element)
+        {
+            if (!element.IsLoaded)
+            {
+                return;
+            }
+            element.IsLoaded = false;
+            foreach (var child in element.VisualChildren.ToList())
+            {
+                RaiseUnloaded(child);
+            }
+            (element as FrameworkElement)?.RaiseUnloaded();
+        }
+
+        /// <summary>
+        /// Raises the event on the element, then on each parent in turn until a handler marks it
+        /// handled.
+        /// </summary>
+        public static void RaiseRouted(UIElement element, string eventName, RoutedEventArgs args)
+        {
+            args.OriginalSource = element;
+            var handled = args.GetType().GetProperty("Handled");
+            for (; element != null; element = element.VisualParent)
+            {
+                var handler = EventField(element.GetType(), eventName)?.GetValue(element) as Delegate;
+                if (handler != null)
+                {
+                    try
+                    {
+                        handler.DynamicInvoke(element, args);
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                    }
+                }
+                if (handled != null && (bool)handled.GetValue(args))
+                {
+                    return;
+                }
+            }
+        }
+
+        public static bool HasHandler(UIElement element, string eventName)
+        {
+            return EventField(element.GetType(), eventName)?.GetValue(element) != null;
+        }
+
+        private static FieldInfo EventField(Type type, string eventName)
+        {
+            for (; type != null; type = type.BaseType)
+            {
+                var field = type.GetField(eventName, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                if (field != null && typeof(Delegate).IsAssignableFrom(field.FieldType))
+                {
+                    return field;
+                }
+            }
+            return null;
+        }
+    }
+}

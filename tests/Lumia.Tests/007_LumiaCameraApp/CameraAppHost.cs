@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Lumia.CameraApp;
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Host;
+using Xunit;
+
+namespace Lumia.Tests.CameraApp
+{
+    /// <summary>
+    /// The camera app started as its Program does, on a thread of its own, with the host's commands
+    /// sent by the test instead of typed.
+    /// </summary>
+    public sealed class CameraAppHost : IDisposable
+    {
+        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
+
+        private readonly HeldInput m_input = new HeldInput();
+        private readonly Thread m_thread;
+
+        public CameraAppHost()
+        {
+            m_thread = new Thread(() => Application.Run(p => new App(), m_input, TextWriter.Null));
+            m_thread.Start();
+            while (UiLoop.Current.Thread != m_thread)
+            {
+                Thread.Sleep(1);
+            }
+            OnUi(() => 0);
+        }
+
+        /// <summary>
+        /// Runs a host command and gives what it printed.
+        /// </summary>
+        public string Send(string command)
+        {
+            var result = HeadlessHost.Submit(command);
+            Assert.True(result.Wait(Timeout), "The host did not answer: " + command);
+            return result.Result;
+        }
+
+        public T OnUi<T>(Func<T> func)
+        {
+            var done = new TaskCompletionSource<T>();
+            UiLoop.Current.Post(() =>
+            {
+                try
+                {
+                    done.SetResult(func());
+                }
+                catch (Exception e)
+                {
+                    done.SetException(e);
+                }
+            });
+            Assert.True(done.Task.Wait(Timeout), "The UI thread did not answer.");
+            return done.Task.Result;
+        }
+
+        public void Dispose()
+        {
+            m_input.Close();
+            m_thread.Join(Timeout);
+        }
+
+        /// <summary>
+        /// Input that gives no line until it is closed.
+        /// </summary>
+        private sealed class HeldInput : TextReader
+        {
+            private readonly ManualResetEventSlim m_closed = new ManualResetEventSlim();
+
+            public override string ReadLine()
+            {
+                m_closed.Wait();
+                return null;
+            }
+
+            public override void Close()
+            {
+                m_closed.Set();
+            }
+        }
+    }
+
+    [CollectionDefinition("UI", DisableParallelization = true)]
+    public sealed class UiCollection
+    {
+    }
+}

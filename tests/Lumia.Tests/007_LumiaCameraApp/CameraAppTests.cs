@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Lumia.CameraApp.Controls;
+using Lumia.CameraApp.Pages;
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Controls;
+using Xunit;
+
+namespace Lumia.Tests.CameraApp
+{
+    [Collection("UI")]
+    public class CameraAppTests
+    {
+        private static CaptureButton CaptureButtonOf(CameraAppHost app)
+        {
+            return app.OnUi(() => (CaptureButton)((Page)((Frame)Window.Current.Content).Content).FindName("CaptureButton"));
+        }
+
+        [Fact]
+        public void TheAppStartsOnTheCameraPageWithItsControls()
+        {
+            using (var app = new CameraAppHost())
+            {
+                var page = app.OnUi(() => (Window.Current.Content as Frame)?.Content) as CameraPage;
+                Assert.NotNull(page);
+                Assert.IsType<Viewfinder>(app.OnUi(() => page.FindName("Viewfinder")));
+                Assert.IsType<CaptureButton>(app.OnUi(() => page.FindName("CaptureButton")));
+                Assert.StartsWith("CameraPage", app.Send("show"));
+            }
+        }
+
+        [Fact]
+        public void ATapOnTheCaptureButtonRequestsACapture_AndAHoldStartsALongPress()
+        {
+            using (var app = new CameraAppHost())
+            {
+                var button = CaptureButtonOf(app);
+                int captures = 0, longPresses = 0;
+                app.OnUi(() => { button.CaptureRequested += (s, e) => captures++; button.LongPressStarted += (s, e) => longPresses++; return 0; });
+
+                Assert.Contains("on TouchGridMiddle", app.Send("tap CaptureButton"));
+                Assert.Equal(1, captures);
+                Assert.Equal(0, longPresses);
+
+                app.Send("hold CaptureButton");
+                Assert.Equal(1, longPresses);
+            }
+        }
+
+        [Fact]
+        public void AVerticalFlickStepsOneMode_OnlyPastHalfAStep_AndNotPastTheEnds()
+        {
+            using (var app = new CameraAppHost())
+            {
+                var button = CaptureButtonOf(app);
+                var changes = new List<int>();
+                app.OnUi(() => { button.ModeChanged += (s, e) => changes.Add(e.NewMode); return 0; });
+
+                app.Send("drag CaptureButton 0 -100");
+                Assert.Equal(0, app.OnUi(() => button.GetMode()));
+                app.Send("drag CaptureButton 0 -100");
+                Assert.Equal(0, app.OnUi(() => button.GetMode()));
+                app.Send("drag CaptureButton 0 100");
+                app.Send("drag CaptureButton 0 -20");
+
+                Assert.Equal(1, app.OnUi(() => button.GetMode()));
+                Assert.Equal(new[] { 0, 1 }, changes);
+            }
+        }
+
+        [Fact]
+        public void AHorizontalFlickTurnsTheButtonOnAndBackOff_OnlyWhenFlickable()
+        {
+            using (var app = new CameraAppHost())
+            {
+                var button = CaptureButtonOf(app);
+                var flicks = new List<bool>();
+                app.OnUi(() => { button.Flicked += (s, e) => flicks.Add(e.FlickedOn); return 0; });
+
+                app.Send("drag CaptureButton -60 0");
+                Assert.Empty(flicks);
+
+                app.OnUi(() => { button.SetHorizontallyFlickable(true); return 0; });
+                app.Send("drag CaptureButton -60 0");
+                app.Send("drag CaptureButton 60 0");
+
+                Assert.Equal(new[] { true, false }, flicks);
+            }
+        }
+
+        [Fact]
+        public void ASideTapAnimatesToTheNeighbourMode_WithoutReplayingAnEarlierChange()
+        {
+            using (var app = new CameraAppHost())
+            {
+                var button = CaptureButtonOf(app);
+                app.OnUi(() => { button.SetModes(new List<string> { "/a.png", "/b.png", "/c.png" }); button.SetMode(1); return 0; });
+                app.Send("tap TouchGridRight");
+                Assert.Equal(2, app.OnUi(() => button.GetMode()));
+
+                app.OnUi(() => { button.SetModes(new List<string> { "/a.png", "/b.png" }); return 0; });
+                app.Send("tap TouchGridRight");
+                Assert.Equal(1, app.OnUi(() => button.GetMode()));
+            }
+        }
+
+        [Fact]
+        public void TheCurvedSliderRoundsAndClampsItsIndex_ExceptInsideAContinuousRange()
+        {
+            var slider = new CurvedSlider();
+            slider.SetLabels(Enumerable.Range(0, 5).Select(i => new UILabelData(null, "L" + i, false)).ToList());
+
+            slider.SetIndex(2.4);
+            Assert.Equal("L2", slider.GetLabel().text);
+            slider.SetIndex(9);
+            Assert.Equal("L4", slider.GetLabel().text);
+            slider.SetIndex(-3);
+            Assert.Equal("L0", slider.GetLabel().text);
+
+            slider.EnableContinuousRange(true, 1, 3);
+            slider.SetIndex(1.6);
+            Assert.Equal("L2", slider.GetLabel().text);
+            Assert.Equal("L2", ((TextBlock)slider.FindName("SliderTextLabel0")).Text);
+            Assert.Equal(Visibility.Collapsed, ((UIElement)slider.FindName("SliderLabel1")).Visibility);
+        }
+
+        [Fact]
+        public void TheTimerShowsHoursOnlyPastAnHour_AndHundredthsWhenAsked()
+        {
+            var timer = new TimerControl();
+            var text = (TextBlock)timer.FindName("TimerTextBlock");
+
+            timer.SetTime(TimeSpan.FromSeconds(3725.4));
+            Assert.Equal("01:02:05", text.Text);
+            timer.SetTime(TimeSpan.FromSeconds(65.5));
+            Assert.Equal("01:05", text.Text);
+
+            timer.DisplayHundreds = true;
+            Assert.Equal("01:05.50", text.Text);
+        }
+    }
+}
