@@ -104,10 +104,10 @@ namespace Lumia.Metadata
                 throw new ArgumentNullException("jpegData");
             }
 
-            // Because && binds tighter than ||, this throws only when the data is shorter than two
-            // bytes, or when neither of the first two bytes is 0xD8.
+            // Throws when the data is shorter than two bytes or does not start with the SOI marker
+            // 0xFF 0xD8.
             if (jpegData.Length < JPEG_MARKER_LENGTH ||
-                jpegData[0] != JPEG_MARKER_SOI &&
+                jpegData[0] != JPEG_MARKER_STARTCODE ||
                 jpegData[1] != JPEG_MARKER_SOI)
             {
                 throw new UnsupportedFileException("no jpeg data detected");

@@ -1,0 +1,237 @@
+// Stand-in for the metadata library: keeps a picture's edit fields in an XMP packet of its JPEG.
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml.Linq;
+using Lumia.Metadata;
+
+namespace MetaDataLibrary
+{
+    /// <summary>
+    /// A JPEG split into its metadata segments (EXIF), the edit fields of its XMP packet, and the
+    /// image's own segments (every other segment, the scan data and what follows it).
+    /// </summary>
+    public class MetaDataLib
+    {
+        private const byte MARKER_START = 0xFF;
+        private const byte SOI = 0xD8;
+        private const byte EOI = 0xD9;
+        private const byte SOS = 0xDA;
+        private const byte APP1 = 0xE1;
+        private const string XMP_PACKET_BEGIN = "<?xpacket begin=\"\uFEFF\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>";
+        private const string XMP_PACKET_END = "<?xpacket end=\"w\"?>";
+        private static readonly byte[] XmpHeader = Encoding.ASCII.GetBytes("http://ns.adobe.com/xap/1.0/\0");
+        private static readonly byte[] ExifHeader = Encoding.ASCII.GetBytes("Exif\0\0");
+        private static readonly XNamespace X = "adobe:ns:meta/";
+        private static readonly XNamespace Rdf = "http://www.w3.org/1999/02/22-rdf-syntax-ns#";
+        private static readonly XNamespace Edit = "urn:photo-editor:edit-settings:1.0";
+
+        private List<byte[]> m_metadataSegments = new List<byte[]>();
+        private List<byte[]> m_imageSegments = new List<byte[]>();
+        private Dictionary<string, string> m_fields = new Dictionary<string, string>();
+        private Dictionary<string, StoredROI> m_regions = new Dictionary<string, StoredROI>();
+
+        public StoredROI CurrentROI { get { return GetRegion("CurrentROI"); } }
+        public StoredROI OriginalROI { get { return GetRegion("OriginalROI"); } }
+        public StoredROI HighressFileROI { get { return GetRegion("HighressFileROI"); } }
+        public string Version { get { return GetField("Version"); } }
+        public string Effect { get { return GetField("Effect"); } }
+        public string AutoFix { get { return GetField("AutoFix"); } }
+        public string Filters { get { return GetField("Filters"); } }
+        public string Blur { get { return GetField("Blur"); } }
+        public string DepthOfField { get { return GetField("DepthOfField"); } }
+        public string ColorPop { get { return GetField("ColorPop"); } }
+        public string RedEyes { get { return GetField("RedEyes"); } }
+
+        public void AddCurrentROI(StoredROI roi) { m_regions["CurrentROI"] = roi; }
+        public void AddOriginalROI(StoredROI roi) { m_regions["OriginalROI"] = roi; }
+        public void UpdateHighressFileROI(StoredROI roi) { m_regions["HighressFileROI"] = roi; }
+        public void AddVersion(string value) { m_fields["Version"] = value; }
+        public void AddEffect(string value) { m_fields["Effect"] = value; }
+        public void AddAutoFix(string value) { m_fields["AutoFix"] = value; }
+        public void AddFilters(string value) { m_fields["Filters"] = value; }
+        public void AddBlur(string value) { m_fields["Blur"] = value; }
+        public void AddDepthOfField(string value) { m_fields["DepthOfField"] = value; }
+        public void AddColorPop(string value) { m_fields["ColorPop"] = value; }
+        public void AddRedEyes(string value) { m_fields["RedEyes"] = value; }
+
+        /// <summary>
+        /// Loads a JPEG with its metadata. Data that is no JPEG, a segment running past the end or
+        /// an XMP packet that is no XML throws, and leaves what was loaded before unchanged.
+        /// </summary>
+        public void LoadImageAndMetaData(byte[] jpeg)
+        {
+            var metadata = new List<byte[]>();
+            var image = new List<byte[]>();
+            var fields = new Dictionary<string, string>();
+            var regions = new Dictionary<string, StoredROI>();
+            foreach (var segment in Split(jpeg))
+            {
+                if (HasHeader(segment, XmpHeader))
+                {
+                    ReadXmp(segment, fields, regions);
+                }
+                else if (HasHeader(segment, ExifHeader))
+                {
+                    metadata.Add(segment);
+                }
+                else
+                {
+                    image.Add(segment);
+                }
+            }
+            m_metadataSegments = metadata;
+            m_imageSegments = image;
+            m_fields = fields;
+            m_regions = regions;
+        }
+
+        /// <summary>
+        /// Takes the pixels of another JPEG (its segments other than EXIF and XMP, and its scan
+        /// data); the loaded fields and metadata segments are kept.
+        /// </summary>
+        public void LoadNewImageData(byte[] jpeg)
+        {
+            m_imageSegments = Split(jpeg).Where(segment => !HasHeader(segment, XmpHeader) && !HasHeader(segment, ExifHeader)).ToList();
+        }
+
+        /// <summary>
+        /// Writes the JPEG: SOI, the kept metadata segments, the XMP packet with the fields, then the
+        /// image's own segments. With storeEditSettings false the edit fields (regions, version and
+        /// setting strings) are left out and only the other metadata is kept, so a copy whose edits
+        /// are burnt into its pixels does not carry them again. Returns true once written.
+        /// </summary>
+        public bool StoreImageAndMetaData(Stream target, bool storeEditSettings)
+        {
+            target.WriteByte(MARKER_START);
+            target.WriteByte(SOI);
+            foreach (var segment in m_metadataSegments)
+            {
+                target.Write(segment, 0, segment.Length);
+            }
+            if (storeEditSettings && (m_fields.Count > 0 || m_regions.Count > 0))
+            {
+                var xmp = WriteXmp();
+                target.Write(xmp, 0, xmp.Length);
+            }
+            foreach (var segment in m_imageSegments)
+            {
+                target.Write(segment, 0, segment.Length);
+            }
+            return true;
+        }
+
+        private string GetField(string name)
+        {
+            string value;
+            return m_fields.TryGetValue(name, out value) ? value : null;
+        }
+
+        private StoredROI GetRegion(string name)
+        {
+            StoredROI value;
+            return m_regions.TryGetValue(name, out value) ? value : null;
+        }
+
+        /// <summary>
+        /// The segments after the SOI, each with its marker; the last one runs from the SOS (or EOI)
+        /// to the end of the data.
+        /// </summary>
+        private static List<byte[]> Split(byte[] jpeg)
+        {
+            if (jpeg.Length < 2 || jpeg[0] != MARKER_START || jpeg[1] != SOI)
+            {
+                throw new InvalidDataException("No JPEG data.");
+            }
+            var segments = new List<byte[]>();
+            int index = 2;
+            while (index < jpeg.Length)
+            {
+                if (index + 3 >= jpeg.Length || jpeg[index] != MARKER_START)
+                {
+                    throw new InvalidDataException("No JPEG marker at " + index + ".");
+                }
+                int length = jpeg[index + 1] == SOS || jpeg[index + 1] == EOI
+                    ? jpeg.Length - index
+                    : 2 + (jpeg[index + 2] << 8 | jpeg[index + 3]);
+                if (index + length > jpeg.Length)
+                {
+                    throw new InvalidDataException("The JPEG segment at " + index + " runs past the end.");
+                }
+                segments.Add(jpeg.Skip(index).Take(length).ToArray());
+                index += length;
+            }
+            return segments;
+        }
+
+        private static bool HasHeader(byte[] segment, byte[] header)
+        {
+            return segment[1] == APP1 && segment.Length >= 4 + header.Length &&
+                   segment.Skip(4).Take(header.Length).SequenceEqual(header);
+        }
+
+        private static void ReadXmp(byte[] segment, Dictionary<string, string> fields, Dictionary<string, StoredROI> regions)
+        {
+            int start = 4 + XmpHeader.Length;
+            var packet = XDocument.Parse(Encoding.UTF8.GetString(segment, start, segment.Length - start));
+            foreach (var element in packet.Descendants(Rdf + "Description").Elements().Where(e => e.Name.Namespace == Edit))
+            {
+                if (element.HasElements)
+                {
+                    regions[element.Name.LocalName] = new StoredROI(
+                        ReadNumber(element, "Width"), ReadNumber(element, "Height"),
+                        ReadNumber(element, "X"), ReadNumber(element, "Y"),
+                        (float)ReadNumber(element, "Angle"), (string)element.Element(Edit + "Title"));
+                }
+                else
+                {
+                    fields[element.Name.LocalName] = element.Value;
+                }
+            }
+        }
+
+        private static double ReadNumber(XElement region, string name)
+        {
+            return double.Parse((string)region.Element(Edit + name), CultureInfo.InvariantCulture);
+        }
+
+        private byte[] WriteXmp()
+        {
+            var description = new XElement(Rdf + "Description",
+                new XAttribute(Rdf + "about", ""),
+                new XAttribute(XNamespace.Xmlns + "edit", Edit));
+            foreach (var region in m_regions.Where(r => r.Value != null))
+            {
+                var roi = region.Value;
+                description.Add(new XElement(Edit + region.Key,
+                    new XAttribute(Rdf + "parseType", "Resource"),
+                    new XElement(Edit + "Width", roi.Width.ToString("R", CultureInfo.InvariantCulture)),
+                    new XElement(Edit + "Height", roi.Height.ToString("R", CultureInfo.InvariantCulture)),
+                    new XElement(Edit + "X", roi.X.ToString("R", CultureInfo.InvariantCulture)),
+                    new XElement(Edit + "Y", roi.Y.ToString("R", CultureInfo.InvariantCulture)),
+                    new XElement(Edit + "Angle", roi.Angle.ToString("R", CultureInfo.InvariantCulture)),
+                    roi.Title == null ? null : new XElement(Edit + "Title", roi.Title)));
+            }
+            foreach (var field in m_fields)
+            {
+                description.Add(new XElement(Edit + field.Key, field.Value));
+            }
+            var xmpmeta = new XElement(X + "xmpmeta",
+                new XAttribute(XNamespace.Xmlns + "x", X),
+                new XElement(Rdf + "RDF", new XAttribute(XNamespace.Xmlns + "rdf", Rdf), description));
+            var packet = Encoding.UTF8.GetBytes(XMP_PACKET_BEGIN + xmpmeta.ToString(SaveOptions.DisableFormatting) + XMP_PACKET_END);
+
+            int length = 2 + XmpHeader.Length + packet.Length;
+            var segment = new byte[2 + length];
+            segment[0] = MARKER_START;
+            segment[1] = APP1;
+            segment[2] = (byte)(length >> 8);
+            segment[3] = (byte)length;
+            XmpHeader.CopyTo(segment, 4);
+            packet.CopyTo(segment, 4 + XmpHeader.Length);
+            return segment;
+        }
+    }
+}
