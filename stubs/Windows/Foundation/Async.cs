@@ -1,4 +1,5 @@
 // Stand-in for the Windows Runtime asynchronous operations (Windows.Foundation), each backed by a Task.
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Windows.Foundation
@@ -13,11 +14,32 @@ namespace Windows.Foundation
 
     internal sealed class TaskAsyncInfo<TResult> : IAsyncAction, IAsyncOperation<TResult>
     {
+        private readonly CancellationTokenSource m_cancellation;
+
         public TaskAsyncInfo(Task<TResult> task)
         {
             Task = task;
         }
 
+        public TaskAsyncInfo(Task<TResult> task, CancellationTokenSource cancellation)
+        {
+            Task = task;
+            m_cancellation = cancellation;
+        }
+
         public Task<TResult> Task { get; }
+
+        /// <summary>
+        /// A task for the operation that ends as cancelled when the token is; the operation itself
+        /// is cancelled too, where it was started with a cancellation token.
+        /// </summary>
+        public Task<TResult> WithCancellation(CancellationToken cancellationToken)
+        {
+            if (m_cancellation != null)
+            {
+                cancellationToken.Register(m_cancellation.Cancel);
+            }
+            return Task.WaitAsync(cancellationToken);
+        }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Windows Runtime task interop extensions (System).
 using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Threading.Tasks;
 using global::Windows.Foundation;
 
@@ -15,6 +16,16 @@ namespace System
         public static Task<TResult> AsTask<TResult>(this IAsyncOperation<TResult> source)
         {
             return ((TaskAsyncInfo<TResult>)source).Task;
+        }
+
+        public static Task AsTask(this IAsyncAction source, CancellationToken cancellationToken)
+        {
+            return ((TaskAsyncInfo<object>)source).WithCancellation(cancellationToken);
+        }
+
+        public static Task<TResult> AsTask<TResult>(this IAsyncOperation<TResult> source, CancellationToken cancellationToken)
+        {
+            return ((TaskAsyncInfo<TResult>)source).WithCancellation(cancellationToken);
         }
 
         public static TaskAwaiter GetAwaiter(this IAsyncAction source)

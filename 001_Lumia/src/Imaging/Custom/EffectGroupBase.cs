@@ -152,6 +152,11 @@ namespace Lumia.Imaging.Custom
 
         #region IEffectGroup
 
+        IAsyncAction IEffectGroup.LoadAsync()
+        {
+            return LoadAsync();
+        }
+
         IImageProvider IEffectGroup.PrepareGroup(IImageProvider groupSource)
         {
             return PrepareGroup(groupSource);

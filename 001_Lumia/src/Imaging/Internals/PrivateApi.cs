@@ -23,8 +23,8 @@ namespace Lumia.Imaging.Internals
             DiagnosticsReport.BeginProbe(source);
             // ConfigureAwait(false) lets the continuation run off the caller's context.
             var report = await DiagnosticsReport.EndProbeAsync(source).AsTask().ConfigureAwait(false);
-            report.Properties[IID_IInternalDiagnostics] = null;
             InternalDiagnostics = (IInternalDiagnostics)report.Properties[IID_IInternalDiagnostics];
+            report.Properties[IID_IInternalDiagnostics] = null;
         });
 
         private const string IID_IInternalDiagnostics = "09A82207-D4F8-46BF-952A-AEEAC385AA49";

@@ -1,0 +1,20 @@
+// Stand-in for the Windows Runtime namespaces that code imports but uses nothing of yet (Windows.Foundation.Diagnostics, Windows.Storage.FileProperties).
+namespace Windows.Foundation.Diagnostics
+{
+    /// <summary>
+    /// Makes the namespace exist for the code that imports it.
+    /// </summary>
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Windows.Storage.FileProperties
+{
+    /// <summary>
+    /// Makes the namespace exist for the code that imports it.
+    /// </summary>
+    internal static class NamespaceMarker
+    {
+    }
+}
