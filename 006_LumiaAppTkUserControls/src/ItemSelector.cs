@@ -20,7 +20,7 @@ namespace Lumia.AppTk.UserControls
             DependencyProperty.Register("ItemCount",
                 typeof (Int32),
                 typeof (ItemSelector),
-                new PropertyMetadata(2));
+                new PropertyMetadata(2, (d, e) => ((ItemSelector)d).ApplyItemCount((int)e.NewValue)));
 
         /// <summary>
         /// Dependency property for orientation. Orientation of a slider.
@@ -35,8 +35,9 @@ namespace Lumia.AppTk.UserControls
         private double currentValue;
         private int itemCount;
         private double sliderSize;
-        private double itemSize;
-        private double itemMargin;
+        // Each item is a 24 px check box with 12 px around it: a 48 px touch target.
+        private double itemSize = 24;
+        private double itemMargin = 12;
         private double interItemsSize;
         private bool[] selectionEnabled;
         private bool[] selected;
@@ -52,6 +53,8 @@ namespace Lumia.AppTk.UserControls
         public ItemSelector()
         {
             this.InitializeComponent();
+            this.SizeChanged += this.ItemSelector_SizeChanged;
+            this.ApplyItemCount(this.ItemCount);
         }
 
         /// <summary>
@@ -112,14 +115,18 @@ namespace Lumia.AppTk.UserControls
                 }
 
                 SetValue(ItemsCountProperty, value);
-                // Changing the count resets the value to the first item and rebuilds every child
-                // element.
-                currentValue = 0;
-                maximumValue = value - 1;
-                itemCount = value;
-                CreateCanvasItems();
-                ResizeCanvasItems();
             }
+        }
+
+        private void ApplyItemCount(int value)
+        {
+            // Changing the count resets the value to the first item and rebuilds every child
+            // element.
+            currentValue = 0;
+            maximumValue = value - 1;
+            itemCount = value;
+            CreateCanvasItems();
+            ResizeCanvasItems();
         }
 
         /// <summary>
@@ -244,9 +251,7 @@ namespace Lumia.AppTk.UserControls
         /// <returns>True if the given item is selected.</returns>
         public bool IsSelected(int index)
         {
-            // This bounds check counts every canvas child, including the lines and the thumb, not
-            // just the items.
-            if (this.ItemsCanvas != null && index < this.ItemsCanvas.Children.Count)
+            if (this.ItemsCanvas != null && index < this.items.Length)
             {
                 var button = this.items[index];
                 // A disabled item always reports as selected, whatever its checked state.
@@ -383,6 +388,7 @@ namespace Lumia.AppTk.UserControls
             // the thumb width, halved. Example: with itemSize 40, itemMargin 10 and a thumb 48
             // wide, this gives (20 + 40 - 48) / 2 = 6.
             this.sideMargin = (this.itemMargin * 2 + this.itemSize - SliderElement.ActualWidth) / 2;
+            this.sliderSize = Orientation.Equals(Orientation.Horizontal) ? SliderElement.ActualWidth : SliderElement.ActualHeight;
             if (Orientation.Equals(Orientation.Horizontal))
             {
                 // Spacing between item origins: the free length divided by itemCount - 1 gaps.
@@ -689,17 +695,15 @@ namespace Lumia.AppTk.UserControls
                 if (Orientation.Equals(Orientation.Horizontal))
                 {
                     double left = (double)SliderElement.GetValue(Canvas.LeftProperty);
-                    // Unlike DragDelta, this does not subtract sideMargin before dividing. When
-                    // sideMargin is not zero, the snapped value can differ from the one reported
-                    // during the drag.
-                    double leftValue = left / ((ItemsCanvas.ActualWidth - SliderElement.ActualWidth) - sideMargin * 2) * maximumValue;
+                    // As in DragDelta, sideMargin is subtracted before dividing.
+                    double leftValue = (left - sideMargin) / ((ItemsCanvas.ActualWidth - SliderElement.ActualWidth) - sideMargin * 2) * maximumValue;
                     currentValue = Math.Round(leftValue);
                     MoveSliderToValue();
                 }
                 else
                 {
                     double top = (double)SliderElement.GetValue(Canvas.TopProperty);
-                    double topValue = top / ((ItemsCanvas.ActualHeight - SliderElement.ActualHeight) - sideMargin * 2) * maximumValue;
+                    double topValue = (top - sideMargin) / ((ItemsCanvas.ActualHeight - SliderElement.ActualHeight) - sideMargin * 2) * maximumValue;
                     currentValue = Math.Round(topValue);
                     MoveSliderToValue();
                 }

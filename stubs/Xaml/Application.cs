@@ -12,15 +12,22 @@ namespace Windows.UI.Xaml
         public Application()
         {
             Current = this;
-            // The phone's theme: light text on black, with the blue accent.
-            var accent = Color.FromArgb(0xFF, 0x1B, 0xA1, 0xE2);
-            Resources = new ResourceDictionary
+            Resources = new ResourceDictionary();
+            foreach (var resource in ThemeResources)
             {
-                { "PhoneAccentColor", accent },
-                { "PhoneAccentBrush", new Media.SolidColorBrush(accent) },
-                { "PhoneForegroundBrush", new Media.SolidColorBrush(Colors.White) },
-            };
+                Resources.Add(resource.Key, resource.Value);
+            }
         }
+
+        /// <summary>
+        /// The phone's theme: light text on black, with the blue accent.
+        /// </summary>
+        internal static ResourceDictionary ThemeResources { get; } = new ResourceDictionary
+        {
+            { "PhoneAccentColor", Color.FromArgb(0xFF, 0x1B, 0xA1, 0xE2) },
+            { "PhoneAccentBrush", new Media.SolidColorBrush(Color.FromArgb(0xFF, 0x1B, 0xA1, 0xE2)) },
+            { "PhoneForegroundBrush", new Media.SolidColorBrush(Colors.White) },
+        };
 
         public static Application Current { get; private set; }
 

@@ -218,13 +218,33 @@ namespace Windows.UI.Xaml.Controls
             set { SetValue(IsEnabledProperty, value); }
         }
 
-        public Media.Brush Foreground { get; set; }
+        public static readonly DependencyProperty ForegroundProperty = DependencyProperty.Register("Foreground", typeof(Media.Brush), typeof(Control), new PropertyMetadata(null));
 
-        public Media.Brush Background { get; set; }
+        public static readonly DependencyProperty BackgroundProperty = DependencyProperty.Register("Background", typeof(Media.Brush), typeof(Control), new PropertyMetadata(null));
+
+        public Media.Brush Foreground
+        {
+            get { return (Media.Brush)GetValue(ForegroundProperty); }
+            set { SetValue(ForegroundProperty, value); }
+        }
+
+        public Media.Brush Background
+        {
+            get { return (Media.Brush)GetValue(BackgroundProperty); }
+            set { SetValue(BackgroundProperty, value); }
+        }
 
         public double FontSize { get; set; } = 15;
 
         public Thickness Padding { get; set; }
+    }
+
+    public class Button : Primitives.ButtonBase
+    {
+    }
+
+    public class CheckBox : Primitives.ToggleButton
+    {
     }
 
     [Markup.ContentProperty(Name = "Content")]
@@ -345,6 +365,61 @@ namespace System.Windows.Controls.Primitives
 namespace Windows.UI.Xaml.Controls.Primitives
 #endif
 {
+    public delegate void DragStartedEventHandler(object sender, DragStartedEventArgs e);
+
+    public delegate void DragDeltaEventHandler(object sender, DragDeltaEventArgs e);
+
+    public delegate void DragCompletedEventHandler(object sender, DragCompletedEventArgs e);
+
+    public sealed class DragStartedEventArgs : RoutedEventArgs
+    {
+    }
+
+    public sealed class DragDeltaEventArgs : RoutedEventArgs
+    {
+        internal DragDeltaEventArgs(double horizontalChange, double verticalChange)
+        {
+            HorizontalChange = horizontalChange;
+            VerticalChange = verticalChange;
+        }
+
+        public double HorizontalChange { get; }
+
+        public double VerticalChange { get; }
+    }
+
+    public sealed class DragCompletedEventArgs : RoutedEventArgs
+    {
+    }
+
+    /// <summary>
+    /// A part that a finger drags: the host's drag on it raises DragStarted, DragDelta for each move
+    /// and DragCompleted.
+    /// </summary>
+    public class Thumb : Control
+    {
+        public event DragStartedEventHandler DragStarted;
+
+        public event DragDeltaEventHandler DragDelta;
+
+        public event DragCompletedEventHandler DragCompleted;
+
+        internal void OnDragStarted()
+        {
+            DragStarted?.Invoke(this, new DragStartedEventArgs());
+        }
+
+        internal void OnDragDelta(double horizontalChange, double verticalChange)
+        {
+            DragDelta?.Invoke(this, new DragDeltaEventArgs(horizontalChange, verticalChange));
+        }
+
+        internal void OnDragCompleted()
+        {
+            DragCompleted?.Invoke(this, new DragCompletedEventArgs());
+        }
+    }
+
     public abstract class ButtonBase : ContentControl
     {
         public event RoutedEventHandler Click;
@@ -363,6 +438,39 @@ namespace Windows.UI.Xaml.Controls.Primitives
             {
                 Command.Execute(CommandParameter);
             }
+        }
+    }
+
+    public class ToggleButton : ButtonBase
+    {
+        public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register("IsChecked", typeof(bool?), typeof(ToggleButton), new PropertyMetadata(false));
+
+        public event RoutedEventHandler Checked;
+
+        public event RoutedEventHandler Unchecked;
+
+        public bool? IsChecked
+        {
+            get { return (bool?)GetValue(IsCheckedProperty); }
+            set { SetValue(IsCheckedProperty, value); }
+        }
+
+        internal override void OnValueChanged(DependencyProperty dp, object oldValue, object newValue)
+        {
+            base.OnValueChanged(dp, oldValue, newValue);
+            if (dp == IsCheckedProperty)
+            {
+                (true.Equals(newValue) ? Checked : Unchecked)?.Invoke(this, new RoutedEventArgs(this));
+            }
+        }
+
+        /// <summary>
+        /// A tap toggles the button, then clicks it.
+        /// </summary>
+        internal override void OnClick()
+        {
+            IsChecked = IsChecked != true;
+            base.OnClick();
         }
     }
 }

@@ -77,7 +77,7 @@ namespace Windows.UI.Xaml.Data
         private readonly Host.PropertyAccess m_target;
         private readonly Binding m_binding;
         private readonly FrameworkElement m_context;
-        private readonly List<INotifyPropertyChanged> m_watched = new List<INotifyPropertyChanged>();
+        private readonly List<object> m_watched = new List<object>();
         private bool m_updating;
 
         private BindingExpression(Host.PropertyAccess target, Binding binding, FrameworkElement context)
@@ -91,7 +91,7 @@ namespace Windows.UI.Xaml.Data
         /// Binds the property of the target; the context element supplies the data context and the
         /// names.
         /// </summary>
-        internal static void Attach(DependencyObject target, Host.PropertyAccess property, Binding binding, FrameworkElement context)
+        internal static BindingExpression Attach(DependencyObject target, Host.PropertyAccess property, Binding binding, FrameworkElement context)
         {
             var expression = new BindingExpression(property, binding, context);
             target.Bindings.RemoveAll(b => b.m_target.Target == property.Target && b.m_target.Name == property.Name);
@@ -101,6 +101,7 @@ namespace Windows.UI.Xaml.Data
                 context.Bindings.Add(expression);
             }
             expression.Refresh();
+            return expression;
         }
 
         private string Path
@@ -157,7 +158,14 @@ namespace Windows.UI.Xaml.Data
         {
             foreach (var watched in m_watched)
             {
-                watched.PropertyChanged -= OnSourceChanged;
+                if (watched is INotifyPropertyChanged)
+                {
+                    ((INotifyPropertyChanged)watched).PropertyChanged -= OnSourceChanged;
+                }
+                else
+                {
+                    ((DependencyObject)watched).ValueChanged -= OnSourceValueChanged;
+                }
             }
             m_watched.Clear();
 
@@ -168,7 +176,12 @@ namespace Windows.UI.Xaml.Data
                 if (value is INotifyPropertyChanged)
                 {
                     ((INotifyPropertyChanged)value).PropertyChanged += OnSourceChanged;
-                    m_watched.Add((INotifyPropertyChanged)value);
+                    m_watched.Add(value);
+                }
+                else if (value is DependencyObject)
+                {
+                    ((DependencyObject)value).ValueChanged += OnSourceValueChanged;
+                    m_watched.Add(value);
                 }
                 var step = Host.PropertyAccess.Find(value, part);
                 found = step != null;
@@ -191,6 +204,11 @@ namespace Windows.UI.Xaml.Data
             {
                 m_updating = false;
             }
+        }
+
+        private void OnSourceValueChanged(DependencyProperty dp)
+        {
+            OnSourceChanged(null, null);
         }
 
         private void OnSourceChanged(object sender, PropertyChangedEventArgs e)

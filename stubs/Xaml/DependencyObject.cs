@@ -127,6 +127,11 @@ namespace Windows.UI.Xaml
 
         internal List<Data.BindingExpression> Bindings { get; } = new List<Data.BindingExpression>();
 
+        /// <summary>
+        /// Raised after any property of this object changed, for bindings whose source it is.
+        /// </summary>
+        internal event Action<DependencyProperty> ValueChanged;
+
         public object GetValue(DependencyProperty dp)
         {
             object value;
@@ -168,6 +173,7 @@ namespace Windows.UI.Xaml
             {
                 binding.OnTargetChanged(dp, newValue);
             }
+            ValueChanged?.Invoke(dp);
             Host.Layout.Invalidate();
         }
 

@@ -11,6 +11,27 @@ namespace Windows.UI.Xaml
     public class ResourceDictionary : Dictionary<object, object>
     {
     }
+
+    /// <summary>
+    /// Property values that an element takes when the style is set on it.
+    /// </summary>
+    [Markup.ContentProperty(Name = "Setters")]
+    public sealed class Style : DependencyObject
+    {
+        public Type TargetType { get; set; }
+
+        public List<Setter> Setters { get; } = new List<Setter>();
+    }
+
+    public sealed class Setter : DependencyObject
+    {
+        /// <summary>
+        /// The name of the property that the setter sets.
+        /// </summary>
+        public string Property { get; set; }
+
+        public object Value { get; set; }
+    }
 }
 
 #if SILVERLIGHT

@@ -107,6 +107,11 @@ namespace Windows.UI.Xaml
 
         public bool UseLayoutRounding { get; set; }
 
+        public Size RenderSize
+        {
+            get { return Host.Layout.SizeOf(this); }
+        }
+
         /// <summary>
         /// The element that holds this one in the tree.
         /// </summary>
@@ -170,12 +175,19 @@ namespace Windows.UI.Xaml
         public static readonly DependencyProperty HeightProperty = DependencyProperty.Register("Height", typeof(double), typeof(FrameworkElement), new PropertyMetadata(double.NaN));
 
         private ResourceDictionary m_resources;
+        private Style m_style;
 
         public event RoutedEventHandler Loaded;
 
         public event RoutedEventHandler Unloaded;
 
         public event SizeChangedEventHandler SizeChanged;
+
+#if SILVERLIGHT
+        public event EventHandler LayoutUpdated;
+#else
+        public event EventHandler<object> LayoutUpdated;
+#endif
 
         public string Name { get; set; }
 
@@ -208,6 +220,19 @@ namespace Windows.UI.Xaml
         public VerticalAlignment VerticalAlignment { get; set; } = VerticalAlignment.Stretch;
 
         public FlowDirection FlowDirection { get; set; }
+
+        public Style Style
+        {
+            get { return m_style; }
+            set
+            {
+                m_style = value;
+                foreach (var setter in value != null ? value.Setters : new List<Setter>())
+                {
+                    Host.PropertyAccess.Find(this, setter.Property).Set(setter.Value);
+                }
+            }
+        }
 
         public object DataContext
         {
@@ -292,6 +317,20 @@ namespace Windows.UI.Xaml
         internal void RaiseUnloaded()
         {
             Unloaded?.Invoke(this, new RoutedEventArgs(this));
+        }
+
+        public void UpdateLayout()
+        {
+            Host.Layout.Update(Host.HeadlessHost.Root);
+        }
+
+        internal void RaiseLayoutUpdated()
+        {
+#if SILVERLIGHT
+            LayoutUpdated?.Invoke(this, EventArgs.Empty);
+#else
+            LayoutUpdated?.Invoke(this, null);
+#endif
         }
 
         internal void RaiseSizeChanged(Size previousSize, Size newSize)

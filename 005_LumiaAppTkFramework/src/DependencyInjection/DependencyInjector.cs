@@ -73,14 +73,13 @@ namespace Lumia.AppTk.Framework.DependencyInjection
         }
 
         /// <summary>
-        /// Registers a concrete instance factory to resolve a given interface. Resolving will always return the same instance.
+        /// Registers a concrete instance factory to resolve a given interface. Resolving always returns a new instance;
+        /// a shared instance is registered with a factory that returns it.
         /// </summary>
         public static void RegisterFactory<Interface, Class>()
             where Interface : class
             where Class : Interface, new()
         {
-            // The summary says one instance is returned, but this lambda creates a new Class on
-            // every GetInstance call.
             RegisterFactory<Interface>(() => new Class());
         }
 

@@ -16,7 +16,7 @@ namespace Lumia.AppTk.Framework.Reflection
         /// Lazy: the assembly's types are scanned only as the result is enumerated, and only the
         /// attribute declared on each type is returned.
         /// </summary>
-        public static IEnumerable<Tuple<Type, TAttribute>> ClassesWithAttribute<TAttribute>(Assembly assembly) where TAttribute : Attribute
+        public static IEnumerable<Tuple<Type, TAttribute>> ClassesWithAttribute<TAttribute>(this Assembly assembly) where TAttribute : Attribute
         {
             Check.ArgumentNotNull(assembly);
 
@@ -43,7 +43,7 @@ namespace Lumia.AppTk.Framework.Reflection
             }
         }
 
-        public static IEnumerable<PropertyInfo> PropertiesWithAttribute<TAttribute>(Type type) where TAttribute : Attribute
+        public static IEnumerable<PropertyInfo> PropertiesWithAttribute<TAttribute>(this Type type) where TAttribute : Attribute
         {
             Check.ArgumentNotNull(type);
 

@@ -52,6 +52,11 @@ namespace Windows.UI.Xaml.Host
 
         private static HostPlatform s_platform;
 
+        public static UIElement Root
+        {
+            get { return s_platform != null ? s_platform.Root : null; }
+        }
+
         /// <summary>
         /// Starts the loop on this thread, runs start on it, and reads commands from the input until
         /// quit, the end of input or the application's exit.
@@ -150,7 +155,8 @@ namespace Windows.UI.Xaml.Host
                     property.Set(Values.Convert(value, property.Type));
                     return Task.FromResult("set " + words[1] + "." + words[2] + " to " + value);
                 case "select":
-                    var selected = PropertyAccess.Find(element, "SelectedIndex");
+                    // A list selects its item; a slider of items moves to it.
+                    var selected = PropertyAccess.Find(element, "SelectedIndex") ?? PropertyAccess.Find(element, "Value");
                     if (selected == null)
                     {
                         return Task.FromResult(words[1] + " has no selection");
@@ -168,17 +174,20 @@ namespace Windows.UI.Xaml.Host
                 return Task.FromResult(words[1] + " can't be touched: it is hidden or lets touches through");
             }
             // The finger lands in the middle of the parts that answer the gesture, on the topmost of them.
-            var parts = Touchable(element).Where(e => s_platform.Handles(e, gesture)).ToList();
+            var parts = Touchable(element).Where(e => s_platform.Handles(e, gesture) || (gesture != "hold" && e is Controls.Primitives.Thumb)).ToList();
             var bounds = (parts.Count > 0 ? parts : new List<UIElement> { element }).Select(Layout.BoundsOf).ToList();
             double left = bounds.Min(b => b.Left), top = bounds.Min(b => b.Top);
             var point = new Point((left + bounds.Max(b => b.Right)) / 2, (top + bounds.Max(b => b.Bottom)) / 2);
             var target = parts.LastOrDefault(e => Layout.Contains(e, point)) ?? parts.FirstOrDefault() ?? element;
             string done = gesture + " " + words[1] + " at " + point + " on " + Describe(target);
+            var thumb = Ancestors(target).OfType<Controls.Primitives.Thumb>().FirstOrDefault();
             switch (gesture)
             {
                 case "tap":
                     s_platform.Press(target, point);
+                    thumb?.OnDragStarted();
                     s_platform.Release(target, point, point);
+                    thumb?.OnDragCompleted();
                     s_platform.Tap(target, point);
                     return Task.FromResult(done);
                 case "hold":
@@ -195,11 +204,14 @@ namespace Windows.UI.Xaml.Host
                     double dx = double.Parse(words[2], CultureInfo.InvariantCulture);
                     double dy = double.Parse(words[3], CultureInfo.InvariantCulture);
                     s_platform.Press(target, point);
+                    thumb?.OnDragStarted();
                     for (int i = 1; i <= DragSteps; i++)
                     {
                         s_platform.Move(target, new Point(point.X + dx * i / DragSteps, point.Y + dy * i / DragSteps), point);
+                        thumb?.OnDragDelta(dx / DragSteps, dy / DragSteps);
                     }
                     s_platform.Release(target, new Point(point.X + dx, point.Y + dy), point);
+                    thumb?.OnDragCompleted();
                     return Task.FromResult(done + " by " + words[2] + "," + words[3]);
             }
         }

@@ -41,6 +41,10 @@ namespace Windows.UI.Xaml.Host
             {
                 change.Item1.RaiseSizeChanged(change.Item2, new Size(change.Item1.ActualWidth, change.Item1.ActualHeight));
             }
+            foreach (var element in s_world.Keys.OfType<FrameworkElement>().ToList())
+            {
+                element.RaiseLayoutUpdated();
+            }
             return true;
         }
 

@@ -21,6 +21,7 @@ namespace Windows.UI.Xaml.Host
         private readonly Assembly m_assembly;
         private readonly Dictionary<string, object> m_names = new Dictionary<string, object>();
         private readonly List<object> m_ancestors = new List<object>();
+        private readonly List<Data.BindingExpression> m_bindings = new List<Data.BindingExpression>();
 
         private XamlLoader(object component)
         {
@@ -51,6 +52,11 @@ namespace Windows.UI.Xaml.Host
                 if (element != null)
                 {
                     element.NameScope = loader.m_names;
+                }
+                // Element names are known now, and each element is in its place.
+                foreach (var binding in loader.m_bindings)
+                {
+                    binding.Refresh();
                 }
             }
         }
@@ -281,7 +287,7 @@ namespace Windows.UI.Xaml.Host
                 var binding = value as Data.Binding;
                 if (binding != null && !property.Type.IsInstanceOfType(binding))
                 {
-                    Data.BindingExpression.Attach((DependencyObject)target, property, binding, Context);
+                    m_bindings.Add(Data.BindingExpression.Attach((DependencyObject)target, property, binding, Context));
                     return;
                 }
                 property.Set(value);
@@ -387,6 +393,10 @@ namespace Windows.UI.Xaml.Host
             }
             object appValue;
             if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out appValue))
+            {
+                return appValue;
+            }
+            if (Application.ThemeResources.TryGetValue(key, out appValue))
             {
                 return appValue;
             }

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Lumia.CameraApp;
 using Lumia.CameraApp.Controls;
 using Lumia.CameraApp.Pages;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
+using Lumia.Tests.Hosting;
 using Xunit;
 
 namespace Lumia.Tests.CameraApp
@@ -12,7 +14,7 @@ namespace Lumia.Tests.CameraApp
     [Collection("UI")]
     public class CameraAppTests
     {
-        private static CaptureButton CaptureButtonOf(CameraAppHost app)
+        private static CaptureButton CaptureButtonOf(HostedApp app)
         {
             return app.OnUi(() => (CaptureButton)((Page)((Frame)Window.Current.Content).Content).FindName("CaptureButton"));
         }
@@ -20,7 +22,7 @@ namespace Lumia.Tests.CameraApp
         [Fact]
         public void TheAppStartsOnTheCameraPageWithItsControls()
         {
-            using (var app = new CameraAppHost())
+            using (var app = new HostedApp(() => new App()))
             {
                 var page = app.OnUi(() => (Window.Current.Content as Frame)?.Content) as CameraPage;
                 Assert.NotNull(page);
@@ -33,7 +35,7 @@ namespace Lumia.Tests.CameraApp
         [Fact]
         public void ATapOnTheCaptureButtonRequestsACapture_AndAHoldStartsALongPress()
         {
-            using (var app = new CameraAppHost())
+            using (var app = new HostedApp(() => new App()))
             {
                 var button = CaptureButtonOf(app);
                 int captures = 0, longPresses = 0;
@@ -51,7 +53,7 @@ namespace Lumia.Tests.CameraApp
         [Fact]
         public void AVerticalFlickStepsOneMode_OnlyPastHalfAStep_AndNotPastTheEnds()
         {
-            using (var app = new CameraAppHost())
+            using (var app = new HostedApp(() => new App()))
             {
                 var button = CaptureButtonOf(app);
                 var changes = new List<int>();
@@ -72,7 +74,7 @@ namespace Lumia.Tests.CameraApp
         [Fact]
         public void AHorizontalFlickTurnsTheButtonOnAndBackOff_OnlyWhenFlickable()
         {
-            using (var app = new CameraAppHost())
+            using (var app = new HostedApp(() => new App()))
             {
                 var button = CaptureButtonOf(app);
                 var flicks = new List<bool>();
@@ -92,7 +94,7 @@ namespace Lumia.Tests.CameraApp
         [Fact]
         public void ASideTapAnimatesToTheNeighbourMode_WithoutReplayingAnEarlierChange()
         {
-            using (var app = new CameraAppHost())
+            using (var app = new HostedApp(() => new App()))
             {
                 var button = CaptureButtonOf(app);
                 app.OnUi(() => { button.SetModes(new List<string> { "/a.png", "/b.png", "/c.png" }); button.SetMode(1); return 0; });

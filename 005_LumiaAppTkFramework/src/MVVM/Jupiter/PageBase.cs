@@ -162,7 +162,7 @@ namespace Lumia.AppTk.Framework.MVVM.Jupiter
         private Type GetViewModelType()
         {
             IEnumerable<Attribute> attributes = this.GetType().GetTypeInfo()
-                                            .GetCustomAttributes(true);
+                                            .GetCustomAttributes<Attribute>(true);
 
             // PageExport allows multiple instances, but only the first attribute found is used.
             foreach (Attribute attr in attributes)

@@ -37,7 +37,7 @@ namespace Lumia.AppTk.Framework.MVVM.Jupiter
         private Type GetViewModelType()
         {
             IEnumerable<Attribute> attributes = this.GetType().GetTypeInfo()
-                                            .GetCustomAttributes(true);
+                                            .GetCustomAttributes<Attribute>(true);
 
             foreach (Attribute attr in attributes)
             {

@@ -32,6 +32,7 @@ namespace Windows.UI.Xaml
             Host.HeadlessHost.Run(new Host.RuntimeHostPlatform(), () =>
             {
                 Window.Current = new Window();
+                Phone.UI.Input.HardwareButtons.Reset();
                 callback(new ApplicationInitializationCallbackParams());
                 Current.OnLaunched(new LaunchActivatedEventArgs());
             }, input, output);

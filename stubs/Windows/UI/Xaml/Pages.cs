@@ -13,6 +13,10 @@ namespace Windows.UI.Xaml.Controls
         {
         }
 
+        protected virtual void OnNavigatingFrom(NavigatingCancelEventArgs e)
+        {
+        }
+
         protected virtual void OnNavigatedFrom(NavigationEventArgs e)
         {
         }
@@ -24,6 +28,7 @@ namespace Windows.UI.Xaml.Controls
 
         internal void NavigatedFrom(NavigationEventArgs e)
         {
+            OnNavigatingFrom(new NavigatingCancelEventArgs(e.NavigationMode));
             OnNavigatedFrom(e);
         }
     }
@@ -34,12 +39,13 @@ namespace Windows.UI.Xaml.Controls
     /// </summary>
     public class Frame : ContentControl
     {
-        private readonly Stack<NavigationEventArgs> m_backStack = new Stack<NavigationEventArgs>();
-        private NavigationEventArgs m_current;
+        private PageStackEntry m_current;
+
+        public IList<PageStackEntry> BackStack { get; } = new List<PageStackEntry>();
 
         public bool CanGoBack
         {
-            get { return m_backStack.Count > 0; }
+            get { return BackStack.Count > 0; }
         }
 
         public bool Navigate(Type sourcePageType)
@@ -51,7 +57,7 @@ namespace Windows.UI.Xaml.Controls
         {
             if (m_current != null)
             {
-                m_backStack.Push(m_current);
+                BackStack.Add(m_current);
             }
             Show(new NavigationEventArgs(sourcePageType, parameter, NavigationMode.New));
             return true;
@@ -63,7 +69,8 @@ namespace Windows.UI.Xaml.Controls
             {
                 throw new InvalidOperationException("Nothing to go back to.");
             }
-            var previous = m_backStack.Pop();
+            var previous = BackStack[BackStack.Count - 1];
+            BackStack.RemoveAt(BackStack.Count - 1);
             Show(new NavigationEventArgs(previous.SourcePageType, previous.Parameter, NavigationMode.Back));
         }
 
@@ -76,10 +83,23 @@ namespace Windows.UI.Xaml.Controls
             }
             var page = (Page)Activator.CreateInstance(e.SourcePageType);
             page.Frame = this;
-            m_current = e;
+            m_current = new PageStackEntry(e.SourcePageType, e.Parameter);
             Content = page;
             page.NavigatedTo(e);
         }
+    }
+
+    public sealed class PageStackEntry
+    {
+        internal PageStackEntry(Type sourcePageType, object parameter)
+        {
+            SourcePageType = sourcePageType;
+            Parameter = parameter;
+        }
+
+        public Type SourcePageType { get; }
+
+        public object Parameter { get; }
     }
 
     public class CaptureElement : FrameworkElement
@@ -95,6 +115,16 @@ namespace Windows.UI.Xaml.Navigation
         Back,
         Forward,
         Refresh,
+    }
+
+    public sealed class NavigatingCancelEventArgs
+    {
+        internal NavigatingCancelEventArgs(NavigationMode navigationMode)
+        {
+            NavigationMode = navigationMode;
+        }
+
+        public NavigationMode NavigationMode { get; }
     }
 
     public sealed class NavigationEventArgs

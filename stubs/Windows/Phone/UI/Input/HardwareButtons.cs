@@ -22,6 +22,17 @@ namespace Windows.Phone.UI.Input
 
         public static event EventHandler<CameraEventArgs> CameraReleased;
 
+        /// <summary>
+        /// A new run of the app starts with no handlers from an earlier one.
+        /// </summary>
+        internal static void Reset()
+        {
+            BackPressed = null;
+            CameraHalfPressed = null;
+            CameraPressed = null;
+            CameraReleased = null;
+        }
+
         internal static void RaiseBackPressed(BackPressedEventArgs e)
         {
             BackPressed?.Invoke(null, e);

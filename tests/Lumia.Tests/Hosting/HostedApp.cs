@@ -2,27 +2,26 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using Lumia.CameraApp;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Host;
 using Xunit;
 
-namespace Lumia.Tests.CameraApp
+namespace Lumia.Tests.Hosting
 {
     /// <summary>
-    /// The camera app started as its Program does, on a thread of its own, with the host's commands
-    /// sent by the test instead of typed.
+    /// An app started as a Program starts it, on a thread of its own, with the host's commands sent by
+    /// the test instead of typed.
     /// </summary>
-    public sealed class CameraAppHost : IDisposable
+    public sealed class HostedApp : IDisposable
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
 
         private readonly HeldInput m_input = new HeldInput();
         private readonly Thread m_thread;
 
-        public CameraAppHost()
+        public HostedApp(Func<Application> create)
         {
-            m_thread = new Thread(() => Application.Run(p => new App(), m_input, TextWriter.Null));
+            m_thread = new Thread(() => Application.Run(p => create(), m_input, TextWriter.Null));
             m_thread.Start();
             while (UiLoop.Current.Thread != m_thread)
             {
@@ -55,8 +54,8 @@ namespace Lumia.Tests.CameraApp
                     done.SetException(e);
                 }
             });
-            Assert.True(done.Task.Wait(Timeout), "The UI thread did not answer.");
-            return done.Task.Result;
+            Assert.True(((IAsyncResult)done.Task).AsyncWaitHandle.WaitOne(Timeout), "The UI thread did not answer.");
+            return done.Task.GetAwaiter().GetResult();
         }
 
         public void Dispose()
