@@ -424,7 +424,7 @@ namespace Windows.UI.Xaml.Controls.Primitives
     {
         public event RoutedEventHandler Click;
 
-        public System.Windows.Input.ICommand Command { get; set; }
+        public global::System.Windows.Input.ICommand Command { get; set; }
 
         public object CommandParameter { get; set; }
 

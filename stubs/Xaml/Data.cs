@@ -228,7 +228,7 @@ namespace Windows.UI.Xaml.Data
 #else
         private static string Language
         {
-            get { return System.Globalization.CultureInfo.CurrentCulture.Name; }
+            get { return global::System.Globalization.CultureInfo.CurrentCulture.Name; }
         }
 #endif
     }

@@ -24,7 +24,7 @@ namespace Lumia.CameraApp.Models
         public Resolution GetLowResolution(Resolution.Ratio ratio)
         {
             // Any ratio other than 16:9, including an unset one, falls back to the 4:3 value.
-            return ratio == Resolution.Ratio.R16By9 ? Low16By9Resolution : Low4By3Resolution;
+            return ratio == Resolution.Ratio.Ratio16By9 ? Low16By9Resolution : Low4By3Resolution;
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace Lumia.CameraApp.Models
         /// <returns>The resolution to be used</returns>
         public Resolution GetHighResolution(Resolution.Ratio ratio)
         {
-            return ratio == Resolution.Ratio.R16By9 ? High16By9Resolution : High4By3Resolution;
+            return ratio == Resolution.Ratio.Ratio16By9 ? High16By9Resolution : High4By3Resolution;
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace Lumia.CameraApp.Models
         {
             // As in the getters, every ratio except 16:9 is stored in the 4:3 slot, so setting an
             // unknown ratio overwrites the 4:3 value.
-            if (ratio == Resolution.Ratio.R16By9)
+            if (ratio == Resolution.Ratio.Ratio16By9)
             {
                 High16By9Resolution = resolution;
             }
@@ -81,7 +81,7 @@ namespace Lumia.CameraApp.Models
         /// <param name="resolution">The resolution to be set</param>
         public void SetLowResolution(Resolution.Ratio ratio, Resolution resolution)
         {
-            if (ratio == Resolution.Ratio.R16By9)
+            if (ratio == Resolution.Ratio.Ratio16By9)
             {
                 Low16By9Resolution = resolution;
             }

@@ -1,5 +1,5 @@
 using System;
-using Lumia.TracingLib.Native;
+using Lumia.TracingLib;
 using Windows.Phone.UI.Input;
 
 namespace Lumia.CameraApp.Models
@@ -82,7 +82,7 @@ namespace Lumia.CameraApp.Models
 
         private void HardwareButtons_CameraPressed(object sender, CameraEventArgs e)
         {
-            EtwTracer.Print("HardwareButtons.CameraPressed");
+            Tracer.Print("HardwareButtons.CameraPressed");
             // Listeners are invoked while m_mutex is held, so Activate or Deactivate from another
             // thread waits until the handler returns. A Deactivate that completes therefore
             // guarantees no further callbacks from this instance.
@@ -102,7 +102,7 @@ namespace Lumia.CameraApp.Models
 
         private void HardwareButtons_CameraHalfPressed(object sender, CameraEventArgs e)
         {
-            EtwTracer.Print("HardwareButtons.CameraHalfPressed");
+            Tracer.Print("HardwareButtons.CameraHalfPressed");
             lock (m_mutex)
             {
                 if (m_isActive)
@@ -117,7 +117,7 @@ namespace Lumia.CameraApp.Models
 
         private void HardwareButtons_CameraReleased(object sender, CameraEventArgs e)
         {
-            EtwTracer.Print("HardwareButtons.CameraReleased");
+            Tracer.Print("HardwareButtons.CameraReleased");
             lock (m_mutex)
             {
                 if (m_isActive)

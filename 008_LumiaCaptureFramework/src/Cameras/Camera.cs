@@ -55,7 +55,7 @@ namespace Lumia.CaptureFramework.Cameras
         public bool IsFocusSupported { get { return m_controller.FocusControl.Supported; } }
         public bool IsFocusAtPointSupported { get { return m_controller.RegionsOfInterestControl.AutoFocusSupported; } }
         public bool IsFrontCameraSupported { get; private set; }
-        public CameraFocusState FocusState { get { return m_controller.FocusControl.FocusState; } }
+        public CameraFocusState FocusState { get { return ConvertFocusState(m_controller.FocusControl.FocusState); } }
 
         public float Zoom
         {
@@ -169,9 +169,9 @@ namespace Lumia.CaptureFramework.Cameras
             // If no device matches the location, the id stays null and is passed through as is.
             l_initSettings.VideoDeviceId = await GetDeviceIdAsync(location);
 
-            EtwTracer.Enter("MediaCapture.InitializeAsync");
+            Tracer.Enter("MediaCapture.InitializeAsync");
             await m_mediaCapture.InitializeAsync(l_initSettings);
-            EtwTracer.Exit("MediaCapture.InitializeAsync");
+            Tracer.Exit("MediaCapture.InitializeAsync");
 
             // These device properties are best effort. A failure is only logged, so start-up still
             // goes on for devices that reject them.
@@ -182,7 +182,7 @@ namespace Lumia.CaptureFramework.Cameras
             }
             catch (Exception e)
             {
-                EtwTracer.Print("Exception setting custom property:" + e.ToString());
+                Tracer.Print("Exception setting custom property:" + e.ToString());
             }
 
             // The controller is only read after MediaCapture.InitializeAsync, because it belongs
@@ -311,18 +311,18 @@ namespace Lumia.CaptureFramework.Cameras
         public async Task StartPreviewAsync()
         {
             TimestampCollector.Add("Camera.StartPreviewAsync +");
-            EtwTracer.Enter("MediaCapture.StartPreviewAsync");
+            Tracer.Enter("MediaCapture.StartPreviewAsync");
             await m_mediaCapture.StartPreviewAsync();
-            EtwTracer.Exit("MediaCapture.StartPreviewAsync");
+            Tracer.Exit("MediaCapture.StartPreviewAsync");
             TimestampCollector.Add("Camera.StartPreviewAsync -");
         }
 
         public async Task StopPreviewAsync()
         {
 
-            EtwTracer.Enter("MediaCapture.StopPreviewAsync");
+            Tracer.Enter("MediaCapture.StopPreviewAsync");
             await m_mediaCapture.StopPreviewAsync();
-            EtwTracer.Exit("MediaCapture.StopPreviewAsync");
+            Tracer.Exit("MediaCapture.StopPreviewAsync");
         }
 
         /// <summary>
@@ -333,7 +333,7 @@ namespace Lumia.CaptureFramework.Cameras
         {
             if (point!=null)
             { 
-                EtwTracer.Enter("RegionsOfInterestControl.SetRegionsAsync");
+                Tracer.Enter("RegionsOfInterestControl.SetRegionsAsync");
                 await m_mediaCapture.VideoDeviceController.RegionsOfInterestControl.SetRegionsAsync(new List<RegionOfInterest>() 
                 {
                     new RegionOfInterest
@@ -349,13 +349,13 @@ namespace Lumia.CaptureFramework.Cameras
                         Weight = 1
                     }
                 });
-                EtwTracer.Exit("RegionsOfInterestControl.SetRegionsAsync");
+                Tracer.Exit("RegionsOfInterestControl.SetRegionsAsync");
             }
             else
             {
-                EtwTracer.Enter("RegionsOfInterestControl.ClearRegionsAsync");
+                Tracer.Enter("RegionsOfInterestControl.ClearRegionsAsync");
                 await m_mediaCapture.VideoDeviceController.RegionsOfInterestControl.ClearRegionsAsync();
-                EtwTracer.Exit("RegionsOfInterestControl.ClearRegionsAsync");
+                Tracer.Exit("RegionsOfInterestControl.ClearRegionsAsync");
             }
         }
 
@@ -384,12 +384,12 @@ namespace Lumia.CaptureFramework.Cameras
 
         public IAsyncAction SetSceneModeAsync(CameraSceneMode preset)
         {
-            return m_controller.SceneModeControl.SetValueAsync(preset);
+            return m_controller.SceneModeControl.SetValueAsync(ConvertSceneMode(preset));
         }
 
         public IAsyncAction SetWhiteBalanceAsync(CameraWhiteBalance preset)
         {
-            return m_controller.WhiteBalanceControl.SetPresetAsync(preset);
+            return m_controller.WhiteBalanceControl.SetPresetAsync(ConvertWhiteBalance(preset));
         }
 
         public IAsyncAction SetAutoIsoAsync()
@@ -595,6 +595,62 @@ namespace Lumia.CaptureFramework.Cameras
         }
 
         /// <summary>
+        /// Auto and any mode not listed map to Auto.
+        /// </summary>
+        private CaptureSceneMode ConvertSceneMode(CameraSceneMode mode)
+        {
+            switch (mode)
+            {
+                case CameraSceneMode.Sport:
+                    return CaptureSceneMode.Sport;
+                case CameraSceneMode.Night:
+                    return CaptureSceneMode.Night;
+                default:
+                    return CaptureSceneMode.Auto;
+            }
+        }
+
+        /// <summary>
+        /// Auto and any preset not listed map to Auto.
+        /// </summary>
+        private ColorTemperaturePreset ConvertWhiteBalance(CameraWhiteBalance preset)
+        {
+            switch (preset)
+            {
+                case CameraWhiteBalance.Cloudy:
+                    return ColorTemperaturePreset.Cloudy;
+                case CameraWhiteBalance.Daylight:
+                    return ColorTemperaturePreset.Daylight;
+                case CameraWhiteBalance.Fluorescent:
+                    return ColorTemperaturePreset.Fluorescent;
+                case CameraWhiteBalance.Tungsten:
+                    return ColorTemperaturePreset.Tungsten;
+                default:
+                    return ColorTemperaturePreset.Auto;
+            }
+        }
+
+        /// <summary>
+        /// Each device state has its own camera state; any other value maps to Uninitialized.
+        /// </summary>
+        private CameraFocusState ConvertFocusState(MediaCaptureFocusState state)
+        {
+            switch (state)
+            {
+                case MediaCaptureFocusState.Lost:
+                    return CameraFocusState.Lost;
+                case MediaCaptureFocusState.Searching:
+                    return CameraFocusState.Searching;
+                case MediaCaptureFocusState.Focused:
+                    return CameraFocusState.Focused;
+                case MediaCaptureFocusState.Failed:
+                    return CameraFocusState.Failed;
+                default:
+                    return CameraFocusState.Uninitialized;
+            }
+        }
+
+        /// <summary>
         /// Only a Front panel counts as front. Back, unknown and missing locations all map to Back.
         /// </summary>
         private CameraSensorLocation ConvertSensorLocation(EnclosureLocation location)
@@ -646,7 +702,7 @@ namespace Lumia.CaptureFramework.Cameras
                 X = x,
                 Y = y,
                 Width = width,
-                Height = width
+                Height = height
             };
 
             // Clamps so the region stays inside the normalized frame. For example, x = 0.995 with

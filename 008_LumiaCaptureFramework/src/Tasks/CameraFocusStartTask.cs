@@ -46,7 +46,7 @@ namespace Lumia.CaptureFramework.Tasks
 
                     await Camera.SetFocusPointAsync(m_pos);
 
-                    EtwTracer.Enter("FocusControl.FocusAsync");
+                    Tracer.Enter("FocusControl.FocusAsync");
                     // The action is stored under the lock so Cancel sees either null or the
                     // running action, never a half-set field.
                     lock (m_mutex)
@@ -54,7 +54,7 @@ namespace Lumia.CaptureFramework.Tasks
                         m_action = Camera.FocusAsync();
                     }
                     await m_action;
-                    EtwTracer.Exit("FocusControl.FocusAsync");
+                    Tracer.Exit("FocusControl.FocusAsync");
 
                     TimestampCollector.Add("Camera.FocusAsync -");
                 }

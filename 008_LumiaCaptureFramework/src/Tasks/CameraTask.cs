@@ -91,6 +91,15 @@ namespace Lumia.CaptureFramework.Tasks
         }
 
         /// <summary>
+        /// Raise Done-signal for a task that was not cancelled.
+        /// </summary>
+        /// <param name="succeeded">Defines whether the task was run successfully.</param>
+        protected void OnDone(bool succeeded)
+        {
+            OnDone(succeeded, false);
+        }
+
+        /// <summary>
         /// Raise Done-signal.
         /// </summary>
         /// <param name="succeeded">Defines whether the task was run successfully.</param>

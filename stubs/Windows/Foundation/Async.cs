@@ -4,8 +4,11 @@ using System.Threading.Tasks;
 
 namespace Windows.Foundation
 {
+    public delegate void TypedEventHandler<TSender, TResult>(TSender sender, TResult args);
+
     public interface IAsyncAction
     {
+        void Cancel();
     }
 
     public interface IAsyncOperation<TResult>
@@ -28,6 +31,14 @@ namespace Windows.Foundation
         }
 
         public Task<TResult> Task { get; }
+
+        /// <summary>
+        /// Cancels an operation started with a cancellation token; others run to their end.
+        /// </summary>
+        public void Cancel()
+        {
+            m_cancellation?.Cancel();
+        }
 
         /// <summary>
         /// A task for the operation that ends as cancelled when the token is; the operation itself

@@ -23,7 +23,12 @@ namespace Windows.Storage
         }
     }
 
-    public sealed class StorageFile
+    public interface IStorageFile
+    {
+        string Path { get; }
+    }
+
+    public sealed class StorageFile : IStorageFile
     {
         internal StorageFile(string path)
         {
@@ -34,12 +39,27 @@ namespace Windows.Storage
 
         public string Name
         {
-            get { return System.IO.Path.GetFileName(Path); }
+            get { return global::System.IO.Path.GetFileName(Path); }
         }
 
         public string FileType
         {
-            get { return System.IO.Path.GetExtension(Path); }
+            get { return global::System.IO.Path.GetExtension(Path); }
+        }
+
+        /// <summary>
+        /// The file must exist; a missing one fails the operation with FileNotFoundException.
+        /// </summary>
+        public static IAsyncOperation<StorageFile> GetFileFromPathAsync(string path)
+        {
+            return Task.Run(() =>
+            {
+                if (!File.Exists(path))
+                {
+                    throw new FileNotFoundException("No such file.", path);
+                }
+                return new StorageFile(global::System.IO.Path.GetFullPath(path));
+            }).AsAsyncOperation();
         }
     }
 }

@@ -145,7 +145,7 @@ namespace Windows.UI.Xaml.Host
         /// </summary>
         public static string[] Split(string path)
         {
-            var parts = new System.Collections.Generic.List<string>();
+            var parts = new global::System.Collections.Generic.List<string>();
             int depth = 0, start = 0;
             for (int i = 0; i < path.Length; i++)
             {

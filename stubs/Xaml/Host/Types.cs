@@ -52,7 +52,7 @@ namespace Windows.UI.Xaml.Host
                 {
                     type = Assembly.Load(new AssemblyName(candidate)).GetType(full);
                 }
-                catch (System.IO.IOException)
+                catch (global::System.IO.IOException)
                 {
                 }
                 if (type != null)

@@ -39,7 +39,7 @@ namespace Windows.UI.Xaml.Host
             }
             if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(type))
             {
-                return System.Convert.ChangeType(value, type, Invariant);
+                return global::System.Convert.ChangeType(value, type, Invariant);
             }
             if (type == typeof(string))
             {
@@ -73,7 +73,7 @@ namespace Windows.UI.Xaml.Host
             }
             if (type.IsPrimitive)
             {
-                return System.Convert.ChangeType(text, type, Invariant);
+                return global::System.Convert.ChangeType(text, type, Invariant);
             }
             if (type == typeof(TimeSpan))
             {

@@ -201,7 +201,7 @@ namespace Lumia.CaptureFramework.Lenses.Photo
         public async Task StartCapturingAsync()
         {
             TimestampCollector.Add("DualPhotoLens.StartCapturingAsync +");
-            EtwTracer.Enter("DualPhotoLens.StartCapturingAsync");
+            Tracer.Enter("DualPhotoLens.StartCapturingAsync");
             m_ignoreCaptureConfirmations = false;
 
             // Attach imageprocessor
@@ -232,18 +232,18 @@ namespace Lumia.CaptureFramework.Lenses.Photo
             CaptureStarting?.Invoke(this, new DualPhotoLensCaptureStartedEventArgs { CameraSensorLocation = sensorLocation, Orientation = orientation });
 
             // Take the multishot
-            EtwTracer.Enter("VariablePhotoSequenceCapture.StartAsync");
+            Tracer.Enter("VariablePhotoSequenceCapture.StartAsync");
             await m_vps.StartAsync();
-            EtwTracer.Exit("VariablePhotoSequenceCapture.StartAsync");
+            Tracer.Exit("VariablePhotoSequenceCapture.StartAsync");
             CaptureStarted?.Invoke(this, null);
 
-            EtwTracer.Exit("DualPhotoLens.StartCapturingAsync");
+            Tracer.Exit("DualPhotoLens.StartCapturingAsync");
             TimestampCollector.Add("DualPhotoLens.StartCapturingAsync -");
         }
 
         private void VPS_Stopped(VariablePhotoSequenceCapture sender, object args)
         {
-            EtwTracer.Print("VariablePhotoSequenceCapture.Stopped");
+            Tracer.Print("VariablePhotoSequenceCapture.Stopped");
             CaptureStopped?.Invoke(this, null);
         }
 
@@ -424,7 +424,7 @@ namespace Lumia.CaptureFramework.Lenses.Photo
 
         private async Task PrepareVpsAsync(MediaCapture mediaCapture, uint width, uint height)
         {
-            EtwTracer.Enter("VariablePhotoSequenceCapture.PrepareVpsAsync");
+            Tracer.Enter("VariablePhotoSequenceCapture.PrepareVpsAsync");
             TimestampCollector.Add("DualPhotoLens.PrepareVpsAsync +");
             // Need to define frame controller for as many frames as the camera API can return for one photo sequence.
             // With Lumia 520, 521, 620, 625, 720, 920 and 925 images this is 3 i.e. high-res normal, high-res long, low-res short (RGB)
@@ -460,7 +460,7 @@ namespace Lumia.CaptureFramework.Lenses.Photo
                 m_vps.Stopped += VPS_Stopped;
             }
             TimestampCollector.Add("DualPhotoLens.PrepareVpsAsync -");
-            EtwTracer.Exit("VariablePhotoSequenceCapture.PrepareVpsAsync");
+            Tracer.Exit("VariablePhotoSequenceCapture.PrepareVpsAsync");
         }
 
         private MediaCapture m_mediaCapture;

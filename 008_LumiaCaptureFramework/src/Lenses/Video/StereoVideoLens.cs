@@ -274,26 +274,26 @@ namespace Lumia.CaptureFramework.Lenses.Video
                     m_orientation = 0;
                     // The secondary camera records audio rotated 180 degrees relative to the
                     // primary when no orientation is given.
-                    m_audioCaptureDevice1.RecordingOrientation = Camera.Location == CameraLocation.Primary ? RecordingOrientationType.Clockwise0 : RecordingOrientationType.Clockwise180;
+                    m_audioCaptureDevice1.RecordingOrientation = Camera.Location == CameraSensorLocation.Back ? RecordingOrientationType.Clockwise0 : RecordingOrientationType.Clockwise180;
                 break;
                 case CameraOrientation.Clockwise90:
                     // For the secondary camera, 90 and 270 swap in the video orientation. The
                     // audio orientation stays Clockwise90 for both.
-                    m_orientation = Camera.Location == CameraLocation.Primary ? 90 : 270;
+                    m_orientation = Camera.Location == CameraSensorLocation.Back ? 90 : 270;
                     m_audioCaptureDevice1.RecordingOrientation = RecordingOrientationType.Clockwise90;
                 break;
                 case CameraOrientation.Clockwise180:
                     m_orientation = 180;
-                    m_audioCaptureDevice1.RecordingOrientation = Camera.Location == CameraLocation.Primary ? RecordingOrientationType.Clockwise180 : RecordingOrientationType.Clockwise0;
+                    m_audioCaptureDevice1.RecordingOrientation = Camera.Location == CameraSensorLocation.Back ? RecordingOrientationType.Clockwise180 : RecordingOrientationType.Clockwise0;
                 break;
                 case CameraOrientation.Clockwise270:
-                    m_orientation = Camera.Location == CameraLocation.Primary ? 270 : 90;
+                    m_orientation = Camera.Location == CameraSensorLocation.Back ? 270 : 90;
                     m_audioCaptureDevice1.RecordingOrientation = RecordingOrientationType.Clockwise90;
                 break;
                 default:
                     // Unknown orientations leave m_orientation at its previous value and set only
                     // the audio orientation.
-                    m_audioCaptureDevice1.RecordingOrientation = Camera.Location == CameraLocation.Primary ? RecordingOrientationType.Clockwise0 : RecordingOrientationType.Clockwise180;
+                    m_audioCaptureDevice1.RecordingOrientation = Camera.Location == CameraSensorLocation.Back ? RecordingOrientationType.Clockwise0 : RecordingOrientationType.Clockwise180;
                 break;
             }
         }

@@ -27,7 +27,7 @@ namespace Windows.UI.Xaml
             Run(callback, Console.In, Console.Out);
         }
 
-        internal static void Run(ApplicationInitializationCallback callback, System.IO.TextReader input, System.IO.TextWriter output)
+        internal static void Run(ApplicationInitializationCallback callback, global::System.IO.TextReader input, global::System.IO.TextWriter output)
         {
             Host.HeadlessHost.Run(new Host.RuntimeHostPlatform(), () =>
             {

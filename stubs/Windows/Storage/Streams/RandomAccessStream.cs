@@ -1,0 +1,125 @@
+// Stand-in for the Windows Runtime streams (Windows.Storage.Streams), over bytes in memory.
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using Windows.Foundation;
+
+namespace Windows.Storage.Streams
+{
+    public interface IInputStream : IDisposable
+    {
+    }
+
+    public interface IRandomAccessStream : IDisposable
+    {
+        ulong Size { get; }
+
+        IInputStream GetInputStreamAt(ulong position);
+
+        void Seek(ulong position);
+    }
+
+    public sealed class InMemoryRandomAccessStream : IRandomAccessStream
+    {
+        private readonly MemoryStream m_data = new MemoryStream();
+
+        public ulong Size
+        {
+            get { return (ulong)m_data.Length; }
+        }
+
+        public IInputStream GetInputStreamAt(ulong position)
+        {
+            return new ByteInputStream(m_data.ToArray(), (long)position);
+        }
+
+        public void Seek(ulong position)
+        {
+            m_data.Position = (long)position;
+        }
+
+        public void Dispose()
+        {
+            m_data.Dispose();
+        }
+
+        /// <summary>
+        /// Writes at the current position, as the runtime's writers do.
+        /// </summary>
+        internal void Write(byte[] data)
+        {
+            m_data.Write(data, 0, data.Length);
+        }
+    }
+
+    /// <summary>
+    /// Reads bytes from a fixed array, from a starting position on.
+    /// </summary>
+    internal sealed class ByteInputStream : IInputStream
+    {
+        private readonly byte[] m_data;
+        private long m_position;
+
+        public ByteInputStream(byte[] data, long position)
+        {
+            m_data = data;
+            m_position = position;
+        }
+
+        public byte[] Read(uint count)
+        {
+            var length = (int)Math.Max(0, Math.Min(count, m_data.Length - m_position));
+            var result = new byte[length];
+            Array.Copy(m_data, m_position, result, 0, length);
+            m_position += length;
+            return result;
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public sealed class DataReader : IDisposable
+    {
+        private readonly ByteInputStream m_input;
+        private byte[] m_loaded = new byte[0];
+        private int m_read;
+
+        public DataReader(IInputStream inputStream)
+        {
+            m_input = (ByteInputStream)inputStream;
+        }
+
+        /// <summary>
+        /// Loads up to count bytes; the operation gives how many were loaded.
+        /// </summary>
+        public IAsyncOperation<uint> LoadAsync(uint count)
+        {
+            var more = m_input.Read(count);
+            var loaded = new byte[m_loaded.Length - m_read + more.Length];
+            Array.Copy(m_loaded, m_read, loaded, 0, m_loaded.Length - m_read);
+            Array.Copy(more, 0, loaded, m_loaded.Length - m_read, more.Length);
+            m_loaded = loaded;
+            m_read = 0;
+            return Task.FromResult((uint)more.Length).AsAsyncOperation();
+        }
+
+        /// <summary>
+        /// Fills value from the loaded bytes; fewer loaded bytes than it holds throw.
+        /// </summary>
+        public void ReadBytes(byte[] value)
+        {
+            if (m_loaded.Length - m_read < value.Length)
+            {
+                throw new InvalidOperationException("Not enough bytes loaded.");
+            }
+            Array.Copy(m_loaded, m_read, value, 0, value.Length);
+            m_read += value.Length;
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}
