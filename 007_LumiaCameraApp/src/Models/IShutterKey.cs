@@ -1,4 +1,3 @@
-using Lumia.CaptureFramework.Devices;
 using System;
 
 namespace Lumia.CameraApp.Models

@@ -1,5 +1,4 @@
 using Lumia.CaptureFramework.Cameras;
-using Lumia.CaptureFramework.Photography;
 
 namespace Lumia.CameraApp.Models
 {

@@ -11,6 +11,24 @@ namespace Lumia.CameraApp.Pages
 
         private Viewfinder Viewfinder;
 
+        private StackPanel Indicators;
+
+        private IndicatorButton FlashIndicator;
+
+        private IndicatorButton WhiteBalanceIndicator;
+
+        private IndicatorButton FocusIndicator;
+
+        private IndicatorButton IsoIndicator;
+
+        private IndicatorButton ExposureTimeIndicator;
+
+        private IndicatorButton ExposureCompensationIndicator;
+
+        private IndicatorButton RichCaptureIndicator;
+
+        private CurvedSlider Slider;
+
         private CaptureButton CaptureButton;
 
         private bool _contentLoaded;
@@ -27,6 +45,15 @@ namespace Lumia.CameraApp.Pages
             Application.LoadComponent(this, new Uri("ms-appx:///Pages/CameraPage.xaml"), ComponentResourceLocation.Application);
             this.LayoutRoot = (Grid)this.FindName("LayoutRoot");
             this.Viewfinder = (Viewfinder)this.FindName("Viewfinder");
+            this.Indicators = (StackPanel)this.FindName("Indicators");
+            this.FlashIndicator = (IndicatorButton)this.FindName("FlashIndicator");
+            this.WhiteBalanceIndicator = (IndicatorButton)this.FindName("WhiteBalanceIndicator");
+            this.FocusIndicator = (IndicatorButton)this.FindName("FocusIndicator");
+            this.IsoIndicator = (IndicatorButton)this.FindName("IsoIndicator");
+            this.ExposureTimeIndicator = (IndicatorButton)this.FindName("ExposureTimeIndicator");
+            this.ExposureCompensationIndicator = (IndicatorButton)this.FindName("ExposureCompensationIndicator");
+            this.RichCaptureIndicator = (IndicatorButton)this.FindName("RichCaptureIndicator");
+            this.Slider = (CurvedSlider)this.FindName("Slider");
             this.CaptureButton = (CaptureButton)this.FindName("CaptureButton");
         }
     }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using Lumia.CameraApp;
 using Lumia.CameraApp.Controls;
 using Lumia.CameraApp.Pages;
@@ -12,8 +14,46 @@ using Xunit;
 namespace Lumia.Tests.CameraApp
 {
     [Collection("UI")]
-    public class CameraAppTests
+    public class CameraAppTests : IDisposable
     {
+        private readonly string m_storage = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
+        private readonly string m_previousStorage = Environment.GetEnvironmentVariable("PHONE_STORAGE");
+
+        public CameraAppTests()
+        {
+            Environment.SetEnvironmentVariable("PHONE_STORAGE", m_storage);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("PHONE_STORAGE", m_previousStorage);
+            try
+            {
+                Directory.Delete(m_storage, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        /// <summary>
+        /// The camera roll's file of that pattern once something has been written to it.
+        /// </summary>
+        private string WrittenFile(string pattern)
+        {
+            string roll = Path.Combine(m_storage, "Pictures", "Camera Roll");
+            for (int i = 0; i < 200; i++)
+            {
+                var file = Directory.Exists(roll) ? Directory.GetFiles(roll, pattern).FirstOrDefault(f => new FileInfo(f).Length > 0) : null;
+                if (file != null)
+                {
+                    return Path.GetFileName(file);
+                }
+                Thread.Sleep(50);
+            }
+            return null;
+        }
+
         private static CaptureButton CaptureButtonOf(HostedApp app)
         {
             return app.OnUi(() => (CaptureButton)((Page)((Frame)Window.Current.Content).Content).FindName("CaptureButton"));
@@ -29,6 +69,29 @@ namespace Lumia.Tests.CameraApp
                 Assert.IsType<Viewfinder>(app.OnUi(() => page.FindName("Viewfinder")));
                 Assert.IsType<CaptureButton>(app.OnUi(() => page.FindName("CaptureButton")));
                 Assert.StartsWith("CameraPage", app.Send("show"));
+            }
+        }
+
+        [Fact]
+        public void TheCameraKeySavesAPhotoIntoTheCameraRoll_AndTheVideoModeRecordsBetweenTwoTaps()
+        {
+            using (var app = new HostedApp(() => new App()))
+            {
+                var page = app.OnUi(() => (Page)((Frame)Window.Current.Content).Content);
+                var viewfinder = app.OnUi(() => (Viewfinder)page.FindName("Viewfinder"));
+                for (int i = 0; i < 200 && app.OnUi(() => viewfinder.Preview) == null; i++)
+                {
+                    Thread.Sleep(50);
+                }
+
+                app.Send("key camera");
+                Assert.Matches(@"^WP_\d{8}_\d{2}_\d{2}_\d{2}(\(\d+\))?\.jpg$", WrittenFile("*.jpg"));
+
+                app.Send("drag CaptureButton 0 -100");
+                app.Send("tap CaptureButton");
+                app.Send("wait 100");
+                app.Send("tap CaptureButton");
+                Assert.EndsWith(".mp4", WrittenFile("*.mp4"));
             }
         }
 

@@ -146,6 +146,12 @@ namespace Windows.Media.Capture
         {
             var format = VideoDeviceController.Current(MediaStreamType.Photo);
             var photo = m_controller.Source.Photo(format.Width, format.Height, out width, out height);
+            // The camera reports the settings each photo was taken with.
+            var c = m_controller;
+            Console.Error.WriteLine("camera: photo {0}x{1}, ISO {2}, exposure {3}, compensation {4}, white balance {5}, flash {6}",
+                width, height, c.IsoSpeedControl.Auto ? "auto" : c.IsoSpeedControl.Value.ToString(),
+                c.ExposureControl.Auto ? "auto" : c.ExposureControl.Value.TotalMilliseconds + " ms", c.ExposureCompensationControl.Value,
+                c.WhiteBalanceControl.Preset, c.FlashControl.Auto ? "auto" : c.FlashControl.Enabled ? "on" : "off");
             if (m_controller.PhotoConfirmationControl.Enabled)
             {
                 Confirm();

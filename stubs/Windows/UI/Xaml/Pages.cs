@@ -102,8 +102,12 @@ namespace Windows.UI.Xaml.Controls
         public object Parameter { get; }
     }
 
+    /// <summary>
+    /// Shows a camera's preview; nothing is drawn here.
+    /// </summary>
     public class CaptureElement : FrameworkElement
     {
+        public Windows.Media.Capture.MediaCapture Source { get; set; }
     }
 }
 

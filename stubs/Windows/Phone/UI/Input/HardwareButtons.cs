@@ -23,6 +23,14 @@ namespace Windows.Phone.UI.Input
         public static event EventHandler<CameraEventArgs> CameraReleased;
 
         /// <summary>
+        /// When the camera key last went down (half or fully) and up, in milliseconds of
+        /// Environment.TickCount, or null before it did.
+        /// </summary>
+        internal static int? LastCameraKeyDown { get; private set; }
+
+        internal static int? LastCameraKeyUp { get; private set; }
+
+        /// <summary>
         /// A new run of the app starts with no handlers from an earlier one.
         /// </summary>
         internal static void Reset()
@@ -40,6 +48,14 @@ namespace Windows.Phone.UI.Input
 
         internal static void RaiseCamera(string key)
         {
+            if (key == "CameraReleased")
+            {
+                LastCameraKeyUp = Environment.TickCount;
+            }
+            else if (key == "CameraHalfPressed" || LastCameraKeyUp >= LastCameraKeyDown || LastCameraKeyDown == null)
+            {
+                LastCameraKeyDown = Environment.TickCount;
+            }
             var handler = key == "CameraHalfPressed" ? CameraHalfPressed : key == "CameraPressed" ? CameraPressed : CameraReleased;
             handler?.Invoke(null, new CameraEventArgs());
         }
