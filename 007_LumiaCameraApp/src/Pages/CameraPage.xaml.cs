@@ -25,7 +25,8 @@ namespace Lumia.CameraApp.Pages
     /// the photo lens. The capture button and the camera key capture into the camera roll; the
     /// button's wheel switches between video (below) and photo; each indicator opens the slider with
     /// its setting's values; the rich capture indicator switches the dual photo lens on and off; a
-    /// tap on the viewfinder focuses there. Camera work runs as tasks through the task runner.
+    /// tap on the viewfinder focuses there. Camera work runs as tasks through the task runner; until
+    /// the camera has started, input only changes what it will start with.
     /// </summary>
     public sealed partial class CameraPage : Page
     {
@@ -87,7 +88,7 @@ namespace Lumia.CameraApp.Pages
             m_runner.Enqueue(m_tasks.CreateCameraPreviewStartTask(m_camera));
 
             SetUpSettings();
-            LoadLens(m_lenses.CreateQualityPhotoLens(m_camera));
+            LoadLens(LensFor(CaptureButton.GetMode()));
             m_shutterKey.Activate();
         }
 
@@ -191,6 +192,10 @@ namespace Lumia.CameraApp.Pages
         /// </summary>
         private async void Capture()
         {
+            if (m_lens == null)
+            {
+                return;
+            }
             var videoLens = m_lens as IVideoLens;
             if (videoLens != null)
             {
@@ -240,12 +245,16 @@ namespace Lumia.CameraApp.Pages
 
         private void OnModeChanged(object sender, CaptureButton.ModeChangedEventArgs e)
         {
-            LoadLens(e.NewMode == VideoMode ? m_lenses.CreateMonoVideoLens(m_camera) : PhotoLens());
+            if (m_lens != null)
+            {
+                LoadLens(LensFor(e.NewMode));
+            }
         }
 
-        private ILens PhotoLens()
+        private ILens LensFor(int mode)
         {
-            return m_richCapture ? m_lenses.CreateDualPhotoLens(m_camera) : m_lenses.CreateQualityPhotoLens(m_camera);
+            return mode == VideoMode ? m_lenses.CreateMonoVideoLens(m_camera)
+                : m_richCapture ? (ILens)m_lenses.CreateDualPhotoLens(m_camera) : m_lenses.CreateQualityPhotoLens(m_camera);
         }
 
         private void OnRichCaptureTapped(object sender, TappedRoutedEventArgs e)
@@ -256,15 +265,18 @@ namespace Lumia.CameraApp.Pages
             {
                 m_runner.Enqueue(m_tasks.CreateLensRichCaptureModeTask(m_lens, false));
             }
-            if (CaptureButton.GetMode() != VideoMode)
+            if (m_lens != null && CaptureButton.GetMode() != VideoMode)
             {
-                LoadLens(PhotoLens());
+                LoadLens(LensFor(CaptureButton.GetMode()));
             }
         }
 
         private void OnIndicatorTapped(object sender, TappedRoutedEventArgs e)
         {
-            m_sliderSetting = m_settings[(IndicatorButton)sender];
+            if (!m_settings.TryGetValue((IndicatorButton)sender, out m_sliderSetting))
+            {
+                return;
+            }
             Slider.SetLabels(Labels(m_sliderSetting.Labels));
             Slider.BringIn();
         }
@@ -278,6 +290,10 @@ namespace Lumia.CameraApp.Pages
 
         private void OnViewfinderTapped(object sender, TappedRoutedEventArgs e)
         {
+            if (m_lens == null)
+            {
+                return;
+            }
             // The focus point is given as a fraction of the viewfinder.
             Point point = e.GetPosition(Viewfinder);
             m_runner.Enqueue(m_tasks.CreateCameraFocusStartTask(m_camera, new Point(point.X / Viewfinder.ActualWidth, point.Y / Viewfinder.ActualHeight)));

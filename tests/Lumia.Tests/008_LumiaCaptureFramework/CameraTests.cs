@@ -15,6 +15,7 @@ using Xunit;
 
 namespace Lumia.Tests.CaptureFramework
 {
+    [Collection("UI")]
     public class CameraTests
     {
         internal static async Task<ICamera> StartCameraAsync(CameraSensorLocation location = CameraSensorLocation.Back)

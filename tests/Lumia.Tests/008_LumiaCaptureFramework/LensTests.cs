@@ -15,6 +15,7 @@ using Xunit;
 
 namespace Lumia.Tests.CaptureFramework
 {
+    [Collection("UI")]
     public class LensTests
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);

@@ -11,6 +11,7 @@ using Xunit;
 
 namespace Lumia.Tests.CaptureFramework
 {
+    [Collection("UI")]
     public class RunnerTests
     {
         [Fact]

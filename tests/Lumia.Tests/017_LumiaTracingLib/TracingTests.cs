@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Lumia.Tests.TracingLib
 {
+    [Collection("UI")]
     public class TracingTests
     {
         [Fact]

@@ -84,6 +84,10 @@ namespace Lumia.Tests.Hosting
         }
     }
 
+    /// <summary>
+    /// Tests that share the process's static state run one at a time: the UI host and its window,
+    /// the camera, and the timing marks the camera code adds.
+    /// </summary>
     [CollectionDefinition("UI", DisableParallelization = true)]
     public sealed class UiCollection
     {
