@@ -42,7 +42,7 @@ namespace Lumia.CameraApp.Pages
         private ILens m_lens;
         private bool m_recording;
         private bool m_richCapture;
-        private Setting m_sliderSetting;
+        private IndicatorButton m_sliderIndicator;
 
         /// <summary>
         /// A setting of the pro controls: the labels of its values, the values, and its task.
@@ -273,19 +273,22 @@ namespace Lumia.CameraApp.Pages
 
         private void OnIndicatorTapped(object sender, TappedRoutedEventArgs e)
         {
-            if (!m_settings.TryGetValue((IndicatorButton)sender, out m_sliderSetting))
+            Setting setting;
+            if (!m_settings.TryGetValue((IndicatorButton)sender, out setting))
             {
                 return;
             }
-            Slider.SetLabels(Labels(m_sliderSetting.Labels));
+            m_sliderIndicator = (IndicatorButton)sender;
+            Slider.SetLabels(Labels(setting.Labels));
             Slider.BringIn();
         }
 
         private void OnSliderIndexChanged(object sender, CurvedSlider.IndexChangedEventArgs e)
         {
             int index = (int)Math.Round(e.newIndex);
-            m_runner.Enqueue(m_sliderSetting.CreateTask(m_camera, m_sliderSetting.Values[index]));
-            m_settings.First(setting => setting.Value == m_sliderSetting).Key.SetIndex(index);
+            Setting setting = m_settings[m_sliderIndicator];
+            m_runner.Enqueue(setting.CreateTask(m_camera, setting.Values[index]));
+            m_sliderIndicator.SetIndex(index);
         }
 
         private void OnViewfinderTapped(object sender, TappedRoutedEventArgs e)
