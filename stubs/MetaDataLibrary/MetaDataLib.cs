@@ -1,4 +1,4 @@
-// Stand-in for the metadata library: keeps a picture's edit fields in an XMP packet of its JPEG.
+// Stand-in for the metadata library: keeps a JPEG's edit fields and points of interest in its XMP packet.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -10,8 +10,8 @@ using Lumia.Metadata;
 namespace MetaDataLibrary
 {
     /// <summary>
-    /// A JPEG split into its metadata segments (EXIF), the edit fields of its XMP packet, and the
-    /// image's own segments (every other segment, the scan data and what follows it).
+    /// A JPEG split into its metadata segments (EXIF), the edit fields and points of interest of its
+    /// XMP packet, and the image's own segments (every other segment, the scan data and what follows it).
     /// </summary>
     public class MetaDataLib
     {
@@ -27,6 +27,7 @@ namespace MetaDataLibrary
         private static readonly XNamespace X = "adobe:ns:meta/";
         private static readonly XNamespace Rdf = "http://www.w3.org/1999/02/22-rdf-syntax-ns#";
         private static readonly XNamespace Edit = "urn:photo-editor:edit-settings:1.0";
+        private const string POINTS_OF_INTEREST = "PointsOfInterest";
 
         private List<byte[]> m_metadataSegments = new List<byte[]>();
         private List<byte[]> m_imageSegments = new List<byte[]>();
@@ -36,6 +37,8 @@ namespace MetaDataLibrary
         public StoredROI CurrentROI { get { return GetRegion("CurrentROI"); } }
         public StoredROI OriginalROI { get { return GetRegion("OriginalROI"); } }
         public StoredROI HighressFileROI { get { return GetRegion("HighressFileROI"); } }
+        /// <summary>The regions of interest, an empty list when the loaded JPEG has none.</summary>
+        public List<PointOfInterest> PoiList { get; set; } = new List<PointOfInterest>();
         public string Version { get { return GetField("Version"); } }
         public string Effect { get { return GetField("Effect"); } }
         public string AutoFix { get { return GetField("AutoFix"); } }
@@ -67,11 +70,12 @@ namespace MetaDataLibrary
             var image = new List<byte[]>();
             var fields = new Dictionary<string, string>();
             var regions = new Dictionary<string, StoredROI>();
+            var pois = new List<PointOfInterest>();
             foreach (var segment in Split(jpeg))
             {
                 if (HasHeader(segment, XmpHeader))
                 {
-                    ReadXmp(segment, fields, regions);
+                    ReadXmp(segment, fields, regions, pois);
                 }
                 else if (HasHeader(segment, ExifHeader))
                 {
@@ -86,11 +90,24 @@ namespace MetaDataLibrary
             m_imageSegments = image;
             m_fields = fields;
             m_regions = regions;
+            PoiList = pois;
+        }
+
+        /// <summary>
+        /// Loads the JPEG read from the stream's position to its end, as the byte array overload does.
+        /// </summary>
+        public void LoadImageAndMetaData(Stream jpeg)
+        {
+            using (var data = new MemoryStream())
+            {
+                jpeg.CopyTo(data);
+                LoadImageAndMetaData(data.ToArray());
+            }
         }
 
         /// <summary>
         /// Takes the pixels of another JPEG (its segments other than EXIF and XMP, and its scan
-        /// data); the loaded fields and metadata segments are kept.
+        /// data); the loaded fields, points of interest and metadata segments are kept.
         /// </summary>
         public void LoadNewImageData(byte[] jpeg)
         {
@@ -99,9 +116,10 @@ namespace MetaDataLibrary
 
         /// <summary>
         /// Writes the JPEG: SOI, the kept metadata segments, the XMP packet with the fields, then the
-        /// image's own segments. With storeEditSettings false the edit fields (regions, version and
-        /// setting strings) are left out and only the other metadata is kept, so a copy whose edits
-        /// are burnt into its pixels does not carry them again. Returns true once written.
+        /// image's own segments. With storeEditSettings false the edit fields (regions, points of
+        /// interest, version and setting strings) are left out and only the other metadata is kept,
+        /// so a copy whose edits are burnt into its pixels does not carry them again: a reframed
+        /// region of interest would frame the reframed pixels a second time. Returns true once written.
         /// </summary>
         public bool StoreImageAndMetaData(Stream target, bool storeEditSettings)
         {
@@ -111,7 +129,7 @@ namespace MetaDataLibrary
             {
                 target.Write(segment, 0, segment.Length);
             }
-            if (storeEditSettings && (m_fields.Count > 0 || m_regions.Count > 0))
+            if (storeEditSettings && (m_fields.Count > 0 || m_regions.Count > 0 || (PoiList != null && PoiList.Count > 0)))
             {
                 var xmp = WriteXmp();
                 target.Write(xmp, 0, xmp.Length);
@@ -172,13 +190,18 @@ namespace MetaDataLibrary
                    segment.Skip(4).Take(header.Length).SequenceEqual(header);
         }
 
-        private static void ReadXmp(byte[] segment, Dictionary<string, string> fields, Dictionary<string, StoredROI> regions)
+        private static void ReadXmp(byte[] segment, Dictionary<string, string> fields, Dictionary<string, StoredROI> regions,
+                                    List<PointOfInterest> pois)
         {
             int start = 4 + XmpHeader.Length;
             var packet = XDocument.Parse(Encoding.UTF8.GetString(segment, start, segment.Length - start));
             foreach (var element in packet.Descendants(Rdf + "Description").Elements().Where(e => e.Name.Namespace == Edit))
             {
-                if (element.HasElements)
+                if (element.Name.LocalName == POINTS_OF_INTEREST)
+                {
+                    pois.AddRange(Items(element).Select(ReadPointOfInterest));
+                }
+                else if (element.HasElements)
                 {
                     regions[element.Name.LocalName] = new StoredROI(
                         ReadNumber(element, "Width"), ReadNumber(element, "Height"),
@@ -192,9 +215,51 @@ namespace MetaDataLibrary
             }
         }
 
+        /// <summary>The rdf:li items of a list element's rdf:Seq.</summary>
+        private static IEnumerable<XElement> Items(XElement list)
+        {
+            return list.Elements(Rdf + "Seq").Elements(Rdf + "li");
+        }
+
+        private static PointOfInterest ReadPointOfInterest(XElement item)
+        {
+            var poi = new PointOfInterest((string)item.Element(Edit + "Title"),
+                ReadNumber(item, "X"), ReadNumber(item, "Y"), ReadNumber(item, "W"), ReadNumber(item, "H"));
+            foreach (var detail in item.Elements(Edit + "Details").SelectMany(Items))
+            {
+                poi.SetDetail((string)detail.Element(Edit + "Key"), (string)detail.Element(Edit + "Value"));
+            }
+            return poi;
+        }
+
         private static double ReadNumber(XElement region, string name)
         {
             return double.Parse((string)region.Element(Edit + name), CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>An rdf:Seq holding each item's elements in an rdf:li of its own.</summary>
+        private static XElement Seq(IEnumerable<object[]> items)
+        {
+            return new XElement(Rdf + "Seq", items.Select(item =>
+                new XElement(Rdf + "li", new XAttribute(Rdf + "parseType", "Resource"), item)));
+        }
+
+        private static object[] WritePointOfInterest(PointOfInterest poi)
+        {
+            var details = poi.Details.Select(detail => new object[]
+            {
+                new XElement(Edit + "Key", detail.Key),
+                detail.Value == null ? null : new XElement(Edit + "Value", detail.Value)
+            }).ToList();
+            return new object[]
+            {
+                poi.Title == null ? null : new XElement(Edit + "Title", poi.Title),
+                new XElement(Edit + "X", poi.X.ToString("R", CultureInfo.InvariantCulture)),
+                new XElement(Edit + "Y", poi.Y.ToString("R", CultureInfo.InvariantCulture)),
+                new XElement(Edit + "W", poi.W.ToString("R", CultureInfo.InvariantCulture)),
+                new XElement(Edit + "H", poi.H.ToString("R", CultureInfo.InvariantCulture)),
+                details.Count == 0 ? null : new XElement(Edit + "Details", Seq(details))
+            };
         }
 
         private byte[] WriteXmp()
@@ -213,6 +278,10 @@ namespace MetaDataLibrary
                     new XElement(Edit + "Y", roi.Y.ToString("R", CultureInfo.InvariantCulture)),
                     new XElement(Edit + "Angle", roi.Angle.ToString("R", CultureInfo.InvariantCulture)),
                     roi.Title == null ? null : new XElement(Edit + "Title", roi.Title)));
+            }
+            if (PoiList != null && PoiList.Count > 0)
+            {
+                description.Add(new XElement(Edit + POINTS_OF_INTEREST, Seq(PoiList.Select(WritePointOfInterest))));
             }
             foreach (var field in m_fields)
             {
