@@ -49,8 +49,9 @@ namespace Lumia.Imaging
     }
 
     /// <summary>
-    /// Renders its source, then applies its filters to the image one after the other: each
-    /// filter's Apply replaces <see cref="Image"/>.
+    /// Renders its source at the source's size, then applies its filters to the image one after
+    /// the other: each filter's Apply replaces <see cref="Image"/>, perhaps by one of another size.
+    /// The result is scaled to the bitmap.
     /// </summary>
     public sealed class FilterEffect : IFilterEffect, IImageProvider, IDisposable
     {
@@ -79,9 +80,12 @@ namespace Lumia.Imaging
             return GetBitmapCoreAsync(bitmap).AsAsyncOperation();
         }
 
+        /// <summary>
+        /// The size the filters make of the source's size.
+        /// </summary>
         public IAsyncOperation<ImageProviderInfo> GetInfoAsync()
         {
-            return m_source.GetInfoAsync();
+            return GetInfoCoreAsync().AsAsyncOperation();
         }
 
         public bool Lock(RenderRequest renderRequest)
@@ -95,11 +99,25 @@ namespace Lumia.Imaging
             Image = null;
         }
 
+        private async Task<ImageProviderInfo> GetInfoCoreAsync()
+        {
+            Size size = await Rendering.GetSizeAsync(m_source);
+            foreach (IFilter filter in Filters)
+            {
+                var resizing = filter as IResizingFilter;
+                if (resizing != null)
+                {
+                    size = resizing.GetOutputSize(size);
+                }
+            }
+            return new ImageProviderInfo(size);
+        }
+
         private async Task<Bitmap> GetBitmapCoreAsync(Bitmap bitmap)
         {
             var request = new RenderRequest();
             m_source.Lock(request);
-            Image = await Rendering.RenderAsync(m_source, bitmap.Size);
+            Image = await Rendering.RenderAsync(m_source, await Rendering.GetSizeAsync(m_source));
             foreach (IFilter filter in Filters)
             {
                 await Rendering.RunAsync(filter.PrepareAsync());
@@ -109,5 +127,17 @@ namespace Lumia.Imaging
             bitmap.WritePixels(Image);
             return bitmap;
         }
+    }
+
+    /// <summary>
+    /// A filter that changes the image's size, so that a <see cref="FilterEffect"/> can tell its
+    /// size without rendering.
+    /// </summary>
+    internal interface IResizingFilter
+    {
+        /// <summary>
+        /// The size of the image the filter makes of one of the given size.
+        /// </summary>
+        Size GetOutputSize(Size inputSize);
     }
 }

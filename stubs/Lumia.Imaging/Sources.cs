@@ -1,4 +1,4 @@
-// Stand-in for the imaging library's image sources (Lumia.Imaging): an encoded image from a buffer provider, and a plain colour.
+// Stand-in for the imaging library's image sources (Lumia.Imaging): an encoded image from a buffer provider or a buffer, and a plain colour.
 using System;
 using System.Runtime.InteropServices.WindowsRuntime;
 using System.Threading.Tasks;
@@ -89,7 +89,67 @@ namespace Lumia.Imaging
 
         private static async Task<BgraImage> DecodeAsync(IBufferProvider bufferProvider)
         {
-            IBuffer buffer = await bufferProvider.GetAsync();
+            return EncodedImage.Decode(await bufferProvider.GetAsync());
+        }
+    }
+
+    /// <summary>
+    /// Decodes the image (JPEG, PNG) in its buffer, once, on first use.
+    /// </summary>
+    public sealed class BufferImageSource : IImageProvider, IDisposable
+    {
+        private IBuffer m_buffer;
+        private BgraImage m_image;
+
+        public BufferImageSource(IBuffer buffer)
+        {
+            m_buffer = buffer;
+        }
+
+        public IAsyncAction PreloadAsync()
+        {
+            GetImage();
+            return Task.CompletedTask.AsAsyncAction();
+        }
+
+        public IAsyncOperation<Bitmap> GetBitmapAsync(Bitmap bitmap, OutputOption outputOption)
+        {
+            bitmap.WritePixels(GetImage());
+            return Task.FromResult(bitmap).AsAsyncOperation();
+        }
+
+        public IAsyncOperation<ImageProviderInfo> GetInfoAsync()
+        {
+            return Task.FromResult(new ImageProviderInfo(GetImage().Size)).AsAsyncOperation();
+        }
+
+        /// <summary>
+        /// The decoded image is held in memory, so there is nothing to lock.
+        /// </summary>
+        public bool Lock(RenderRequest renderRequest)
+        {
+            return true;
+        }
+
+        public void Dispose()
+        {
+            m_buffer = null;
+            m_image = null;
+        }
+
+        private BgraImage GetImage()
+        {
+            return m_image ?? (m_image = EncodedImage.Decode(m_buffer));
+        }
+    }
+
+    /// <summary>
+    /// Decodes the bytes of a JPEG or PNG file.
+    /// </summary>
+    internal static class EncodedImage
+    {
+        public static BgraImage Decode(IBuffer buffer)
+        {
             ImageResult decoded = ImageResult.FromMemory(buffer.ToArray(), ColorComponents.RedGreenBlueAlpha);
             var image = new BgraImage(decoded.Width, decoded.Height);
             byte[] rgba = decoded.Data;
