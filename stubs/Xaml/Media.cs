@@ -203,6 +203,11 @@ namespace Windows.UI.Xaml.Media
     {
     }
 
+    public sealed class RectangleGeometry : Geometry
+    {
+        public Rect Rect { get; set; }
+    }
+
     [Markup.ContentProperty(Name = "Figures")]
     public sealed class PathGeometry : Geometry
     {
@@ -249,9 +254,15 @@ namespace Windows.UI.Xaml.Media.Imaging
 {
     public abstract class BitmapSource : ImageSource
     {
+        /// <summary>
+        /// Zero until the bitmap has a picture.
+        /// </summary>
+        public int PixelWidth { get; internal set; }
+
+        public int PixelHeight { get; internal set; }
     }
 
-    public sealed class BitmapImage : BitmapSource
+    public sealed partial class BitmapImage : BitmapSource
     {
         public BitmapImage()
         {
@@ -266,7 +277,7 @@ namespace Windows.UI.Xaml.Media.Imaging
 
         public override string ToString()
         {
-            return UriSource != null ? UriSource.ToString() : string.Empty;
+            return UriSource != null ? UriSource.ToString() : PixelWidth > 0 ? PixelWidth + "x" + PixelHeight : string.Empty;
         }
     }
 }

@@ -103,6 +103,8 @@ namespace Windows.UI.Xaml
 
         public Media.Transform RenderTransform { get; set; }
 
+        public Media.Geometry Clip { get; set; }
+
         public Point RenderTransformOrigin { get; set; }
 
         public bool UseLayoutRounding { get; set; }
@@ -139,7 +141,15 @@ namespace Windows.UI.Xaml
             child.OnParentChanged();
             if (IsLoaded)
             {
-                Host.HeadlessHost.RaiseLoaded(child);
+                // Raised once the current work is done, as after a layout pass: a page is loaded
+                // after it was navigated to.
+                Host.UiLoop.Current.Post(() =>
+                {
+                    if (IsLoaded && child.VisualParent == this)
+                    {
+                        Host.HeadlessHost.RaiseLoaded(child);
+                    }
+                });
             }
             Host.Layout.Invalidate();
         }

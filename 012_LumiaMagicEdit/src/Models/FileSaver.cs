@@ -40,6 +40,10 @@ namespace Lumia.MagicEdit.Models
                 StorageFile storageFile = StorageFile.GetFileFromPathAsync(filepath).GetSyncResult();
                 using (var stream = storageFile.OpenStreamForWriteAsync().AsAsyncOperation().GetSyncResult())
                 {
+                    // Truncate first so a shorter image leaves no leftover bytes from the
+                    // previous file.
+                    stream.SetLength(0);
+
                     // Points of interest are written by the metadata library, which re-encodes the
                     // file with the list attached.
                     if (rois != null)
@@ -51,9 +55,6 @@ namespace Lumia.MagicEdit.Models
                     }
                     else
                     {
-                        // Truncate first so a shorter image leaves no leftover bytes from the
-                        // previous file.
-                        stream.SetLength(0);
                         stream.Write(jpegData, 0, jpegData.Length);
                         stream.Flush();
                     }

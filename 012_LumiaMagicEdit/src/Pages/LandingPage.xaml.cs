@@ -4,6 +4,7 @@ using Windows.UI.Core;
 using Windows.UI.Popups;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Controls.Primitives;
 using Windows.UI.Xaml.Navigation;
 using Lumia.AppTk.Framework.MVVM;
 using Lumia.AppTk.Framework.MVVM.Jupiter;

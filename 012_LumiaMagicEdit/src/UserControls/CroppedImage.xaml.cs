@@ -19,6 +19,14 @@ namespace Lumia.MagicEdit.UserControls
         public static readonly DependencyProperty CropRectProperty =
             DependencyProperty.Register("CropRect", typeof(Rect), typeof(CroppedImage), new PropertyMetadata(new Rect(0, 0, 1, 1), OnCropRectPropertyChanged));
 
+        public CroppedImage()
+        {
+            InitializeComponent();
+            // The transform follows the image's layout until the control leaves the tree.
+            LayoutUpdated += CroppedImage_LayoutUpdated;
+            Unloaded += CroppedImage_Unloaded;
+        }
+
         /// <summary>
         /// Gets or sets the ImageSource of the image
         /// </summary>

@@ -19,7 +19,7 @@ namespace Lumia.MagicEdit.Utils
         /// Blocks the calling thread until the operation finishes; an operation that needs this
         /// thread to complete never returns.
         /// </summary>
-        public static TResult GetSyncResult<TResult>(IAsyncOperation<TResult> op)
+        public static TResult GetSyncResult<TResult>(this IAsyncOperation<TResult> op)
         {
             var task = op.AsTask();
             task.Wait();

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Windows.Foundation;
+using Windows.Storage.Streams;
 
 namespace Windows.Storage
 {
@@ -35,7 +36,7 @@ namespace Windows.Storage
             Path = path;
         }
 
-        public string Path { get; }
+        public string Path { get; private set; }
 
         public string Name
         {
@@ -60,6 +61,31 @@ namespace Windows.Storage
                 }
                 return new StorageFile(global::System.IO.Path.GetFullPath(path));
             }).AsAsyncOperation();
+        }
+
+        /// <summary>
+        /// A file of the app's package: ms-appx:/// names the folder the app runs from.
+        /// </summary>
+        public static IAsyncOperation<StorageFile> GetFileFromApplicationUriAsync(Uri uri)
+        {
+            return GetFileFromPathAsync(global::System.IO.Path.Combine(AppContext.BaseDirectory, uri.AbsolutePath.TrimStart('/')));
+        }
+
+        public IAsyncOperation<IRandomAccessStream> OpenReadAsync()
+        {
+            return Task.Run(() => (IRandomAccessStream)new StreamRandomAccessStream(File.OpenRead(Path))).AsAsyncOperation();
+        }
+
+        /// <summary>
+        /// Moves this file over the other one, which it replaces; this file then has that path.
+        /// </summary>
+        public IAsyncAction MoveAndReplaceAsync(IStorageFile fileToReplace)
+        {
+            return Task.Run(() =>
+            {
+                File.Move(Path, fileToReplace.Path, true);
+                Path = fileToReplace.Path;
+            }).AsAsyncAction();
         }
     }
 }

@@ -82,6 +82,11 @@ namespace Windows.UI.Xaml.Host
                 return Values.Convert(element.Value, primitive);
             }
             var type = ResolveType(element.Name);
+            if (type.IsValueType && !element.HasElements)
+            {
+                // A value written as text, such as <Thickness>0</Thickness>.
+                return Values.Convert(element.Value, type);
+            }
             var instance = Activator.CreateInstance(type, true);
             Apply(instance, element);
             return instance;
@@ -258,10 +263,10 @@ namespace Windows.UI.Xaml.Host
         private void RegisterName(object target, string name)
         {
             m_names[name] = target;
-            var element = target as FrameworkElement;
-            if (element != null)
+            var property = target.GetType().GetProperty("Name", BindingFlags.Public | BindingFlags.Instance);
+            if (property != null && property.CanWrite && property.PropertyType == typeof(string))
             {
-                element.Name = name;
+                property.SetValue(target, name);
             }
         }
 
@@ -285,7 +290,7 @@ namespace Windows.UI.Xaml.Host
             {
                 object value = Extension(text);
                 var binding = value as Data.Binding;
-                if (binding != null && !property.Type.IsInstanceOfType(binding))
+                if (binding != null && !typeof(Data.BindingBase).IsAssignableFrom(property.Type))
                 {
                     m_bindings.Add(Data.BindingExpression.Attach((DependencyObject)target, property, binding, Context));
                     return;

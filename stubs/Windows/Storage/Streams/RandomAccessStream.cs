@@ -53,6 +53,42 @@ namespace Windows.Storage.Streams
     }
 
     /// <summary>
+    /// A stream of the machine's, such as an open file.
+    /// </summary>
+    internal sealed class StreamRandomAccessStream : IRandomAccessStream
+    {
+        private readonly Stream m_stream;
+
+        public StreamRandomAccessStream(Stream stream)
+        {
+            m_stream = stream;
+        }
+
+        public ulong Size
+        {
+            get { return (ulong)m_stream.Length; }
+        }
+
+        public IInputStream GetInputStreamAt(ulong position)
+        {
+            var data = new MemoryStream();
+            m_stream.Position = 0;
+            m_stream.CopyTo(data);
+            return new ByteInputStream(data.ToArray(), (long)position);
+        }
+
+        public void Seek(ulong position)
+        {
+            m_stream.Position = (long)position;
+        }
+
+        public void Dispose()
+        {
+            m_stream.Dispose();
+        }
+    }
+
+    /// <summary>
     /// Reads bytes from a fixed array, from a starting position on.
     /// </summary>
     internal sealed class ByteInputStream : IInputStream

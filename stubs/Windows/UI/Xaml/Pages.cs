@@ -1,13 +1,35 @@
 // Stand-in for the Windows Runtime pages and navigation (Windows.UI.Xaml.Controls, Windows.UI.Xaml.Navigation).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Windows.UI.Xaml.Navigation;
 
 namespace Windows.UI.Xaml.Controls
 {
     public class Page : UserControl
     {
+        private AppBar m_bottomAppBar;
+
         public Frame Frame { get; internal set; }
+
+        /// <summary>
+        /// The bar at the bottom of the page, over its content.
+        /// </summary>
+        public AppBar BottomAppBar
+        {
+            get { return m_bottomAppBar; }
+            set
+            {
+                DetachChild(m_bottomAppBar);
+                m_bottomAppBar = value;
+                AttachChild(value);
+            }
+        }
+
+        internal override IEnumerable<UIElement> VisualChildren
+        {
+            get { return m_bottomAppBar != null ? base.VisualChildren.Append(m_bottomAppBar) : base.VisualChildren; }
+        }
 
         protected virtual void OnNavigatedTo(NavigationEventArgs e)
         {
@@ -86,6 +108,18 @@ namespace Windows.UI.Xaml.Controls
             m_current = new PageStackEntry(e.SourcePageType, e.Parameter);
             Content = page;
             page.NavigatedTo(e);
+        }
+    }
+
+    /// <summary>
+    /// A bar of a phone's app-bar height at the bottom of its page.
+    /// </summary>
+    public class AppBar : ContentControl
+    {
+        public AppBar()
+        {
+            Height = 72;
+            VerticalAlignment = VerticalAlignment.Bottom;
         }
     }
 

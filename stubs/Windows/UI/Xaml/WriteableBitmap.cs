@@ -13,10 +13,6 @@ namespace Windows.UI.Xaml.Media.Imaging
             PixelBuffer = new Buffer(capacity) { Length = capacity };
         }
 
-        public int PixelWidth { get; }
-
-        public int PixelHeight { get; }
-
         public IBuffer PixelBuffer { get; }
 
         /// <summary>

@@ -1,0 +1,31 @@
+// Stand-in for the Windows Runtime file and stream interop extensions (System.IO).
+using System.Threading.Tasks;
+using global::Windows.Storage;
+using global::Windows.Storage.Streams;
+
+namespace System.IO
+{
+    public static class WindowsRuntimeStorageExtensions
+    {
+        public static Task<Stream> OpenStreamForReadAsync(this IStorageFile windowsRuntimeFile)
+        {
+            return Task.Run(() => (Stream)File.OpenRead(windowsRuntimeFile.Path));
+        }
+
+        /// <summary>
+        /// Opens the file for writing from its start; what it held stays until overwritten.
+        /// </summary>
+        public static Task<Stream> OpenStreamForWriteAsync(this IStorageFile windowsRuntimeFile)
+        {
+            return Task.Run(() => (Stream)new FileStream(windowsRuntimeFile.Path, FileMode.OpenOrCreate, FileAccess.ReadWrite));
+        }
+    }
+
+    public static class WindowsRuntimeStreamExtensions
+    {
+        public static IRandomAccessStream AsRandomAccessStream(this Stream stream)
+        {
+            return new StreamRandomAccessStream(stream);
+        }
+    }
+}
