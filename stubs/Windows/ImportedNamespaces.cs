@@ -1,4 +1,4 @@
-// Stand-in for the Windows Runtime namespaces that code imports but uses nothing of yet (Windows.Foundation.Diagnostics, Windows.Storage.FileProperties, Windows.UI.Popups).
+// Stand-in for the Windows Runtime namespaces that code imports but uses nothing of yet (Windows.Foundation.Diagnostics, Windows.ApplicationModel.Resources).
 namespace Windows.Foundation.Diagnostics
 {
     /// <summary>
@@ -9,17 +9,7 @@ namespace Windows.Foundation.Diagnostics
     }
 }
 
-namespace Windows.Storage.FileProperties
-{
-    /// <summary>
-    /// Makes the namespace exist for the code that imports it.
-    /// </summary>
-    internal static class NamespaceMarker
-    {
-    }
-}
-
-namespace Windows.UI.Popups
+namespace Windows.ApplicationModel.Resources
 {
     /// <summary>
     /// Makes the namespace exist for the code that imports it.

@@ -27,5 +27,23 @@ namespace System.IO
         {
             return new StreamRandomAccessStream(stream);
         }
+
+        /// <summary>
+        /// The stream under the Windows Runtime one, at its position; disposing either disposes both.
+        /// </summary>
+        public static Stream AsStreamForRead(this IRandomAccessStream windowsRuntimeStream)
+        {
+            var file = windowsRuntimeStream as StreamRandomAccessStream;
+            if (file != null)
+            {
+                return file.Stream;
+            }
+            var memory = windowsRuntimeStream as InMemoryRandomAccessStream;
+            if (memory != null)
+            {
+                return memory.Stream;
+            }
+            throw new NotSupportedException("The stream was made elsewhere: " + windowsRuntimeStream.GetType());
+        }
     }
 }

@@ -7,4 +7,9 @@ namespace Windows.Storage
         ReplaceExisting,
         OpenIfExists,
     }
+
+    public enum FileAccessMode
+    {
+        Read,
+    }
 }

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Windows.Foundation;
+using Windows.Storage.FileProperties;
 using Windows.Storage.Streams;
 
 namespace Windows.Storage
@@ -24,7 +25,11 @@ namespace Windows.Storage
         }
     }
 
-    public interface IStorageFile
+    public interface IStorageItem
+    {
+    }
+
+    public interface IStorageFile : IStorageItem
     {
         string Path { get; }
     }
@@ -74,6 +79,24 @@ namespace Windows.Storage
         public IAsyncOperation<IRandomAccessStream> OpenReadAsync()
         {
             return Task.Run(() => (IRandomAccessStream)new StreamRandomAccessStream(File.OpenRead(Path))).AsAsyncOperation();
+        }
+
+        /// <summary>
+        /// Opens the file for reading, as OpenReadAsync does.
+        /// </summary>
+        public IAsyncOperation<IRandomAccessStream> OpenAsync(FileAccessMode accessMode)
+        {
+            return OpenReadAsync();
+        }
+
+        public IAsyncOperation<BasicProperties> GetBasicPropertiesAsync()
+        {
+            return Task.Run(() => new BasicProperties((ulong)new FileInfo(Path).Length)).AsAsyncOperation();
+        }
+
+        public IAsyncAction DeleteAsync()
+        {
+            return Task.Run(() => File.Delete(Path)).AsAsyncAction();
         }
 
         /// <summary>

@@ -43,6 +43,22 @@ namespace Windows.UI.Xaml.Host
         public abstract void Hold(UIElement target, Point point);
 
         public abstract string Key(string key);
+
+        /// <summary>
+        /// The dialog open over the page, as one line, or null when none is.
+        /// </summary>
+        public abstract string Dialog { get; }
+
+        /// <summary>
+        /// Picks the command of the open dialog that has the label; what it did, or null when no
+        /// dialog is open.
+        /// </summary>
+        public abstract string PickDialogCommand(string label);
+
+        /// <summary>
+        /// The phone's line: an incoming call (no argument) or its end ("end").
+        /// </summary>
+        public abstract string Call(string argument);
     }
 
     internal static class HeadlessHost
@@ -51,6 +67,7 @@ namespace Windows.UI.Xaml.Host
         private const int DragSteps = 10;
 
         private static HostPlatform s_platform;
+        private static TextWriter s_output;
 
         public static UIElement Root
         {
@@ -65,6 +82,7 @@ namespace Windows.UI.Xaml.Host
         {
             var loop = UiLoop.Begin();
             s_platform = platform;
+            s_output = output;
             Layout.Invalidate();
             loop.Post(start);
             var reader = new Thread(() =>
@@ -76,8 +94,7 @@ namespace Windows.UI.Xaml.Host
                     {
                         continue;
                     }
-                    output.WriteLine(Submit(line).Result);
-                    output.Flush();
+                    Print(Submit(line).Result);
                     if (line.Trim() == "quit")
                     {
                         return;
@@ -88,6 +105,20 @@ namespace Windows.UI.Xaml.Host
             reader.IsBackground = true;
             reader.Start();
             loop.Run(() => Layout.Update(platform.Root));
+        }
+
+        /// <summary>
+        /// Prints a line on the host's output (standard output, where no host runs): what a command
+        /// did, or what a stand-in did for the app, such as opening another app.
+        /// </summary>
+        public static void Print(string line)
+        {
+            var output = s_output ?? Console.Out;
+            lock (output)
+            {
+                output.WriteLine(line);
+                output.Flush();
+            }
         }
 
         /// <summary>
@@ -128,6 +159,16 @@ namespace Windows.UI.Xaml.Host
                     return Task.FromResult(Show());
                 case "key":
                     return Task.FromResult(s_platform.Key(words[1]));
+                case "call":
+                    return Task.FromResult(s_platform.Call(words.Length > 1 ? string.Join(" ", words.Skip(1)) : null));
+                case "tap":
+                    // An open dialog takes the taps: they pick its commands by their labels.
+                    string picked = words.Length > 1 ? s_platform.PickDialogCommand(string.Join(" ", words.Skip(1))) : null;
+                    if (picked != null)
+                    {
+                        return Task.FromResult(picked);
+                    }
+                    break;
             }
             if (words.Length < 2)
             {
@@ -273,6 +314,11 @@ namespace Windows.UI.Xaml.Host
                 {
                     ShowNamed(child, 1, lines);
                 }
+            }
+            string dialog = s_platform.Dialog;
+            if (dialog != null)
+            {
+                lines.Add(dialog);
             }
             return string.Join(Environment.NewLine, lines);
         }

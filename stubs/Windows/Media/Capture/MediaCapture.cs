@@ -173,6 +173,7 @@ namespace Windows.Media.Capture
     public sealed class CapturedFrame : IRandomAccessStream
     {
         private readonly byte[] m_data;
+        private long m_position;
 
         internal CapturedFrame(byte[] data, uint width, uint height)
         {
@@ -197,6 +198,15 @@ namespace Windows.Media.Capture
 
         public void Seek(ulong position)
         {
+            m_position = (long)position;
+        }
+
+        public IAsyncOperation<IBuffer> ReadAsync(IBuffer buffer, uint count, InputStreamOptions options)
+        {
+            var data = new global::System.IO.MemoryStream(m_data, false) { Position = m_position };
+            var result = StreamRandomAccessStream.Read(data, buffer, count);
+            m_position = data.Position;
+            return Task.FromResult(result).AsAsyncOperation();
         }
 
         public void Dispose()

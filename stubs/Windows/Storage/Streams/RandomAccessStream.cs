@@ -1,6 +1,7 @@
-// Stand-in for the Windows Runtime streams (Windows.Storage.Streams), over bytes in memory.
+// Stand-in for the Windows Runtime streams (Windows.Storage.Streams), over bytes in memory or the machine's files.
 using System;
 using System.IO;
+using System.Runtime.InteropServices.WindowsRuntime;
 using System.Threading.Tasks;
 using Windows.Foundation;
 
@@ -10,6 +11,11 @@ namespace Windows.Storage.Streams
     {
     }
 
+    public enum InputStreamOptions
+    {
+        None,
+    }
+
     public interface IRandomAccessStream : IDisposable
     {
         ulong Size { get; }
@@ -17,6 +23,30 @@ namespace Windows.Storage.Streams
         IInputStream GetInputStreamAt(ulong position);
 
         void Seek(ulong position);
+
+        /// <summary>
+        /// Reads up to count bytes from the current position into the buffer, fewer only at the
+        /// end of the stream; the operation gives the buffer, its Length set to the bytes read.
+        /// </summary>
+        IAsyncOperation<IBuffer> ReadAsync(IBuffer buffer, uint count, InputStreamOptions options);
+    }
+
+    /// <summary>
+    /// A file's stream, handed to the share sheet.
+    /// </summary>
+    public sealed class RandomAccessStreamReference
+    {
+        private RandomAccessStreamReference(IStorageFile file)
+        {
+            File = file;
+        }
+
+        internal IStorageFile File { get; }
+
+        public static RandomAccessStreamReference CreateFromFile(IStorageFile file)
+        {
+            return new RandomAccessStreamReference(file);
+        }
     }
 
     public sealed class InMemoryRandomAccessStream : IRandomAccessStream
@@ -36,6 +66,16 @@ namespace Windows.Storage.Streams
         public void Seek(ulong position)
         {
             m_data.Position = (long)position;
+        }
+
+        public IAsyncOperation<IBuffer> ReadAsync(IBuffer buffer, uint count, InputStreamOptions options)
+        {
+            return Task.FromResult(StreamRandomAccessStream.Read(m_data, buffer, count)).AsAsyncOperation();
+        }
+
+        internal Stream Stream
+        {
+            get { return m_data; }
         }
 
         public void Dispose()
@@ -82,9 +122,41 @@ namespace Windows.Storage.Streams
             m_stream.Position = (long)position;
         }
 
+        public IAsyncOperation<IBuffer> ReadAsync(IBuffer buffer, uint count, InputStreamOptions options)
+        {
+            return Task.Run(() => Read(m_stream, buffer, count)).AsAsyncOperation();
+        }
+
+        internal Stream Stream
+        {
+            get { return m_stream; }
+        }
+
         public void Dispose()
         {
             m_stream.Dispose();
+        }
+
+        /// <summary>
+        /// Reads up to count bytes from the stream into the buffer, whose capacity must hold them.
+        /// </summary>
+        internal static IBuffer Read(Stream stream, IBuffer buffer, uint count)
+        {
+            if (count > buffer.Capacity)
+            {
+                throw new ArgumentException("The buffer's capacity is smaller than the count.", "count");
+            }
+            var data = new byte[count];
+            int read = 0;
+            int last;
+            while (read < data.Length && (last = stream.Read(data, read, data.Length - read)) > 0)
+            {
+                read += last;
+            }
+            Array.Resize(ref data, read);
+            data.CopyTo(buffer);
+            buffer.Length = (uint)read;
+            return buffer;
         }
     }
 

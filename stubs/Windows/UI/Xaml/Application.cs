@@ -33,6 +33,8 @@ namespace Windows.UI.Xaml
             {
                 Window.Current = new Window();
                 Phone.UI.Input.HardwareButtons.Reset();
+                Phone.PhoneLine.Reset();
+                Popups.MessageDialog.Reset();
                 callback(new ApplicationInitializationCallbackParams());
                 Current.OnLaunched(new LaunchActivatedEventArgs());
             }, input, output);

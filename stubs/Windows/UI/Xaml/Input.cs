@@ -1,5 +1,5 @@
 // Stand-in for the Windows Runtime touch input (Windows.UI.Xaml.Input, Windows.UI.Input): the events the
-// headless host raises for tap, hold and drag.
+// headless host raises for tap, hold and drag; and the host's keys, dialogs and calls on this platform.
 #pragma warning disable CS0067 // The host raises these events by reflection.
 using System;
 using Windows.Foundation;
@@ -268,6 +268,28 @@ namespace Windows.UI.Xaml.Host
                     return "camera key released";
             }
             return "unknown key " + key;
+        }
+
+        public override string Dialog
+        {
+            get { return Popups.MessageDialog.DescribeOpen(); }
+        }
+
+        public override string PickDialogCommand(string label)
+        {
+            return Popups.MessageDialog.Pick(label);
+        }
+
+        public override string Call(string argument)
+        {
+            switch (argument)
+            {
+                case null:
+                    return Phone.PhoneLine.Ring();
+                case "end":
+                    return Phone.PhoneLine.End();
+            }
+            return "unknown call command " + argument;
         }
     }
 }
