@@ -1,4 +1,5 @@
 // Stand-in for the metadata library: keeps a JPEG's edit fields and points of interest in its XMP packet.
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -27,11 +28,13 @@ namespace MetaDataLibrary
         private static readonly XNamespace X = "adobe:ns:meta/";
         private static readonly XNamespace Rdf = "http://www.w3.org/1999/02/22-rdf-syntax-ns#";
         private static readonly XNamespace Edit = "urn:photo-editor:edit-settings:1.0";
+        private static readonly XNamespace Imaging = "urn:camera:imaging-properties:1.0";
         private const string POINTS_OF_INTEREST = "PointsOfInterest";
 
         private List<byte[]> m_metadataSegments = new List<byte[]>();
         private List<byte[]> m_imageSegments = new List<byte[]>();
         private Dictionary<string, string> m_fields = new Dictionary<string, string>();
+        private Dictionary<string, string> m_imagingProperties = new Dictionary<string, string>();
         private Dictionary<string, StoredROI> m_regions = new Dictionary<string, StoredROI>();
 
         public StoredROI CurrentROI { get { return GetRegion("CurrentROI"); } }
@@ -69,13 +72,14 @@ namespace MetaDataLibrary
             var metadata = new List<byte[]>();
             var image = new List<byte[]>();
             var fields = new Dictionary<string, string>();
+            var imagingProperties = new Dictionary<string, string>();
             var regions = new Dictionary<string, StoredROI>();
             var pois = new List<PointOfInterest>();
             foreach (var segment in Split(jpeg))
             {
                 if (HasHeader(segment, XmpHeader))
                 {
-                    ReadXmp(segment, fields, regions, pois);
+                    ReadXmp(segment, fields, regions, pois, imagingProperties);
                 }
                 else if (HasHeader(segment, ExifHeader))
                 {
@@ -89,6 +93,7 @@ namespace MetaDataLibrary
             m_metadataSegments = metadata;
             m_imageSegments = image;
             m_fields = fields;
+            m_imagingProperties = imagingProperties;
             m_regions = regions;
             PoiList = pois;
         }
@@ -141,6 +146,21 @@ namespace MetaDataLibrary
             return true;
         }
 
+        /// <summary>
+        /// A property that the camera's imaging wrote into the XMP packet of the loaded JPEG, in its
+        /// own namespace; the type's default when the JPEG has none.
+        /// </summary>
+        public T GetCustomPropertyInNokiaImagingNameSpace<T>(string name)
+        {
+            string value;
+            if (!m_imagingProperties.TryGetValue(name, out value))
+            {
+                return default(T);
+            }
+            var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            return (T)Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+        }
+
         private string GetField(string name)
         {
             string value;
@@ -191,10 +211,14 @@ namespace MetaDataLibrary
         }
 
         private static void ReadXmp(byte[] segment, Dictionary<string, string> fields, Dictionary<string, StoredROI> regions,
-                                    List<PointOfInterest> pois)
+                                    List<PointOfInterest> pois, Dictionary<string, string> imagingProperties)
         {
             int start = 4 + XmpHeader.Length;
             var packet = XDocument.Parse(Encoding.UTF8.GetString(segment, start, segment.Length - start));
+            foreach (var element in packet.Descendants(Rdf + "Description").Elements().Where(e => e.Name.Namespace == Imaging))
+            {
+                imagingProperties[element.Name.LocalName] = element.Value;
+            }
             foreach (var element in packet.Descendants(Rdf + "Description").Elements().Where(e => e.Name.Namespace == Edit))
             {
                 if (element.Name.LocalName == POINTS_OF_INTEREST)

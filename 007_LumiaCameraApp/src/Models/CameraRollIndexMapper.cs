@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 using System.Diagnostics;
 
@@ -37,8 +38,14 @@ namespace Lumia.CameraApp.Models
                 // With either list empty, both fields keep their previous values.
                 if( readyItems != null && readyItems.Count > 0 && queueItems != null && queueItems.Count > 0 )
                 {
-                    m_reorderingStartIndex = FindFirstIndexToBeMapped(readyItems, queueItems);
-                    m_indexMappingLUT = CreateIndexMappingLookupTable(readyItems, queueItems, m_reorderingStartIndex);
+                    // The queue is merged oldest first, whatever order it comes in; its items keep
+                    // their own indexes.
+                    int[] order = Enumerable.Range(0, queueItems.Count).OrderBy(i => queueItems.GetDateTimeAndSequenceIndex(i)).ToArray();
+                    var ascending = new OrderedItems(queueItems, order);
+                    int readyCount = readyItems.Count;
+                    m_reorderingStartIndex = FindFirstIndexToBeMapped(readyItems, ascending);
+                    m_indexMappingLUT = CreateIndexMappingLookupTable(readyItems, ascending, m_reorderingStartIndex)
+                        .Select(i => i < readyCount ? i : readyCount + order[i - readyCount]).ToArray();
                 }
             }
             catch( Exception )
@@ -81,7 +88,7 @@ namespace Lumia.CameraApp.Models
             // Find the first index of readyItems that needs to be taken
             // into account in the reordering process.
 
-            // The first item in this sorted queue list is also the newest, meaning it's the greatest value
+            // The first item in this sorted queue list is the oldest, where the reordering starts
             DateTimeIndexComparable maxValue = queueItems.GetDateTimeAndSequenceIndex(0);
 
             // And that's the place where this video's film assets SHOULD be positioned in the ready sorted order, because
@@ -91,7 +98,7 @@ namespace Lumia.CameraApp.Models
                 DateTimeIndexComparable comparable = readyItems.GetDateTimeAndSequenceIndex(readyIndex);
 
                 // Scans from the end and stops at the last ready item that compares less than or
-                // equal to the newest queued item.
+                // equal to the oldest queued item.
                 if (comparable.CompareTo(maxValue) <= 0)
                 {
                     firstMappedIndex = readyIndex;
@@ -131,8 +138,6 @@ namespace Lumia.CameraApp.Models
                     if ((intArrayIndex < readyCount) && (queueItemIndex < combinedCount))
                     {
                         DateTimeIndexComparable readyItemDT = readyItems.GetDateTimeAndSequenceIndex(intArrayIndex);
-                        // Queue lists are read from index 0 here even though they are said to be
-                        // sorted newest first.
                         DateTimeIndexComparable queueItemDT = queueItems.GetDateTimeAndSequenceIndex(queueItemIndex - readyCount);
 
                         if (readyItemDT.CompareTo(queueItemDT) <= 0)
@@ -156,6 +161,31 @@ namespace Lumia.CameraApp.Models
             }
 
             return newIndexMappingLUT;
+        }
+
+        /// <summary>
+        /// The items of a list in the given order.
+        /// </summary>
+        private sealed class OrderedItems : ICameraRollItemListDataGetter
+        {
+            private readonly ICameraRollItemListDataGetter m_items;
+            private readonly int[] m_order;
+
+            public OrderedItems(ICameraRollItemListDataGetter items, int[] order)
+            {
+                m_items = items;
+                m_order = order;
+            }
+
+            public int Count
+            {
+                get { return m_order.Length; }
+            }
+
+            public DateTimeIndexComparable GetDateTimeAndSequenceIndex(int index)
+            {
+                return m_items.GetDateTimeAndSequenceIndex(m_order[index]);
+            }
         }
 
         [Conditional("DEBUG")]

@@ -76,7 +76,7 @@ namespace Lumia.CameraApp.Models
                                 item = new CameraRollBasicItem(
                                     m_mediaPortal.MediaFileList[index],
                                     m_isLowMem,
-                                    true);
+                                    m_isPlayLivingImages);
                             }
                             else
                             {

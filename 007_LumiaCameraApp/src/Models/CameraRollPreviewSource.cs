@@ -62,7 +62,7 @@ namespace Lumia.CameraApp.Models
             return AsyncInfo.Run<IBuffer>(
                 async (cancellationToken) =>
                 {
-                    IMediaPortal mediaPortal = new MediaPortal();
+                    IMediaPortal mediaPortal = new Lumia.MediaPortal.ZMediaLib.MediaPortal();
                     IMediaFile mediaFile = mediaPortal.GetMediaFileByFilePath(m_filePath);
                     // A fresh media portal is created on each call to look up the file by its
                     // path.

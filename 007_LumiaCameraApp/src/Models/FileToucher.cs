@@ -23,7 +23,7 @@ namespace Lumia.CameraApp.Models
         /// <returns></returns>
         public async Task TouchAllPotentialLumiaCameraFilesAsync()
         {
-            IMediaPortal mediaPortal = new MediaPortal();
+            IMediaPortal mediaPortal = new Lumia.MediaPortal.ZMediaLib.MediaPortal();
             // Loads the camera roll into MediaFileList before it is scanned.
             await mediaPortal.GetCameraRollFilesAsync();
 
@@ -45,7 +45,7 @@ namespace Lumia.CameraApp.Models
         /// <returns></returns>
         public async Task<bool> TouchLumiaCameraFileAsync(string filePath)
         {
-            IMediaPortal mediaPortal = new MediaPortal();
+            IMediaPortal mediaPortal = new Lumia.MediaPortal.ZMediaLib.MediaPortal();
             IMediaFile mediaFile = mediaPortal.GetMediaFileByFilePath(filePath);
             int retryCount = 100;
             int currentWaitCount = 0;

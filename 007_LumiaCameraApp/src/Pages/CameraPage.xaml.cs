@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Lumia.CameraApp.Common;
 using Lumia.CameraApp.Controls;
 using Lumia.CameraApp.Models;
 using Lumia.CameraApp.Utils;
@@ -14,6 +15,7 @@ using Lumia.CaptureFramework.Tasks;
 using Lumia.CaptureFramework.Utils;
 using Windows.Foundation;
 using Windows.Storage;
+using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Navigation;
@@ -25,10 +27,13 @@ namespace Lumia.CameraApp.Pages
     /// the photo lens. The capture button and the camera key capture into the camera roll; the
     /// button's wheel switches between video (below) and photo; each indicator opens the slider with
     /// its setting's values; the rich capture indicator switches the dual photo lens on and off; a
-    /// tap on the viewfinder focuses there. Camera work runs as tasks through the task runner; until
-    /// the camera has started, input only changes what it will start with.
+    /// tap on the viewfinder focuses there and shows the focus indicator; the roll button opens the
+    /// camera roll. Camera work runs as tasks through the task runner; until the camera has started,
+    /// input only changes what it will start with. Each capture needs free disk space, runs as a
+    /// session, and its file is tagged as this app's. While the page shows, the screen stays on and
+    /// an incoming call stops a recording; the page and its camera stay while another page shows.
     /// </summary>
-    public sealed partial class CameraPage : Page
+    public sealed partial class CameraPage : Page, ICameraAppPage
     {
         private const int VideoMode = 0;
 
@@ -37,10 +42,14 @@ namespace Lumia.CameraApp.Pages
         private readonly IUiDispatcher m_dispatcher = new UiDispatcher();
         private readonly ICameraTaskRunner m_runner;
         private readonly ShutterKey m_shutterKey = new ShutterKey();
+        private readonly CallMonitor m_callMonitor = new CallMonitor();
+        private readonly ScreenLock m_screenLock = new ScreenLock();
+        private readonly FileToucher m_fileToucher = new FileToucher();
         private readonly Dictionary<IndicatorButton, Setting> m_settings = new Dictionary<IndicatorButton, Setting>();
         private ICamera m_camera;
         private ILens m_lens;
         private bool m_recording;
+        private string m_recordingPath;
         private bool m_richCapture;
         private IndicatorButton m_sliderIndicator;
 
@@ -64,15 +73,26 @@ namespace Lumia.CameraApp.Pages
         public CameraPage()
         {
             this.InitializeComponent();
+            NavigationCacheMode = NavigationCacheMode.Required;
             m_runner = new CameraTaskRunner(m_dispatcher);
             CaptureButton.SetModes(new List<string> { "/Assets/Video.png", "/Assets/Photo.png" });
             CaptureButton.SetMode(1);
             m_shutterKey.HalfPressed += (s, e) => m_runner.Enqueue(m_tasks.CreateCameraFocusStartTask(m_camera));
             m_shutterKey.FullyPressed += (s, e) => Capture();
+            m_callMonitor.CallActivated += (s, e) => m_dispatcher.Dispatch(StopRecording);
         }
 
         protected override async void OnNavigatedTo(NavigationEventArgs e)
         {
+            m_screenLock.PreventScreenBlackout();
+            m_callMonitor.Load();
+            m_callMonitor.Activate();
+            if (m_camera != null)
+            {
+                // Back from another page: the camera has kept running.
+                m_shutterKey.Activate();
+                return;
+            }
             m_dispatcher.Activate();
             var sensors = new CameraSensorFinder();
             await sensors.ScanAsync();
@@ -92,6 +112,28 @@ namespace Lumia.CameraApp.Pages
             m_shutterKey.Activate();
         }
 
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            m_shutterKey.Deactivate();
+            StopRecording();
+            m_callMonitor.Deactivate();
+            m_callMonitor.Unload();
+            m_screenLock.AllowScreenBlackout();
+        }
+
+        /// <summary>
+        /// The app is leaving: a recording ends, and the captures under way are waited for.
+        /// </summary>
+        public void OnSuspending()
+        {
+            StopRecording();
+            SessionTracker.Instance.WaitSessions();
+        }
+
+        public void OnResuming()
+        {
+        }
+
         private Task WaitTasksAsync()
         {
             return Task.Run(() => m_runner.WaitTasks());
@@ -109,7 +151,7 @@ namespace Lumia.CameraApp.Pages
                 whiteBalance.Add(preset.ToString().ToLowerInvariant(), preset);
             }
             m_settings[WhiteBalanceIndicator] = whiteBalance;
-            m_settings[FocusIndicator] = new Setting { CreateTask = m_tasks.CreateCameraFocusDistanceTask }.Add("auto", null).Add("infinity", uint.MaxValue);
+            m_settings[FocusDistanceIndicator] = new Setting { CreateTask = m_tasks.CreateCameraFocusDistanceTask }.Add("auto", null).Add("infinity", uint.MaxValue);
             var iso = new Setting { CreateTask = m_tasks.CreateCameraIsoTask }.Add("auto", null);
             for (uint value = 100; value <= m_camera.MaxIso; value *= 2)
             {
@@ -150,11 +192,7 @@ namespace Lumia.CameraApp.Pages
         {
             if (m_lens != null)
             {
-                if (m_recording)
-                {
-                    m_runner.Enqueue(m_tasks.CreateLensCaptureStopTask(m_lens));
-                    m_recording = false;
-                }
+                StopRecording();
                 m_runner.Enqueue(m_tasks.CreateLensDisposeTask(m_lens));
             }
             m_lens = lens;
@@ -196,17 +234,25 @@ namespace Lumia.CameraApp.Pages
             {
                 return;
             }
+            if (m_recording)
+            {
+                StopRecording();
+                return;
+            }
+            if (!StatusChecker.Instance.IsDiskSpaceSufficient())
+            {
+                ErrorDialogs.ShowDiskSpaceInsufficientDialog(null);
+                return;
+            }
             var videoLens = m_lens as IVideoLens;
             if (videoLens != null)
             {
-                if (!m_recording)
-                {
-                    string path = Path.Combine(KnownFolders.CameraRoll.Path, NewFileName(".mp4"));
-                    File.WriteAllBytes(path, new byte[0]);
-                    videoLens.File = await StorageFile.GetFileFromPathAsync(path);
-                }
-                m_runner.Enqueue(m_recording ? m_tasks.CreateLensCaptureStopTask(m_lens) : m_tasks.CreateLensCaptureStartTask(m_lens));
-                m_recording = !m_recording;
+                m_recordingPath = Path.Combine(KnownFolders.CameraRoll.Path, NewFileName(".mp4"));
+                File.WriteAllBytes(m_recordingPath, new byte[0]);
+                videoLens.File = await StorageFile.GetFileFromPathAsync(m_recordingPath);
+                m_recording = true;
+                SessionTracker.Instance.AcquireSession();
+                m_runner.Enqueue(m_tasks.CreateLensCaptureStartTask(m_lens));
                 return;
             }
             var dualLens = m_lens as IDualPhotoLens;
@@ -215,16 +261,50 @@ namespace Lumia.CameraApp.Pages
                 // The rich capture leaves a cover, its high-res image and the archive of its frames.
                 string cover = NewFileName("_Rich.jpg");
                 dualLens.LowResImageFileName = cover;
+                // The camera roll shows the capture from this file while it is being processed.
+                dualLens.TempImageFileName = cover + ".tmp";
                 dualLens.HighResImageFileName = cover.Replace(".jpg", "__highres.jpg");
                 dualLens.NarFileName = Path.ChangeExtension(cover, ".nar");
+                m_fileToucher.TouchLumiaCameraFileAsync(Path.Combine(KnownFolders.CameraRoll.Path, cover));
             }
+            SessionTracker.Instance.AcquireSession();
             m_runner.Enqueue(m_tasks.CreateLensCaptureStartTask(m_lens));
+            ReleaseSessionAfterTasks(null);
+        }
+
+        private void StopRecording()
+        {
+            if (!m_recording)
+            {
+                return;
+            }
+            m_recording = false;
+            m_runner.Enqueue(m_tasks.CreateLensCaptureStopTask(m_lens));
+            ReleaseSessionAfterTasks(m_recordingPath);
+        }
+
+        /// <summary>
+        /// Ends the capture's session once the camera's tasks have run, and tags its file, if any.
+        /// </summary>
+        private void ReleaseSessionAfterTasks(string path)
+        {
+            Task.Run(async () =>
+            {
+                m_runner.WaitTasks();
+                SessionTracker.Instance.ReleaseSession();
+                if (path != null)
+                {
+                    await m_fileToucher.TouchLumiaCameraFileAsync(path);
+                }
+            });
         }
 
         private async void OnFrameCaptured(object sender, Lumia.CaptureFramework.Lenses.Photo.Frame frame)
         {
             byte[] data = await frame.DetachDataAsync();
-            File.WriteAllBytes(Path.Combine(KnownFolders.CameraRoll.Path, NewFileName(".jpg")), data);
+            string path = Path.Combine(KnownFolders.CameraRoll.Path, NewFileName(".jpg"));
+            File.WriteAllBytes(path, data);
+            await m_fileToucher.TouchLumiaCameraFileAsync(path);
         }
 
         /// <summary>
@@ -299,7 +379,13 @@ namespace Lumia.CameraApp.Pages
             }
             // The focus point is given as a fraction of the viewfinder.
             Point point = e.GetPosition(Viewfinder);
+            FocusIndicator.ShowAt(e.GetPosition(LayoutRoot));
             m_runner.Enqueue(m_tasks.CreateCameraFocusStartTask(m_camera, new Point(point.X / Viewfinder.ActualWidth, point.Y / Viewfinder.ActualHeight)));
+        }
+
+        private void OnRollButtonClick(object sender, RoutedEventArgs e)
+        {
+            Frame.Navigate(typeof(CameraRollPage));
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Lumia.CameraApp.Pages
 
         private IndicatorButton WhiteBalanceIndicator;
 
-        private IndicatorButton FocusIndicator;
+        private IndicatorButton FocusDistanceIndicator;
 
         private IndicatorButton IsoIndicator;
 
@@ -26,6 +26,12 @@ namespace Lumia.CameraApp.Pages
         private IndicatorButton ExposureCompensationIndicator;
 
         private IndicatorButton RichCaptureIndicator;
+
+        private FocusIndicator FocusIndicator;
+
+        private ViewfinderButton RollButton;
+
+        private EnsoUI Enso;
 
         private CurvedSlider Slider;
 
@@ -48,11 +54,14 @@ namespace Lumia.CameraApp.Pages
             this.Indicators = (StackPanel)this.FindName("Indicators");
             this.FlashIndicator = (IndicatorButton)this.FindName("FlashIndicator");
             this.WhiteBalanceIndicator = (IndicatorButton)this.FindName("WhiteBalanceIndicator");
-            this.FocusIndicator = (IndicatorButton)this.FindName("FocusIndicator");
+            this.FocusDistanceIndicator = (IndicatorButton)this.FindName("FocusDistanceIndicator");
             this.IsoIndicator = (IndicatorButton)this.FindName("IsoIndicator");
             this.ExposureTimeIndicator = (IndicatorButton)this.FindName("ExposureTimeIndicator");
             this.ExposureCompensationIndicator = (IndicatorButton)this.FindName("ExposureCompensationIndicator");
             this.RichCaptureIndicator = (IndicatorButton)this.FindName("RichCaptureIndicator");
+            this.FocusIndicator = (FocusIndicator)this.FindName("FocusIndicator");
+            this.RollButton = (ViewfinderButton)this.FindName("RollButton");
+            this.Enso = (EnsoUI)this.FindName("Enso");
             this.Slider = (CurvedSlider)this.FindName("Slider");
             this.CaptureButton = (CaptureButton)this.FindName("CaptureButton");
         }

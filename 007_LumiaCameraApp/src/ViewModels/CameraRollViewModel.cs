@@ -77,6 +77,7 @@ namespace Lumia.CameraApp.ViewModels
 		public CameraRollViewModel()
 		{
             m_imageProcessor = new ImageProcessor();
+            m_imageProcessor.ProcessingImagesListChangedEvent += ImageProcessor_ProcessingImagesListChangedEvent;
             MediaPortal = new Lumia.MediaPortal.ZMediaLib.MediaPortal();
             ContentList = new CameraRollItemList(MediaPortal, DeviceInfo.IsLowEndDevice, true);
 			AppInfoReader = new AppInfoReader();
@@ -201,9 +202,7 @@ namespace Lumia.CameraApp.ViewModels
         {
             bool exists = false;
             int count = await ContentList.CountAsync();
-            // Accepts index == count, which is one past the last item; GetAtAsync then decides
-            // what happens for that index.
-            if (index <= count)
+            if (index >= 0 && index < count)
             {
                 IMediaContentItem item = await ContentList.GetAtAsync(index);
                 // A direct cast, so an item that is not an ICameraRollItem throws instead of

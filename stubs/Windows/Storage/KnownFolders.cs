@@ -11,13 +11,18 @@ namespace Windows.Storage
         /// </summary>
         public static StorageFolder CameraRoll
         {
-            get
-            {
-                var root = Environment.GetEnvironmentVariable("PHONE_STORAGE");
-                var path = Path.GetFullPath(Path.Combine(string.IsNullOrEmpty(root) ? "phone-storage" : root, "Pictures", "Camera Roll"));
-                Directory.CreateDirectory(path);
-                return new StorageFolder(path);
-            }
+            get { return PhoneFolder(Path.Combine("Pictures", "Camera Roll")); }
+        }
+
+        /// <summary>
+        /// The phone's folder of that path under PHONE_STORAGE, made on first use.
+        /// </summary>
+        internal static StorageFolder PhoneFolder(string path)
+        {
+            var root = Environment.GetEnvironmentVariable("PHONE_STORAGE");
+            path = Path.GetFullPath(Path.Combine(string.IsNullOrEmpty(root) ? "phone-storage" : root, path));
+            Directory.CreateDirectory(path);
+            return new StorageFolder(path);
         }
     }
 }

@@ -59,6 +59,11 @@ namespace Windows.UI.Xaml.Host
         /// The phone's line: an incoming call (no argument) or its end ("end").
         /// </summary>
         public abstract string Call(string argument);
+
+        /// <summary>
+        /// The user leaves the app: it is told, then the loop stops.
+        /// </summary>
+        public abstract void Quit();
     }
 
     internal static class HeadlessHost
@@ -149,7 +154,7 @@ namespace Windows.UI.Xaml.Host
             switch (verb)
             {
                 case "quit":
-                    UiLoop.Current.Stop();
+                    s_platform.Quit();
                     return Task.FromResult("quit");
                 case "wait":
                     var waited = new TaskCompletionSource<string>();

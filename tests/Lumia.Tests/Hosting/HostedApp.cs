@@ -17,17 +17,35 @@ namespace Lumia.Tests.Hosting
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
 
         private readonly HeldInput m_input = new HeldInput();
+        private readonly StringWriter m_output = new StringWriter();
+        private readonly TextWriter m_printed;
         private readonly Thread m_thread;
 
         public HostedApp(Func<Application> create)
         {
-            m_thread = new Thread(() => Application.Run(p => create(), m_input, TextWriter.Null));
+            // The synchronized writer locks itself around each write.
+            m_printed = TextWriter.Synchronized(m_output);
+            m_thread = new Thread(() => Application.Run(p => create(), m_input, m_printed));
             m_thread.Start();
             while (UiLoop.Current.Thread != m_thread)
             {
                 Thread.Sleep(1);
             }
             OnUi(() => 0);
+        }
+
+        /// <summary>
+        /// All that the host has printed so far.
+        /// </summary>
+        public string Printed
+        {
+            get
+            {
+                lock (m_printed)
+                {
+                    return m_output.ToString();
+                }
+            }
         }
 
         /// <summary>

@@ -16,8 +16,19 @@ namespace Windows.UI.Xaml
         Nested,
     }
 
+    public delegate void SuspendingEventHandler(object sender, Windows.ApplicationModel.SuspendingEventArgs e);
+
     public partial class Application
     {
+        /// <summary>
+        /// Raised as the app is left, before it ends.
+        /// </summary>
+        public event SuspendingEventHandler Suspending;
+
+#pragma warning disable CS0067 // A left app is not come back to here.
+        public event EventHandler<object> Resuming;
+#pragma warning restore CS0067
+
         /// <summary>
         /// Runs the application headless: a window 480 x 800, the dispatcher loop on this thread, and
         /// the host's commands read from standard input.
@@ -46,6 +57,7 @@ namespace Windows.UI.Xaml
 
         public void Exit()
         {
+            Suspending?.Invoke(this, new Windows.ApplicationModel.SuspendingEventArgs());
             Host.UiLoop.Current.Stop();
         }
 
@@ -140,6 +152,13 @@ namespace Windows.ApplicationModel.Activation
 
 namespace Windows.ApplicationModel
 {
+    public sealed class SuspendingEventArgs
+    {
+        internal SuspendingEventArgs()
+        {
+        }
+    }
+
     public static class DesignMode
     {
         public static bool DesignModeEnabled

@@ -244,6 +244,11 @@ namespace Windows.UI.Xaml.Host
             HeadlessHost.RaiseRouted(target, "Holding", new HoldingRoutedEventArgs { WindowPoint = point, HoldingState = HoldingState.Started });
         }
 
+        public override void Quit()
+        {
+            Application.Current.Exit();
+        }
+
         public override string Key(string key)
         {
             switch (key)

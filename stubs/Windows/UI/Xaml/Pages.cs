@@ -13,6 +13,11 @@ namespace Windows.UI.Xaml.Controls
         public Frame Frame { get; internal set; }
 
         /// <summary>
+        /// Whether the frame keeps this page to show again, instead of making a new one.
+        /// </summary>
+        public NavigationCacheMode NavigationCacheMode { get; set; }
+
+        /// <summary>
         /// The bar at the bottom of the page, over its content.
         /// </summary>
         public AppBar BottomAppBar
@@ -57,10 +62,12 @@ namespace Windows.UI.Xaml.Controls
 
     /// <summary>
     /// Shows one page at a time; each navigation makes a new page, and going back makes the previous
-    /// page's type again with its parameter.
+    /// page's type again with its parameter, except for a page kept by its cache mode, which is
+    /// shown again.
     /// </summary>
     public class Frame : ContentControl
     {
+        private readonly Dictionary<Type, Page> m_cache = new Dictionary<Type, Page>();
         private PageStackEntry m_current;
 
         public IList<PageStackEntry> BackStack { get; } = new List<PageStackEntry>();
@@ -103,7 +110,15 @@ namespace Windows.UI.Xaml.Controls
             {
                 old.NavigatedFrom(e);
             }
-            var page = (Page)Activator.CreateInstance(e.SourcePageType);
+            Page page;
+            if (!m_cache.TryGetValue(e.SourcePageType, out page))
+            {
+                page = (Page)Activator.CreateInstance(e.SourcePageType);
+                if (page.NavigationCacheMode != NavigationCacheMode.Disabled)
+                {
+                    m_cache[e.SourcePageType] = page;
+                }
+            }
             page.Frame = this;
             m_current = new PageStackEntry(e.SourcePageType, e.Parameter);
             Content = page;
@@ -147,6 +162,13 @@ namespace Windows.UI.Xaml.Controls
 
 namespace Windows.UI.Xaml.Navigation
 {
+    public enum NavigationCacheMode
+    {
+        Disabled,
+        Required,
+        Enabled,
+    }
+
     public enum NavigationMode
     {
         New,

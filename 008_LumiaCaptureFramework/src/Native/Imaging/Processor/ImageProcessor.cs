@@ -19,7 +19,9 @@ namespace Lumia.CaptureFramework.Native.Imaging.Processor
     /// sequence. Loaded with a camera controller, it takes the frames of each sequence (it sets itself
     /// as the controller's frame consumer under the multishot id) and, once the last one is in, writes
     /// in the configuration's folder:
-    /// - the screen-size cover JPEG (FileNameLowResJpg), then raises ScreenSizeImageGeneratedEvent;
+    /// - the screen-size JPEG, then raises ScreenSizeImageGeneratedEvent: while the rest is made it is
+    ///   the temporary file (ScreenSizeJpegTempFileName, when given), reported as being processed, and
+    ///   at the end it becomes the cover (FileNameLowResJpg);
     /// - the full-resolution JPEG of the first frame (FileNameFullResJpg);
     /// - the archive of all frames as JPEGs (FileNameNar), unless the driver's rich capture mode is off;
     ///   its use case is the mode's, and for auto, low light when the first frame is dark.
@@ -57,17 +59,20 @@ namespace Lumia.CaptureFramework.Native.Imaging.Processor
         }
 
         /// <summary>
-        /// Starts reporting the captures being processed.
+        /// Starts reporting the captures being processed, first those being processed now.
         /// </summary>
         public void Load()
         {
+            string list;
             lock (s_loaded)
             {
                 if (!s_loaded.Contains(this))
                 {
                     s_loaded.Add(this);
                 }
+                list = string.Join(";", s_processing);
             }
+            ProcessingImagesListChangedEvent?.Invoke(list);
         }
 
         /// <summary>
@@ -144,11 +149,12 @@ namespace Lumia.CaptureFramework.Native.Imaging.Processor
             }
 
             string cover = FilePath(folder, configuration.FileNameLowResJpg);
+            string screenSize = FilePath(folder, configuration.ScreenSizeJpegTempFileName) ?? cover;
             if (cover != null)
             {
-                SetProcessing(cover, true);
-                File.WriteAllBytes(cover, images[0].FitInto(configuration.LowResImageSize).ToJpeg());
-                ScreenSizeImageGeneratedEvent?.Invoke(cover);
+                File.WriteAllBytes(screenSize, images[0].FitInto(configuration.LowResImageSize).ToJpeg());
+                SetProcessing(screenSize, true);
+                ScreenSizeImageGeneratedEvent?.Invoke(screenSize);
             }
 
             string highRes = FilePath(folder, configuration.FileNameFullResJpg);
@@ -171,7 +177,11 @@ namespace Lumia.CaptureFramework.Native.Imaging.Processor
 
             if (cover != null)
             {
-                SetProcessing(cover, false);
+                if (screenSize != cover)
+                {
+                    File.Move(screenSize, cover, true);
+                }
+                SetProcessing(screenSize, false);
             }
             SetAvailable(BUFFER_COUNT);
         }

@@ -1,0 +1,9 @@
+namespace Lumia.CameraApp.Models
+{
+    /// <summary>
+    /// A manual capture setting that is either automatic or a value the user chose.
+    /// </summary>
+    public class AutoValue
+    {
+    }
+}

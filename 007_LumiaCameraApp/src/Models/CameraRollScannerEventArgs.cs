@@ -1,0 +1,11 @@
+using System;
+
+namespace Lumia.CameraApp.Models
+{
+    /// <summary>
+    /// Tells that a scan of the camera roll has completed.
+    /// </summary>
+    public class CameraRollScannerEventArgs : EventArgs
+    {
+    }
+}
