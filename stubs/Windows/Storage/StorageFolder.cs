@@ -34,7 +34,7 @@ namespace Windows.Storage
         string Path { get; }
     }
 
-    public sealed class StorageFile : IStorageFile
+    public sealed partial class StorageFile : IStorageFile
     {
         internal StorageFile(string path)
         {
