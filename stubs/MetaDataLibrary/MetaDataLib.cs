@@ -1,4 +1,4 @@
-// Stand-in for the metadata library: keeps a JPEG's edit fields and points of interest in its XMP packet.
+// Stand-in for the metadata library: keeps a JPEG's edit fields and points of interest in its XMP packet and builds its EXIF block (camera model, size, orientation, date, GPS).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -7,24 +7,25 @@ using System.Linq;
 using System.Text;
 using System.Xml.Linq;
 using Lumia.Metadata;
+using Windows.Devices.Geolocation;
+using Windows.Storage.FileProperties;
 
 namespace MetaDataLibrary
 {
     /// <summary>
     /// A JPEG split into its metadata segments (EXIF), the edit fields and points of interest of its
     /// XMP packet, and the image's own segments (every other segment, the scan data and what follows it).
+    /// An EXIF block built with CreateBasicExif, SetGPSLocation or SetExifDateTimeTag is stored in place
+    /// of the EXIF segments.
     /// </summary>
     public class MetaDataLib
     {
         private const byte MARKER_START = 0xFF;
         private const byte SOI = 0xD8;
-        private const byte EOI = 0xD9;
-        private const byte SOS = 0xDA;
         private const byte APP1 = 0xE1;
         private const string XMP_PACKET_BEGIN = "<?xpacket begin=\"\uFEFF\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>";
         private const string XMP_PACKET_END = "<?xpacket end=\"w\"?>";
         private static readonly byte[] XmpHeader = Encoding.ASCII.GetBytes("http://ns.adobe.com/xap/1.0/\0");
-        private static readonly byte[] ExifHeader = Encoding.ASCII.GetBytes("Exif\0\0");
         private static readonly XNamespace X = "adobe:ns:meta/";
         private static readonly XNamespace Rdf = "http://www.w3.org/1999/02/22-rdf-syntax-ns#";
         private static readonly XNamespace Edit = "urn:photo-editor:edit-settings:1.0";
@@ -36,6 +37,7 @@ namespace MetaDataLibrary
         private Dictionary<string, string> m_fields = new Dictionary<string, string>();
         private Dictionary<string, string> m_imagingProperties = new Dictionary<string, string>();
         private Dictionary<string, StoredROI> m_regions = new Dictionary<string, StoredROI>();
+        private ExifBlock m_exif;
 
         public StoredROI CurrentROI { get { return GetRegion("CurrentROI"); } }
         public StoredROI OriginalROI { get { return GetRegion("OriginalROI"); } }
@@ -64,6 +66,75 @@ namespace MetaDataLibrary
         public void AddRedEyes(string value) { m_fields["RedEyes"] = value; }
 
         /// <summary>
+        /// Starts a new EXIF block in place of the loaded one: the camera's model (IFD0 Model), the
+        /// picture's width and height (Exif PixelXDimension and PixelYDimension) and its EXIF
+        /// orientation (1 to 8, IFD0 Orientation); an empty text or 0 leaves that tag out.
+        /// </summary>
+        public void CreateBasicExif(string cameraModel, int width, int height, int orientation)
+        {
+            if (width < 0 || height < 0)
+            {
+                throw new ArgumentOutOfRangeException(width < 0 ? nameof(width) : nameof(height), "A size is not negative.");
+            }
+            if (orientation < 0 || orientation > 8)
+            {
+                throw new ArgumentOutOfRangeException(nameof(orientation), orientation, "An EXIF orientation is 1 to 8.");
+            }
+            m_exif = new ExifBlock();
+            if (!string.IsNullOrEmpty(cameraModel))
+            {
+                m_exif.SetText(ExifBlock.ImageIfd, ExifBlock.ModelTag, cameraModel);
+            }
+            if (orientation > 0)
+            {
+                m_exif.SetNumber(ExifBlock.ImageIfd, ExifBlock.OrientationTag, ExifBlock.TypeShort, (uint)orientation);
+            }
+            if (width > 0)
+            {
+                m_exif.SetNumber(ExifBlock.ExifIfd, ExifBlock.PixelXDimensionTag, ExifBlock.TypeLong, (uint)width);
+            }
+            if (height > 0)
+            {
+                m_exif.SetNumber(ExifBlock.ExifIfd, ExifBlock.PixelYDimensionTag, ExifBlock.TypeLong, (uint)height);
+            }
+        }
+
+        /// <summary>
+        /// Sets the EXIF GPS latitude and longitude (degree, minute and second rationals with their
+        /// N/S and E/W references). A latitude past 90 degrees or a longitude past 180 throws.
+        /// </summary>
+        public void SetGPSLocation(BasicGeoposition position)
+        {
+            Exif.SetCoordinate(ExifBlock.GpsLatitudeTag, position.Latitude);
+            Exif.SetCoordinate(ExifBlock.GpsLongitudeTag, position.Longitude);
+        }
+
+        /// <summary>
+        /// Sets the EXIF DateTimeOriginal and DateTime to the time's clock fields ("yyyy:MM:dd HH:mm:ss").
+        /// </summary>
+        public void SetExifDateTimeTag(DateTime dateTime)
+        {
+            Exif.SetDate(ExifBlock.ExifIfd, ExifBlock.DateTimeOriginalTag, dateTime);
+            Exif.SetDate(ExifBlock.ImageIfd, ExifBlock.DateTimeTag, dateTime);
+        }
+
+        /// <summary>
+        /// The EXIF block being built: the one CreateBasicExif started, else the loaded JPEG's EXIF
+        /// (an empty block when it has none).
+        /// </summary>
+        private ExifBlock Exif
+        {
+            get
+            {
+                if (m_exif == null)
+                {
+                    m_exif = m_metadataSegments.Count > 0 ? ExifBlock.FromSegment(m_metadataSegments[0]) : new ExifBlock();
+                }
+                return m_exif;
+            }
+        }
+
+        /// <summary>
         /// Loads a JPEG with its metadata. Data that is no JPEG, a segment running past the end or
         /// an XMP packet that is no XML throws, and leaves what was loaded before unchanged.
         /// </summary>
@@ -75,13 +146,13 @@ namespace MetaDataLibrary
             var imagingProperties = new Dictionary<string, string>();
             var regions = new Dictionary<string, StoredROI>();
             var pois = new List<PointOfInterest>();
-            foreach (var segment in Split(jpeg))
+            foreach (var segment in ExifBlock.SplitJpeg(jpeg))
             {
                 if (HasHeader(segment, XmpHeader))
                 {
                     ReadXmp(segment, fields, regions, pois, imagingProperties);
                 }
-                else if (HasHeader(segment, ExifHeader))
+                else if (ExifBlock.IsExifSegment(segment))
                 {
                     metadata.Add(segment);
                 }
@@ -91,6 +162,7 @@ namespace MetaDataLibrary
                 }
             }
             m_metadataSegments = metadata;
+            m_exif = null;
             m_imageSegments = image;
             m_fields = fields;
             m_imagingProperties = imagingProperties;
@@ -112,16 +184,16 @@ namespace MetaDataLibrary
 
         /// <summary>
         /// Takes the pixels of another JPEG (its segments other than EXIF and XMP, and its scan
-        /// data); the loaded fields, points of interest and metadata segments are kept.
+        /// data); the loaded fields, points of interest, metadata segments and EXIF block are kept.
         /// </summary>
         public void LoadNewImageData(byte[] jpeg)
         {
-            m_imageSegments = Split(jpeg).Where(segment => !HasHeader(segment, XmpHeader) && !HasHeader(segment, ExifHeader)).ToList();
+            m_imageSegments = ExifBlock.SplitJpeg(jpeg).Where(segment => !HasHeader(segment, XmpHeader) && !ExifBlock.IsExifSegment(segment)).ToList();
         }
 
         /// <summary>
-        /// Writes the JPEG: SOI, the kept metadata segments, the XMP packet with the fields, then the
-        /// image's own segments. With storeEditSettings false the edit fields (regions, points of
+        /// Writes the JPEG: SOI, the EXIF block being built (or else the kept metadata segments), the
+        /// XMP packet with the fields, then the image's own segments. With storeEditSettings false the edit fields (regions, points of
         /// interest, version and setting strings) are left out and only the other metadata is kept,
         /// so a copy whose edits are burnt into its pixels does not carry them again: a reframed
         /// region of interest would frame the reframed pixels a second time. Returns true once written.
@@ -130,7 +202,7 @@ namespace MetaDataLibrary
         {
             target.WriteByte(MARKER_START);
             target.WriteByte(SOI);
-            foreach (var segment in m_metadataSegments)
+            foreach (var segment in m_exif != null ? new List<byte[]> { m_exif.ToSegment() } : m_metadataSegments)
             {
                 target.Write(segment, 0, segment.Length);
             }
@@ -171,37 +243,6 @@ namespace MetaDataLibrary
         {
             StoredROI value;
             return m_regions.TryGetValue(name, out value) ? value : null;
-        }
-
-        /// <summary>
-        /// The segments after the SOI, each with its marker; the last one runs from the SOS (or EOI)
-        /// to the end of the data.
-        /// </summary>
-        private static List<byte[]> Split(byte[] jpeg)
-        {
-            if (jpeg.Length < 2 || jpeg[0] != MARKER_START || jpeg[1] != SOI)
-            {
-                throw new InvalidDataException("No JPEG data.");
-            }
-            var segments = new List<byte[]>();
-            int index = 2;
-            while (index < jpeg.Length)
-            {
-                if (index + 3 >= jpeg.Length || jpeg[index] != MARKER_START)
-                {
-                    throw new InvalidDataException("No JPEG marker at " + index + ".");
-                }
-                int length = jpeg[index + 1] == SOS || jpeg[index + 1] == EOI
-                    ? jpeg.Length - index
-                    : 2 + (jpeg[index + 2] << 8 | jpeg[index + 3]);
-                if (index + length > jpeg.Length)
-                {
-                    throw new InvalidDataException("The JPEG segment at " + index + " runs past the end.");
-                }
-                segments.Add(jpeg.Skip(index).Take(length).ToArray());
-                index += length;
-            }
-            return segments;
         }
 
         private static bool HasHeader(byte[] segment, byte[] header)
