@@ -152,7 +152,7 @@ namespace Lumia.MomentEditor.Common
                     bestFrame.LivingImageThumbnail != null &&
                     bestFrame.LivingImageThumbnail.Length > 0)
                 {
-                    var saveSucceeded = false;
+                    var saveFailed = false;
                     try
                     {
                         // Store Living Image video.
@@ -175,14 +175,13 @@ namespace Lumia.MomentEditor.Common
                     }
                     catch
                     {
-                        // This flag is set only when one of the two writes throws. Both paths are
-                        // then deleted so that no single video or thumbnail is left without the
-                        // other.
-                        saveSucceeded = true;
+                        // Both paths are then deleted so that no single video or thumbnail is
+                        // left without the other.
+                        saveFailed = true;
                         // failed - fall through to end where LI files potentially already written get deleted
                     }
 
-                    if (saveSucceeded)
+                    if (saveFailed)
                     {
                         await TryDeleteFileAsync(livingImagePath);
                         await TryDeleteFileAsync(livingImageThumbnailPath);

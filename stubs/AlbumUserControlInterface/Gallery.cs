@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices.WindowsRuntime;
 using System.Threading.Tasks;
+using Windows.Foundation;
 using Windows.Storage.Streams;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
@@ -13,7 +14,8 @@ namespace AlbumUserControlInterface
 {
     /// <summary>
     /// Shows the selected item of its list: the preview picture, then the full one, with the item's
-    /// caption and where it stands in the list. A horizontal swipe moves to the next item (finger to
+    /// caption and where it stands in the list; an item with a playable source then starts playing it,
+    /// from the image at the start of its timeline. A horizontal swipe moves to the next item (finger to
     /// the left) or the previous one (to the right); the last index is the newest item, and with no
     /// index set the gallery opens at it.
     /// </summary>
@@ -38,6 +40,7 @@ namespace AlbumUserControlInterface
         /// moves on is dropped.
         /// </summary>
         private IMediaContentItem m_item;
+        private IMediaContentPlayableSource m_playable;
         private int m_count;
         private int m_showing;
 
@@ -129,6 +132,17 @@ namespace AlbumUserControlInterface
             {
                 await ShowSourceAsync(item.GetSource(), showing);
             }
+            IMediaContentPlayableSource playable = showing == m_showing ? item.GetMediaContentPlayableSource() : null;
+            if (playable != null)
+            {
+                // A playable item starts playing: its image at the start of its timeline shows.
+                m_playable = playable;
+                IBuffer image = await playable.getImageAsync((uint)playable.getStateAt(0).ImageId, new Size(ActualWidth, ActualHeight));
+                if (showing == m_showing && await ShowPictureAsync(image, showing))
+                {
+                    m_status.Text += ", playing " + playable.getImageCount() + " images in " + playable.getLength();
+                }
+            }
         }
 
         /// <summary>
@@ -143,14 +157,8 @@ namespace AlbumUserControlInterface
                 var streamAsync = source != null && data == null && showing == m_showing ? source.GetRandomAccessStreamAsync() : null;
                 using (IRandomAccessStream stream = data != null ? new MemoryStream(data.ToArray()).AsRandomAccessStream() : streamAsync != null ? await streamAsync : null)
                 {
-                    var bitmap = new BitmapImage();
-                    if (stream != null && showing == m_showing)
+                    if (await ShowPictureAsync(stream, showing))
                     {
-                        await bitmap.SetSourceAsync(stream);
-                    }
-                    if (bitmap.PixelWidth > 0 && showing == m_showing)
-                    {
-                        m_image.Source = bitmap;
                         ShowStatus(source.Uri);
                     }
                 }
@@ -159,6 +167,29 @@ namespace AlbumUserControlInterface
             {
                 // A source that fails to give its picture is passed over, as one that gives none.
             }
+        }
+
+        private Task<bool> ShowPictureAsync(IBuffer data, int showing)
+        {
+            return ShowPictureAsync(data != null ? new MemoryStream(data.ToArray()).AsRandomAccessStream() : null, showing);
+        }
+
+        /// <summary>
+        /// Shows the stream's picture; false when it holds none, or another item is shown by now.
+        /// </summary>
+        private async Task<bool> ShowPictureAsync(IRandomAccessStream stream, int showing)
+        {
+            var bitmap = new BitmapImage();
+            if (stream != null && showing == m_showing)
+            {
+                await bitmap.SetSourceAsync(stream);
+            }
+            if (bitmap.PixelWidth > 0 && showing == m_showing)
+            {
+                m_image.Source = bitmap;
+                return true;
+            }
+            return false;
         }
 
         /// <summary>
@@ -175,6 +206,11 @@ namespace AlbumUserControlInterface
         private void Leave()
         {
             m_showing++;
+            if (m_playable != null)
+            {
+                m_playable.releaseResources();
+                m_playable = null;
+            }
             if (m_item != null)
             {
                 m_item.DisposeSources();

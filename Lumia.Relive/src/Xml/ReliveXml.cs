@@ -93,6 +93,28 @@ namespace Lumia.Relive.Xml
             return sequence;
         }
 
+        /// <summary>
+        /// Writes a relive sequence as its XML (see the format above), which <see cref="Read"/>
+        /// reads back.
+        /// </summary>
+        public static byte[] Write(ReliveSequence sequence)
+        {
+            var root = new XElement(RootElement,
+                new XAttribute(TimelineTypeAttribute, sequence.m_timelineType.ToString()),
+                sequence.m_scenes.Select(scene => new XElement(SceneElement,
+                    new XAttribute(DurationAttribute, scene.m_duration.ToString(CultureInfo.InvariantCulture)),
+                    new XElement(BackgroundImageElement, new XAttribute(IdAttribute, scene.m_backgroundImage.m_id)),
+                    new XElement(ImageElement, new XAttribute(IdAttribute, scene.m_image.m_id),
+                        scene.m_image.m_transition == null ? null : new XElement(TransitionElement,
+                            new XAttribute(OpacityFromAttribute, scene.m_image.m_transition.m_opacityFrom.ToString("R", CultureInfo.InvariantCulture)),
+                            new XAttribute(OpacityToAttribute, scene.m_image.m_transition.m_opacityTo.ToString("R", CultureInfo.InvariantCulture)))))));
+            using (var stream = new MemoryStream())
+            {
+                new XDocument(root).Save(stream);
+                return stream.ToArray();
+            }
+        }
+
         private static Scene ReadScene(XElement element)
         {
             uint duration;

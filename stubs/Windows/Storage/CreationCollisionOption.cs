@@ -11,5 +11,12 @@ namespace Windows.Storage
     public enum FileAccessMode
     {
         Read,
+        ReadWrite,
+    }
+
+    public enum StorageDeleteOption
+    {
+        Default,
+        PermanentDelete,
     }
 }

@@ -23,6 +23,45 @@ namespace Windows.Storage
         {
             return Task.Run(() => (IReadOnlyList<StorageFile>)Directory.GetFiles(Path).Select(file => new StorageFile(file)).ToList()).AsAsyncOperation();
         }
+
+        /// <summary>
+        /// The folder must exist; a missing one fails the operation with DirectoryNotFoundException.
+        /// </summary>
+        public static IAsyncOperation<StorageFolder> GetFolderFromPathAsync(string path)
+        {
+            return Task.Run(() =>
+            {
+                if (!Directory.Exists(path))
+                {
+                    throw new DirectoryNotFoundException("No such folder: " + path);
+                }
+                return new StorageFolder(global::System.IO.Path.GetFullPath(path));
+            }).AsAsyncOperation();
+        }
+
+        /// <summary>
+        /// Makes an empty file of that name in the folder. Where a file has the name already, it is
+        /// emptied (ReplaceExisting), opened as it is (OpenIfExists), or the new file gets the
+        /// name with " (2)", " (3)" … before its extension (GenerateUniqueName).
+        /// </summary>
+        public IAsyncOperation<StorageFile> CreateFileAsync(string desiredName, CreationCollisionOption options)
+        {
+            return Task.Run(() =>
+            {
+                string path = global::System.IO.Path.Combine(Path, desiredName);
+                string name = global::System.IO.Path.GetFileNameWithoutExtension(desiredName);
+                string extension = global::System.IO.Path.GetExtension(desiredName);
+                for (int number = 2; options == CreationCollisionOption.GenerateUniqueName && File.Exists(path); number++)
+                {
+                    path = global::System.IO.Path.Combine(Path, name + " (" + number + ")" + extension);
+                }
+                if (options != CreationCollisionOption.OpenIfExists || !File.Exists(path))
+                {
+                    File.WriteAllBytes(path, new byte[0]);
+                }
+                return new StorageFile(path);
+            }).AsAsyncOperation();
+        }
     }
 
     public interface IStorageItem
@@ -82,11 +121,16 @@ namespace Windows.Storage
         }
 
         /// <summary>
-        /// Opens the file for reading, as OpenReadAsync does.
+        /// Opens the file for reading, as OpenReadAsync does, or for reading and writing from its
+        /// start.
         /// </summary>
         public IAsyncOperation<IRandomAccessStream> OpenAsync(FileAccessMode accessMode)
         {
-            return OpenReadAsync();
+            if (accessMode == FileAccessMode.Read)
+            {
+                return OpenReadAsync();
+            }
+            return Task.Run(() => (IRandomAccessStream)new StreamRandomAccessStream(new FileStream(Path, FileMode.Open, FileAccess.ReadWrite))).AsAsyncOperation();
         }
 
         public IAsyncOperation<BasicProperties> GetBasicPropertiesAsync()
@@ -97,6 +141,14 @@ namespace Windows.Storage
         public IAsyncAction DeleteAsync()
         {
             return Task.Run(() => File.Delete(Path)).AsAsyncAction();
+        }
+
+        /// <summary>
+        /// There is no recycle bin here: either way the file is gone.
+        /// </summary>
+        public IAsyncAction DeleteAsync(StorageDeleteOption option)
+        {
+            return DeleteAsync();
         }
 
         /// <summary>

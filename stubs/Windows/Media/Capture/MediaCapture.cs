@@ -209,6 +209,19 @@ namespace Windows.Media.Capture
             return Task.FromResult(result).AsAsyncOperation();
         }
 
+        /// <summary>
+        /// A captured frame is read only.
+        /// </summary>
+        public IAsyncOperation<uint> WriteAsync(IBuffer buffer)
+        {
+            throw new NotSupportedException("A captured frame is read only.");
+        }
+
+        public IAsyncOperation<bool> FlushAsync()
+        {
+            return Task.FromResult(true).AsAsyncOperation();
+        }
+
         public void Dispose()
         {
         }

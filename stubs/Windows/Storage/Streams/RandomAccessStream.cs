@@ -29,6 +29,13 @@ namespace Windows.Storage.Streams
         /// end of the stream; the operation gives the buffer, its Length set to the bytes read.
         /// </summary>
         IAsyncOperation<IBuffer> ReadAsync(IBuffer buffer, uint count, InputStreamOptions options);
+
+        /// <summary>
+        /// Writes the buffer's bytes at the current position; the operation gives how many.
+        /// </summary>
+        IAsyncOperation<uint> WriteAsync(IBuffer buffer);
+
+        IAsyncOperation<bool> FlushAsync();
     }
 
     /// <summary>
@@ -71,6 +78,16 @@ namespace Windows.Storage.Streams
         public IAsyncOperation<IBuffer> ReadAsync(IBuffer buffer, uint count, InputStreamOptions options)
         {
             return Task.FromResult(StreamRandomAccessStream.Read(m_data, buffer, count)).AsAsyncOperation();
+        }
+
+        public IAsyncOperation<uint> WriteAsync(IBuffer buffer)
+        {
+            return StreamRandomAccessStream.Write(m_data, buffer);
+        }
+
+        public IAsyncOperation<bool> FlushAsync()
+        {
+            return Task.FromResult(true).AsAsyncOperation();
         }
 
         internal Stream Stream
@@ -125,6 +142,30 @@ namespace Windows.Storage.Streams
         public IAsyncOperation<IBuffer> ReadAsync(IBuffer buffer, uint count, InputStreamOptions options)
         {
             return Task.Run(() => Read(m_stream, buffer, count)).AsAsyncOperation();
+        }
+
+        public IAsyncOperation<uint> WriteAsync(IBuffer buffer)
+        {
+            return Write(m_stream, buffer);
+        }
+
+        public IAsyncOperation<bool> FlushAsync()
+        {
+            return Task.Run(() =>
+            {
+                m_stream.Flush();
+                return true;
+            }).AsAsyncOperation();
+        }
+
+        internal static IAsyncOperation<uint> Write(Stream stream, IBuffer buffer)
+        {
+            byte[] data = buffer.ToArray();
+            return Task.Run(() =>
+            {
+                stream.Write(data, 0, data.Length);
+                return (uint)data.Length;
+            }).AsAsyncOperation();
         }
 
         internal Stream Stream
