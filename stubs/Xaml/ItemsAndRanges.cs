@@ -47,7 +47,12 @@ namespace Windows.UI.Xaml.Controls
             ManipulationDelta += (sender, e) =>
             {
                 double length = Orientation == Orientation.Horizontal ? ActualWidth : ActualHeight;
-                double along = Orientation == Orientation.Horizontal ? e.Delta.Translation.X : -e.Delta.Translation.Y;
+#if SILVERLIGHT
+                var translation = e.DeltaManipulation.Translation;
+#else
+                var translation = e.Delta.Translation;
+#endif
+                double along = Orientation == Orientation.Horizontal ? translation.X : -translation.Y;
                 if (length > 0)
                 {
                     Value += along / length * (Maximum - Minimum);
@@ -104,6 +109,7 @@ namespace Windows.UI.Xaml.Controls.Primitives
         }
     }
 
+#if !SILVERLIGHT
     public delegate void RangeBaseValueChangedEventHandler(object sender, RangeBaseValueChangedEventArgs e);
 
     public sealed class RangeBaseValueChangedEventArgs : RoutedEventArgs
@@ -118,6 +124,7 @@ namespace Windows.UI.Xaml.Controls.Primitives
 
         public double NewValue { get; }
     }
+#endif
 
     /// <summary>
     /// A value kept within its minimum and maximum.
@@ -130,7 +137,11 @@ namespace Windows.UI.Xaml.Controls.Primitives
 
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(double), typeof(RangeBase), new PropertyMetadata(0.0));
 
+#if SILVERLIGHT
+        public event RoutedPropertyChangedEventHandler<double> ValueChanged;
+#else
         public event RangeBaseValueChangedEventHandler ValueChanged;
+#endif
 
         public double Minimum
         {
@@ -162,7 +173,11 @@ namespace Windows.UI.Xaml.Controls.Primitives
             base.OnValueChanged(dp, oldValue, newValue);
             if (dp == ValueProperty)
             {
+#if SILVERLIGHT
+                ValueChanged?.Invoke(this, new RoutedPropertyChangedEventArgs<double>((double)oldValue, (double)newValue));
+#else
                 ValueChanged?.Invoke(this, new RangeBaseValueChangedEventArgs(this, (double)oldValue, (double)newValue));
+#endif
             }
             else if (clamped != Value)
             {

@@ -80,6 +80,29 @@ namespace Windows.UI.Xaml.Media
         /// The affine matrix of the transform for an element of the given size and origin.
         /// </summary>
         internal abstract Host.Matrix2D GetMatrix(Size size, Point origin);
+
+        public Point Transform(Point point)
+        {
+            return GetMatrix(new Size(), new Point()).Apply(point);
+        }
+    }
+
+    /// <summary>
+    /// A fixed transform, such as from one element's coordinates to another's.
+    /// </summary>
+    internal sealed class MatrixTransform : GeneralTransform
+    {
+        private readonly Host.Matrix2D m_matrix;
+
+        public MatrixTransform(Host.Matrix2D matrix)
+        {
+            m_matrix = matrix;
+        }
+
+        internal override Host.Matrix2D GetMatrix(Size size, Point origin)
+        {
+            return m_matrix;
+        }
     }
 
     public abstract class Transform : GeneralTransform

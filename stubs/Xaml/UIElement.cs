@@ -170,6 +170,15 @@ namespace Windows.UI.Xaml
         {
         }
 
+        /// <summary>
+        /// From this element's coordinates to the other's, or to the window's for null.
+        /// </summary>
+        public Media.GeneralTransform TransformToVisual(UIElement visual)
+        {
+            var toWindow = Host.Layout.WorldOf(this);
+            return new Media.MatrixTransform(visual != null ? toWindow.Then(Host.Layout.WorldOf(visual).Inverse()) : toWindow);
+        }
+
         protected virtual Automation.Peers.AutomationPeer OnCreateAutomationPeer()
         {
             return null;

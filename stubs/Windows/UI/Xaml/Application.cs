@@ -104,42 +104,6 @@ namespace Windows.UI.Xaml
         {
         }
     }
-
-    public class DispatcherTimer
-    {
-        private object m_timer;
-
-        public event EventHandler<object> Tick;
-
-        public TimeSpan Interval { get; set; }
-
-        public bool IsEnabled
-        {
-            get { return m_timer != null; }
-        }
-
-        public void Start()
-        {
-            Stop();
-            m_timer = Host.UiLoop.Current.AddTimer((long)Interval.TotalMilliseconds, OnTick);
-        }
-
-        public void Stop()
-        {
-            if (m_timer != null)
-            {
-                Host.UiLoop.Current.RemoveTimer(m_timer);
-                m_timer = null;
-            }
-        }
-
-        private void OnTick()
-        {
-            // The timer repeats until stopped.
-            m_timer = Host.UiLoop.Current.AddTimer((long)Interval.TotalMilliseconds, OnTick);
-            Tick?.Invoke(this, null);
-        }
-    }
 }
 
 namespace Windows.ApplicationModel.Activation

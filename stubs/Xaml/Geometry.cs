@@ -1,8 +1,12 @@
-// Stand-in for the Windows Runtime geometry structs (Windows.Foundation).
+// Stand-in for the geometry structs, shared by the Windows Runtime (Windows.Foundation) and the Silverlight (System.Windows) stand-ins.
 using System;
 using System.Globalization;
 
+#if SILVERLIGHT
+namespace System.Windows
+#else
 namespace Windows.Foundation
+#endif
 {
     public struct Point
     {
