@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using DrawingSurface = System.Windows.Controls.DrawingSurface;
+using Bitmap = Lumia.Imaging.Bitmap;
 using IBuffer = Windows.Storage.Streams.IBuffer;
 using Point = Windows.Foundation.Point;
 
@@ -453,6 +454,19 @@ namespace Lumia.ImageViewer
         {
             // Unlike the property setters, this calls the renderer directly on the calling thread.
             _d3DInterop.SetImageNow(width, height, buffer, layer);
+        }
+
+        public void SetBitmapNow(Bitmap bitmap)
+        {
+            SetBitmapNow(bitmap, Layer.DefaultLayer);
+        }
+
+        /// <summary>
+        /// Uploads the bitmap's pixels as the layer's image, as SetImageNow does.
+        /// </summary>
+        public void SetBitmapNow(Bitmap bitmap, Layer layer)
+        {
+            SetImageNow((int)bitmap.Dimensions.Width, (int)bitmap.Dimensions.Height, bitmap.Buffers[0].Buffer, layer);
         }
 
         public void SetScreenDimension(int width, int height)

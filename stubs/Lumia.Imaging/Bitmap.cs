@@ -37,6 +37,19 @@ namespace Lumia.Imaging
 
         internal Size Size { get; }
 
+        public Size Dimensions
+        {
+            get { return Size; }
+        }
+
+        /// <summary>
+        /// The pixel buffer, one plane: rows of the scanline size.
+        /// </summary>
+        public PlaneBuffer[] Buffers
+        {
+            get { return new[] { new PlaneBuffer(m_pixels) }; }
+        }
+
         internal ColorMode ColorMode { get; }
 
         internal int Width
@@ -84,6 +97,19 @@ namespace Lumia.Imaging
             }
             bytes.CopyTo(m_pixels);
         }
+    }
+
+    /// <summary>
+    /// A plane of a bitmap's pixels.
+    /// </summary>
+    public sealed class PlaneBuffer
+    {
+        internal PlaneBuffer(IBuffer buffer)
+        {
+            Buffer = buffer;
+        }
+
+        public IBuffer Buffer { get; }
     }
 
     /// <summary>

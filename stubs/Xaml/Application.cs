@@ -35,7 +35,12 @@ namespace Windows.UI.Xaml
 
         public static void LoadComponent(object component, Uri resourceLocator)
         {
+#if SILVERLIGHT
+            // Host names the application's host here.
+            global::System.Windows.Host.XamlLoader.LoadComponent(component, resourceLocator);
+#else
             Host.XamlLoader.LoadComponent(component, resourceLocator);
+#endif
         }
     }
 }

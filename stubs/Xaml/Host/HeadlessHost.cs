@@ -45,15 +45,17 @@ namespace Windows.UI.Xaml.Host
         public abstract string Key(string key);
 
         /// <summary>
-        /// The dialog open over the page, as one line, or null when none is.
+        /// What shows over the page besides its elements (an open dialog, the page's application
+        /// bar), as lines, or null when nothing does.
         /// </summary>
-        public abstract string Dialog { get; }
+        public abstract string Overlay { get; }
 
         /// <summary>
-        /// Picks the command of the open dialog that has the label; what it did, or null when no
-        /// dialog is open.
+        /// A tap on what shows over the page, by its text: the command of the open dialog with that
+        /// label, or an application bar item; what it did, or null when nothing of that text
+        /// shows.
         /// </summary>
-        public abstract string PickDialogCommand(string label);
+        public abstract string TapText(string text);
 
         /// <summary>
         /// The phone's line: an incoming call (no argument) or its end ("end").
@@ -64,6 +66,22 @@ namespace Windows.UI.Xaml.Host
         /// The user leaves the app: it is told, then the loop stops.
         /// </summary>
         public abstract void Quit();
+
+        /// <summary>
+        /// The open photo chooser picks the file, or is cancelled for null; what it did.
+        /// </summary>
+        public virtual string Pick(string path)
+        {
+            return "there is no photo chooser here";
+        }
+
+        /// <summary>
+        /// What a renderer draws on the element, for show; null for most elements.
+        /// </summary>
+        public virtual string Drawn(FrameworkElement element)
+        {
+            return null;
+        }
     }
 
     internal static class HeadlessHost
@@ -166,9 +184,11 @@ namespace Windows.UI.Xaml.Host
                     return Task.FromResult(s_platform.Key(words[1]));
                 case "call":
                     return Task.FromResult(s_platform.Call(words.Length > 1 ? string.Join(" ", words.Skip(1)) : null));
+                case "pick":
+                    return Task.FromResult(s_platform.Pick(words.Length > 1 ? string.Join(" ", words.Skip(1)) : null));
                 case "tap":
                     // An open dialog takes the taps: they pick its commands by their labels.
-                    string picked = words.Length > 1 ? s_platform.PickDialogCommand(string.Join(" ", words.Skip(1))) : null;
+                    string picked = words.Length > 1 ? s_platform.TapText(string.Join(" ", words.Skip(1))) : null;
                     if (picked != null)
                     {
                         return Task.FromResult(picked);
@@ -320,10 +340,10 @@ namespace Windows.UI.Xaml.Host
                     ShowNamed(child, 1, lines);
                 }
             }
-            string dialog = s_platform.Dialog;
-            if (dialog != null)
+            string overlay = s_platform.Overlay;
+            if (overlay != null)
             {
-                lines.Add(dialog);
+                lines.Add(overlay);
             }
             return string.Join(Environment.NewLine, lines);
         }
@@ -342,6 +362,11 @@ namespace Windows.UI.Xaml.Host
                     {
                         line += " " + property.ToLowerInvariant() + "=\"" + Convert.ToString(value, CultureInfo.InvariantCulture) + "\"";
                     }
+                }
+                string drawn = s_platform.Drawn(fe);
+                if (drawn != null)
+                {
+                    line += " drawing " + drawn;
                 }
                 if (fe.Visibility == Visibility.Collapsed)
                 {

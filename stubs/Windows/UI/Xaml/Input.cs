@@ -275,12 +275,12 @@ namespace Windows.UI.Xaml.Host
             return "unknown key " + key;
         }
 
-        public override string Dialog
+        public override string Overlay
         {
             get { return Popups.MessageDialog.DescribeOpen(); }
         }
 
-        public override string PickDialogCommand(string label)
+        public override string TapText(string label)
         {
             return Popups.MessageDialog.Pick(label);
         }
