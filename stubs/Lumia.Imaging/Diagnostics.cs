@@ -44,8 +44,8 @@ namespace Lumia.Imaging
         private static async Task<DiagnosticsReport> ProbeAsync(IImageProvider provider)
         {
             var watch = Stopwatch.StartNew();
-            Size size = await Rendering.GetSizeAsync(provider);
-            await Rendering.RenderAsync(provider, size);
+            Size size = await Rendering.GetSizeAsync(provider).ConfigureAwait(false);
+            await Rendering.RenderAsync(provider, size).ConfigureAwait(false);
             var report = new DiagnosticsReport();
             report.Properties["ImageSize"] = size;
             report.Properties["RenderMilliseconds"] = watch.Elapsed.TotalMilliseconds;

@@ -1,6 +1,7 @@
-// Stand-in for the imaging library's effects (Lumia.Imaging): an animation frame, and the effect that applies filters.
+// Stand-in for the imaging library's effects (Lumia.Imaging): an animation frame, the effect that applies filters, and the caching effect.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using Windows.Foundation;
 
@@ -51,18 +52,28 @@ namespace Lumia.Imaging
     /// <summary>
     /// Renders its source at the source's size, then applies its filters to the image one after
     /// the other: each filter's Apply replaces <see cref="Image"/>, perhaps by one of another size.
-    /// The result is scaled to the bitmap.
+    /// The result is scaled to the bitmap. Renderings of one effect run one at a time.
     /// </summary>
-    public sealed class FilterEffect : IFilterEffect, IImageProvider, IDisposable
+    public sealed class FilterEffect : IFilterEffect, IDisposable
     {
-        private IImageProvider m_source;
+        private readonly SemaphoreSlim m_rendering = new SemaphoreSlim(1);
 
-        public FilterEffect(IImageProvider source)
+        public FilterEffect()
         {
-            m_source = source;
             Filters = new IFilter[0];
         }
 
+        public FilterEffect(IImageProvider source)
+            : this()
+        {
+            Source = source;
+        }
+
+        public IImageProvider Source { get; set; }
+
+        /// <summary>
+        /// Enumerated afresh at each rendering; null applies none.
+        /// </summary>
         public IEnumerable<IFilter> Filters { get; set; }
 
         /// <summary>
@@ -72,7 +83,7 @@ namespace Lumia.Imaging
 
         public IAsyncAction PreloadAsync()
         {
-            return m_source.PreloadAsync();
+            return Source.PreloadAsync();
         }
 
         public IAsyncOperation<Bitmap> GetBitmapAsync(Bitmap bitmap, OutputOption outputOption)
@@ -90,19 +101,27 @@ namespace Lumia.Imaging
 
         public bool Lock(RenderRequest renderRequest)
         {
-            return m_source.Lock(renderRequest);
+            return Source.Lock(renderRequest);
         }
 
+        /// <summary>
+        /// May be called more than once.
+        /// </summary>
         public void Dispose()
         {
-            m_source = null;
+            Source = null;
             Image = null;
+        }
+
+        private IEnumerable<IFilter> CurrentFilters()
+        {
+            return Filters ?? new IFilter[0];
         }
 
         private async Task<ImageProviderInfo> GetInfoCoreAsync()
         {
-            Size size = await Rendering.GetSizeAsync(m_source);
-            foreach (IFilter filter in Filters)
+            Size size = await Rendering.GetSizeAsync(Source).ConfigureAwait(false);
+            foreach (IFilter filter in CurrentFilters())
             {
                 var resizing = filter as IResizingFilter;
                 if (resizing != null)
@@ -115,16 +134,128 @@ namespace Lumia.Imaging
 
         private async Task<Bitmap> GetBitmapCoreAsync(Bitmap bitmap)
         {
-            var request = new RenderRequest();
-            m_source.Lock(request);
-            Image = await Rendering.RenderAsync(m_source, await Rendering.GetSizeAsync(m_source));
-            foreach (IFilter filter in Filters)
+            IImageProvider source = Source;
+            await m_rendering.WaitAsync().ConfigureAwait(false);
+            try
             {
-                await Rendering.RunAsync(filter.PrepareAsync());
-                filter.Lock(request);
-                filter.Apply(this);
+                var request = new RenderRequest();
+                source.Lock(request);
+                Image = await Rendering.RenderAsync(source).ConfigureAwait(false);
+                foreach (IFilter filter in CurrentFilters())
+                {
+                    await Rendering.RunAsync(filter.PrepareAsync()).ConfigureAwait(false);
+                    filter.Lock(request);
+                    filter.Apply(this);
+                }
+                bitmap.WritePixels(Image);
+                Image = null;
+                return bitmap;
             }
-            bitmap.WritePixels(Image);
+            finally
+            {
+                m_rendering.Release();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Renders its source once, at the source's size, and gives those pixels, scaled to each
+    /// bitmap, until it is invalidated or given another source.
+    /// </summary>
+    public sealed class CachingEffect : IImageProvider, IImageConsumer, IDisposable
+    {
+        private readonly object m_lock = new object();
+        private IImageProvider m_source;
+        private Task<BgraImage> m_cache;
+
+        public CachingEffect()
+        {
+        }
+
+        public CachingEffect(IImageProvider source)
+        {
+            m_source = source;
+        }
+
+        public IImageProvider Source
+        {
+            get
+            {
+                return m_source;
+            }
+            set
+            {
+                lock (m_lock)
+                {
+                    m_source = value;
+                    m_cache = null;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The next rendering renders the source again.
+        /// </summary>
+        public void Invalidate()
+        {
+            lock (m_lock)
+            {
+                m_cache = null;
+            }
+        }
+
+        public IAsyncAction PreloadAsync()
+        {
+            return m_source.PreloadAsync();
+        }
+
+        public IAsyncOperation<Bitmap> GetBitmapAsync(Bitmap bitmap, OutputOption outputOption)
+        {
+            return GetBitmapCoreAsync(bitmap).AsAsyncOperation();
+        }
+
+        /// <summary>
+        /// The cached image's size once there is one, else the source's.
+        /// </summary>
+        public IAsyncOperation<ImageProviderInfo> GetInfoAsync()
+        {
+            Task<BgraImage> cache = m_cache;
+            if (cache != null && cache.IsCompletedSuccessfully)
+            {
+                return Task.FromResult(new ImageProviderInfo(cache.Result.Size)).AsAsyncOperation();
+            }
+            return m_source.GetInfoAsync();
+        }
+
+        public bool Lock(RenderRequest renderRequest)
+        {
+            return m_source.Lock(renderRequest);
+        }
+
+        public void Dispose()
+        {
+            lock (m_lock)
+            {
+                m_source = null;
+                m_cache = null;
+            }
+        }
+
+        private Task<BgraImage> GetCacheAsync()
+        {
+            lock (m_lock)
+            {
+                if (m_cache == null || m_cache.IsFaulted || m_cache.IsCanceled)
+                {
+                    m_cache = Rendering.RenderAsync(m_source);
+                }
+                return m_cache;
+            }
+        }
+
+        private async Task<Bitmap> GetBitmapCoreAsync(Bitmap bitmap)
+        {
+            bitmap.WritePixels(await GetCacheAsync().ConfigureAwait(false));
             return bitmap;
         }
     }

@@ -1,4 +1,5 @@
 // Stand-in for the imaging library's core interfaces (Lumia.Imaging): each declares the members the managed half implements or calls.
+using System.Collections.Generic;
 using Windows.Foundation;
 using Windows.Storage.Streams;
 
@@ -63,10 +64,11 @@ namespace Lumia.Imaging
     }
 
     /// <summary>
-    /// The effect that filters are applied to.
+    /// The effect that filters are applied to: its source's image, through its filters in order.
     /// </summary>
-    public interface IFilterEffect
+    public interface IFilterEffect : IImageConsumer, IImageProvider
     {
+        IEnumerable<IFilter> Filters { get; set; }
     }
 
     /// <summary>

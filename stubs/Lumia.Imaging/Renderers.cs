@@ -1,4 +1,4 @@
-// Stand-in for the imaging library's renderers (Lumia.Imaging): to JPEG bytes, and into a writeable bitmap.
+// Stand-in for the imaging library's renderers (Lumia.Imaging): to JPEG bytes, into a bitmap, and into a writeable bitmap.
 using System;
 using System.IO;
 using System.Runtime.InteropServices.WindowsRuntime;
@@ -12,13 +12,14 @@ using Windows.UI.Xaml.Media.Imaging;
 namespace Lumia.Imaging
 {
     /// <summary>
-    /// Renders its source at the source's own size and encodes it as a JPEG.
+    /// Renders its source at its size (the source's own size unless set) and encodes it as a JPEG.
     /// </summary>
     public sealed class JpegRenderer : IDisposable
     {
         private const int Quality = 90;
 
         private IImageProvider m_source;
+        private Size m_size = Size.Empty;
 
         public JpegRenderer(IImageProvider source)
         {
@@ -26,11 +27,19 @@ namespace Lumia.Imaging
         }
 
         /// <summary>
+        /// The JPEG's size in pixels: the source's image is scaled to it.
+        /// </summary>
+        public Size Size
+        {
+            set { m_size = value; }
+        }
+
+        /// <summary>
         /// The JPEG file's bytes.
         /// </summary>
         public IAsyncOperation<IBuffer> RenderAsync()
         {
-            return RenderCoreAsync(m_source).AsAsyncOperation();
+            return RenderCoreAsync(m_source, m_size).AsAsyncOperation();
         }
 
         public void Dispose()
@@ -38,10 +47,14 @@ namespace Lumia.Imaging
             m_source = null;
         }
 
-        private static async Task<IBuffer> RenderCoreAsync(IImageProvider source)
+        private static async Task<IBuffer> RenderCoreAsync(IImageProvider source, Size size)
         {
             source.Lock(new RenderRequest());
-            BgraImage image = await Rendering.RenderAsync(source, await Rendering.GetSizeAsync(source));
+            if (size.IsEmpty)
+            {
+                size = await Rendering.GetSizeAsync(source).ConfigureAwait(false);
+            }
+            BgraImage image = await Rendering.RenderAsync(source, size).ConfigureAwait(false);
             var rgba = new byte[image.Pixels.Length * 4];
             for (int i = 0; i < image.Pixels.Length; i++)
             {
@@ -56,6 +69,66 @@ namespace Lumia.Imaging
                 new ImageWriter().WriteJpg(rgba, image.Width, image.Height, ColorComponents.RedGreenBlueAlpha, jpeg, Quality);
                 return jpeg.ToArray().AsBuffer();
             }
+        }
+    }
+
+    /// <summary>
+    /// Renders its source into its bitmap: scaled to the bitmap's size (each pixel the average of
+    /// those it covers where the image shrinks) and converted to the bitmap's colour mode.
+    /// </summary>
+    public sealed class BitmapRenderer : IDisposable
+    {
+        private IImageProvider m_source;
+        private Bitmap m_bitmap;
+
+        public BitmapRenderer()
+        {
+        }
+
+        public BitmapRenderer(IImageProvider source)
+        {
+            m_source = source;
+        }
+
+        public BitmapRenderer(IImageProvider source, Bitmap bitmap)
+        {
+            m_source = source;
+            m_bitmap = bitmap;
+        }
+
+        public Bitmap Bitmap
+        {
+            set { m_bitmap = value; }
+        }
+
+        public IImageProvider Source
+        {
+            set { m_source = value; }
+        }
+
+        /// <summary>
+        /// The bitmap, rendered; done by the time the operation returns where the source renders
+        /// at once, as this library's sources do.
+        /// </summary>
+        public IAsyncOperation<Bitmap> RenderAsync()
+        {
+            return RenderCoreAsync(m_source, m_bitmap).AsAsyncOperation();
+        }
+
+        public void Dispose()
+        {
+            m_source = null;
+            m_bitmap = null;
+        }
+
+        private static async Task<Bitmap> RenderCoreAsync(IImageProvider source, Bitmap bitmap)
+        {
+            if (source == null || bitmap == null)
+            {
+                throw new InvalidOperationException("The renderer needs a source and a bitmap.");
+            }
+            source.Lock(new RenderRequest());
+            return await source.GetBitmapAsync(bitmap, OutputOption.Stretch).AsTask().ConfigureAwait(false);
         }
     }
 
@@ -90,7 +163,7 @@ namespace Lumia.Imaging
             var bitmap = new Bitmap(new Size(m_writeableBitmap.PixelWidth, m_writeableBitmap.PixelHeight), ColorMode.Bgra8888,
                 (uint)m_writeableBitmap.PixelWidth * 4, m_writeableBitmap.PixelBuffer);
             m_source.Lock(new RenderRequest());
-            await m_source.GetBitmapAsync(bitmap, m_outputOption);
+            await m_source.GetBitmapAsync(bitmap, m_outputOption).AsTask().ConfigureAwait(false);
             return m_writeableBitmap;
         }
     }

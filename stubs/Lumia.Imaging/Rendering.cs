@@ -5,11 +5,15 @@ using Windows.Foundation;
 
 namespace Lumia.Imaging
 {
+    /// <summary>
+    /// Every wait here goes on where the awaited work ended, on no captured context, so that a
+    /// caller blocking on a rendering's task cannot hold up its own rendering.
+    /// </summary>
     internal static class Rendering
     {
         public static async Task<Size> GetSizeAsync(IImageProvider provider)
         {
-            return (await provider.GetInfoAsync()).ImageSize;
+            return (await provider.GetInfoAsync().AsTask().ConfigureAwait(false)).ImageSize;
         }
 
         /// <summary>
@@ -18,8 +22,16 @@ namespace Lumia.Imaging
         public static async Task<BgraImage> RenderAsync(IImageProvider provider, Size size)
         {
             var bitmap = new Bitmap(size, ColorMode.Bgra8888);
-            await provider.GetBitmapAsync(bitmap, OutputOption.Stretch);
+            await provider.GetBitmapAsync(bitmap, OutputOption.Stretch).AsTask().ConfigureAwait(false);
             return bitmap.ReadPixels();
+        }
+
+        /// <summary>
+        /// The provider's image at its own size.
+        /// </summary>
+        public static async Task<BgraImage> RenderAsync(IImageProvider provider)
+        {
+            return await RenderAsync(provider, await GetSizeAsync(provider).ConfigureAwait(false)).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -29,7 +41,7 @@ namespace Lumia.Imaging
         {
             if (action != null)
             {
-                await action;
+                await action.AsTask().ConfigureAwait(false);
             }
         }
     }

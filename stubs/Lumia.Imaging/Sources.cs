@@ -1,4 +1,4 @@
-// Stand-in for the imaging library's image sources (Lumia.Imaging): an encoded image from a buffer provider or a buffer, and a plain colour.
+// Stand-in for the imaging library's image sources (Lumia.Imaging): an encoded image from a buffer provider or a buffer, a bitmap, and a plain colour.
 using System;
 using System.Runtime.InteropServices.WindowsRuntime;
 using System.Threading.Tasks;
@@ -60,18 +60,18 @@ namespace Lumia.Imaging
 
         private async Task PreloadCoreAsync()
         {
-            await GetFrameAsync();
+            await GetFrameAsync().ConfigureAwait(false);
         }
 
         private async Task<Bitmap> GetBitmapCoreAsync(Bitmap bitmap)
         {
-            bitmap.WritePixels(await GetFrameAsync());
+            bitmap.WritePixels(await GetFrameAsync().ConfigureAwait(false));
             return bitmap;
         }
 
         private async Task<ImageProviderInfo> GetInfoCoreAsync()
         {
-            return new ImageProviderInfo((await GetFrameAsync()).Size);
+            return new ImageProviderInfo((await GetFrameAsync().ConfigureAwait(false)).Size);
         }
 
         private Task<BgraImage> GetFrameAsync()
@@ -89,7 +89,7 @@ namespace Lumia.Imaging
 
         private static async Task<BgraImage> DecodeAsync(IBufferProvider bufferProvider)
         {
-            return EncodedImage.Decode(await bufferProvider.GetAsync());
+            return EncodedImage.Decode(await bufferProvider.GetAsync().AsTask().ConfigureAwait(false));
         }
     }
 
@@ -144,6 +144,56 @@ namespace Lumia.Imaging
     }
 
     /// <summary>
+    /// Gives the bitmap's pixels as they are when it renders, so that a bitmap written again
+    /// between renderings gives its new pixels.
+    /// </summary>
+    public sealed class BitmapImageSource : IImageProvider, IDisposable
+    {
+        private Bitmap m_bitmap;
+
+        public BitmapImageSource(Bitmap bitmap)
+        {
+            m_bitmap = bitmap;
+        }
+
+        public IAsyncAction PreloadAsync()
+        {
+            return Task.CompletedTask.AsAsyncAction();
+        }
+
+        /// <summary>
+        /// Copies the pixels as they are where the target has the bitmap's size and colour mode,
+        /// else converts and scales them.
+        /// </summary>
+        public IAsyncOperation<Bitmap> GetBitmapAsync(Bitmap bitmap, OutputOption outputOption)
+        {
+            bitmap.CopyDataFrom(m_bitmap);
+            return Task.FromResult(bitmap).AsAsyncOperation();
+        }
+
+        public IAsyncOperation<ImageProviderInfo> GetInfoAsync()
+        {
+            return Task.FromResult(new ImageProviderInfo(m_bitmap.Dimensions)).AsAsyncOperation();
+        }
+
+        /// <summary>
+        /// The bitmap is in memory, so there is nothing to lock.
+        /// </summary>
+        public bool Lock(RenderRequest renderRequest)
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Lets go of the bitmap, which stays the caller's.
+        /// </summary>
+        public void Dispose()
+        {
+            m_bitmap = null;
+        }
+    }
+
+    /// <summary>
     /// Decodes the bytes of a JPEG or PNG file.
     /// </summary>
     internal static class EncodedImage
@@ -162,7 +212,7 @@ namespace Lumia.Imaging
     }
 
     /// <summary>
-    /// An image of one colour.
+    /// An image of one colour, of its size.
     /// </summary>
     public sealed class ColorImageSource : IImageProvider
     {
@@ -182,7 +232,7 @@ namespace Lumia.Imaging
 
         public IAsyncOperation<Bitmap> GetBitmapAsync(Bitmap bitmap, OutputOption outputOption)
         {
-            var image = new BgraImage((int)m_size.Width, (int)m_size.Height);
+            var image = new BgraImage(bitmap.Width, bitmap.Height);
             Array.Fill(image.Pixels, (uint)(m_color.A << 24 | m_color.R << 16 | m_color.G << 8 | m_color.B));
             bitmap.WritePixels(image);
             return Task.FromResult(bitmap).AsAsyncOperation();

@@ -4,7 +4,8 @@ using Windows.Foundation;
 namespace Lumia.Imaging
 {
     /// <summary>
-    /// How a bitmap holds a pixel: 4 bytes each, as a little-endian uint.
+    /// How a bitmap holds a pixel: the name gives its bytes in memory order; 4 bytes each (read as
+    /// a little-endian uint where a value is shown), but 1 for Gray8.
     /// </summary>
     public enum ColorMode
     {
@@ -12,6 +13,12 @@ namespace Lumia.Imaging
         Bgra8888,
         /// <summary>0xAAYYUUVV: bytes V, U, Y, alpha (full-range YCbCr).</summary>
         Ayuv4444,
+        /// <summary>0xBBGGRRAA: bytes alpha, red, green, blue.</summary>
+        Argb8888,
+        /// <summary>One byte, the luma (0.299 R + 0.587 G + 0.114 B); opaque.</summary>
+        Gray8,
+        /// <summary>As Bgra8888, with blue, green and red premultiplied by alpha.</summary>
+        Pbgra32,
     }
 
     public enum ImageFormat

@@ -57,14 +57,14 @@ namespace Lumia.Imaging.Custom
 
         private async Task PreloadCoreAsync()
         {
-            await LoadAsync();
-            await Source.PreloadAsync();
+            await LoadAsync().ConfigureAwait(false);
+            await Source.PreloadAsync().AsTask().ConfigureAwait(false);
         }
 
         private async Task<Bitmap> GetBitmapCoreAsync(Bitmap bitmap)
         {
-            await LoadAsync();
-            BgraImage source = await Rendering.RenderAsync(Source, bitmap.Size);
+            await LoadAsync().ConfigureAwait(false);
+            BgraImage source = await Rendering.RenderAsync(Source, bitmap.Size).ConfigureAwait(false);
             source.ToBytes().CopyTo(m_effect.ProvideSourceBuffer(source.Size));
             IBuffer target = m_effect.ProvideTargetBuffer(source.Size);
             m_effect.Process(new Rect(0, 0, source.Width, source.Height));
@@ -151,7 +151,7 @@ namespace Lumia.Imaging.Custom
 
         private async Task<Bitmap> GetBitmapCoreAsync(Bitmap bitmap)
         {
-            await LoadAsync();
+            await LoadAsync().ConfigureAwait(false);
             if (m_image == null)
             {
                 int width = (int)m_size.Width, height = (int)m_size.Height;
@@ -222,23 +222,23 @@ namespace Lumia.Imaging.Custom
 
         private async Task<IImageProvider> PrepareAsync()
         {
-            await (m_loading ?? (m_loading = Rendering.RunAsync(m_group.LoadAsync())));
+            await (m_loading ?? (m_loading = Rendering.RunAsync(m_group.LoadAsync()))).ConfigureAwait(false);
             return m_prepared ?? (m_prepared = m_group.PrepareGroup(m_source));
         }
 
         private async Task PreloadCoreAsync()
         {
-            await (await PrepareAsync()).PreloadAsync();
+            await (await PrepareAsync().ConfigureAwait(false)).PreloadAsync().AsTask().ConfigureAwait(false);
         }
 
         private async Task<ImageProviderInfo> GetInfoCoreAsync()
         {
-            return await (await PrepareAsync()).GetInfoAsync();
+            return await (await PrepareAsync().ConfigureAwait(false)).GetInfoAsync().AsTask().ConfigureAwait(false);
         }
 
         private async Task<Bitmap> GetBitmapCoreAsync(Bitmap bitmap, OutputOption outputOption)
         {
-            return await (await PrepareAsync()).GetBitmapAsync(bitmap, outputOption);
+            return await (await PrepareAsync().ConfigureAwait(false)).GetBitmapAsync(bitmap, outputOption).AsTask().ConfigureAwait(false);
         }
     }
 }
