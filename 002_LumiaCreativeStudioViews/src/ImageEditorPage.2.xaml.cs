@@ -755,7 +755,7 @@ namespace Lumia.CreativeStudio.Views
         {
             AppBarController.SetIsEnabledForAllApplicationBarItems(false);
             SupportedOrientations = SupportedPageOrientation.Portrait;
-            var ftu = new FtuDof(_aspectRatio == AspectRatio.Ar16X9)
+            var ftu = new FtuDof(_aspectRatio == AspectRatio.AspectRatio16x9)
             {
                 OnOkBtnClick = OnFirstTimeDofOkBtnClick,
                 Visibility = System.Windows.Visibility.Visible

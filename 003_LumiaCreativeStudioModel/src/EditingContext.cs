@@ -160,7 +160,7 @@ namespace Lumia.CreativeStudio.Model
 
             // The crop computation writes the rotation center back through this variable.
             var center = default(Point);
-            var rect = ImageProcessing.GetCropRect(roi.Angle, roi.Center, roi.Size, this.Photo.MasterImageSize, ref center);
+            var rect = ImageProcessing.GetCropRect(roi.Angle, roi.Center, roi.Size, this.Photo.MasterImageSize, out center);
             token.ThrowIfCancellationRequested();
 
             var angle = ImageProcessing.GetRotationDegrees(roi.Angle);

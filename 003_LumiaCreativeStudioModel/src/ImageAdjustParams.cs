@@ -48,11 +48,11 @@ namespace Lumia.CreativeStudio.Model
             set
             {
                 this._blurEffect = value;
-                if (this._blurEffect != null && this._blurEffect.BlurType != BlurEffectType.None)
+                if (this._blurEffect != null && this._blurEffect.BlurType != BlurEffectType.NoBlur)
                 {
                     if (this._dofEffect != null)
                     {
-                        if (this._dofEffect.BlurMode != DofBlurMode.None)
+                        if (this._dofEffect.BlurMode != DofBlurMode.Off)
                         {
                             this.ResetDofEffect();
                         }
@@ -73,11 +73,11 @@ namespace Lumia.CreativeStudio.Model
                 this._dofEffect = value;                
                 if (this._dofEffect != null)
                 {
-                    if (this._dofEffect.BlurMode != DofBlurMode.None)
+                    if (this._dofEffect.BlurMode != DofBlurMode.Off)
                     {
                         if (this._blurEffect != null)
                         {
-                            if (this._blurEffect.BlurType != BlurEffectType.None)
+                            if (this._blurEffect.BlurType != BlurEffectType.NoBlur)
                             {
                                 this.ResetBlur();
                             }
@@ -153,7 +153,7 @@ namespace Lumia.CreativeStudio.Model
             this.ResetDofEffect();
             this.ResetColorPop();
             this.ResetRedEye();
-            this.Effect = EffectType.None;
+            this.Effect = EffectType.NoEffect;
             this.AutoFix = false;
         }
 

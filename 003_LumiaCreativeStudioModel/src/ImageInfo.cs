@@ -115,8 +115,8 @@ namespace Lumia.CreativeStudio.Model
             {
                 var imageSize = this.MasterImageSize;
                 return imageSize.Width > this.MasterImageSize.Height
-                           ? ImageOrientation.Horizontal
-                           : ImageOrientation.Vertical;
+                           ? ImageOrientation.Landscape
+                           : ImageOrientation.Portrait;
             }
         }
 
@@ -126,8 +126,8 @@ namespace Lumia.CreativeStudio.Model
             {
                 var imageSize = this.ImageSize;
                 return imageSize.Width > this.ImageSize.Height
-                           ? ImageOrientation.Horizontal
-                           : ImageOrientation.Vertical;
+                           ? ImageOrientation.Landscape
+                           : ImageOrientation.Portrait;
             }
         }
 

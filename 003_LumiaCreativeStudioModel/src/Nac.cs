@@ -171,12 +171,12 @@ namespace Lumia.CreativeStudio.Model
                 d.Add("Clarity", ConvertAdjustmentValueToText(aP.Clarity, SliderItemConfigurations.AdjustSliderConfiguration));
             }
 
-            if (aP.Effect != EffectType.None)
+            if (aP.Effect != EffectType.NoEffect)
             {
                 d.Add("Effect", aP.Effect.ToString());
             }
 
-            if (aP.BlurEffect.BlurType != BlurEffectType.None)
+            if (aP.BlurEffect.BlurType != BlurEffectType.NoBlur)
             {
                 d.Add("BlurType", aP.BlurEffect.BlurType.ToString());
                 // Blur levels use the blur slider's scale, not the adjust slider's scale.

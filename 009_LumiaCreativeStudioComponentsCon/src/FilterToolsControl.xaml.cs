@@ -52,19 +52,19 @@ namespace Lumia.CreativeStudio.Components.Controls
             // appear exactly once.
             _buttons = new Dictionary<EffectType, IconToggleButton>
             {
-                { EffectType.Original, OriginalBtn },
-                { EffectType.Opal, OpalBtn },
-                { EffectType.Vivid, VividBtn },
-                { EffectType.Sunset, SunsetBtn },
-                { EffectType.Indoor, IndoorBtn },
-                { EffectType.Seashell, SeashellBtn },
-                { EffectType.Nightlife, NightlifeBtn },
-                { EffectType.RetroTone, RetroToneBtn },
-                { EffectType.RetroCool, RetroCoolBtn },
-                { EffectType.WarmCaress, WarmCaressBtn },
-                { EffectType.BlackAndWhite, BlackAndWhiteBtn },
-                { EffectType.BlackWhiteStrong, BlackWhiteStrongBtn },
-                { EffectType.BlackWhiteAntique, BlackWhiteAntiqueBtn }
+                { EffectType.NoEffect, OriginalBtn },
+                { EffectType.OpalEffect, OpalBtn },
+                { EffectType.VividEffect, VividBtn },
+                { EffectType.SunsetEffect, SunsetBtn },
+                { EffectType.IndoorEffect, IndoorBtn },
+                { EffectType.SeashellEffect, SeashellBtn },
+                { EffectType.NightlifeEffect, NightlifeBtn },
+                { EffectType.RetrotoneEffect, RetroToneBtn },
+                { EffectType.RetroCoolEffect, RetroCoolBtn },
+                { EffectType.WarmCaressEffect, WarmCaressBtn },
+                { EffectType.BlackAndWhiteEffect, BlackAndWhiteBtn },
+                { EffectType.BlackWhiteStrongEffect, BlackWhiteStrongBtn },
+                { EffectType.BlackWhiteAntiqueEffect, BlackWhiteAntiqueBtn }
             };
         }
 

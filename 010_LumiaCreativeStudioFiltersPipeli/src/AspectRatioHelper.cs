@@ -1,6 +1,6 @@
 using System;
 using Windows.Foundation;
-using L10n = Lumia.CreativeStudio.L10n.Resx.AppResources;
+using L10nRes = Lumia.CreativeStudio.L10n.Resx.AppResources;
 
 namespace Lumia.CreativeStudio.FiltersPipeline
 {
@@ -221,15 +221,15 @@ namespace Lumia.CreativeStudio.FiltersPipeline
             switch (aspectRatio)
             {
                 case AspectRatio.AspectRatio16x9:
-                    return L10n.NLNokiaCreativeStudioAspectRatio16to9Text;
+                    return L10nRes.NLNokiaCreativeStudioAspectRatio16to9Text;
                 case AspectRatio.AspectRatio4x3:
-                    return L10n.NLNokiaCreativeStudioAspectRatio4to3Text;
+                    return L10nRes.NLNokiaCreativeStudioAspectRatio4to3Text;
                 case AspectRatio.AspectRatio3x2:
-                    return L10n.NLNokiaCreativeStudioAspectRatio3to2Text;
+                    return L10nRes.NLNokiaCreativeStudioAspectRatio3to2Text;
                 case AspectRatio.AspectRatio1x1:
-                    return L10n.NLNokiaCreativeStudioAspectRatio1to1Text;
+                    return L10nRes.NLNokiaCreativeStudioAspectRatio1to1Text;
                 case AspectRatio.AspectRatioCustom:
-                    return L10n.NLNokiaCreativeStudioAspectRatioOriginalText;
+                    return L10nRes.NLNokiaCreativeStudioAspectRatioOriginalText;
                 default:
                     return string.Empty;
             }

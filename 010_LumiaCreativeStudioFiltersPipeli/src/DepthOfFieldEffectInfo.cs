@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Media.Imaging;
+using Lumia.CreativeStudio.ImagingSDK.Extensions.Native;
 using Lumia.Imaging;
 using Windows.Storage.Streams;
 

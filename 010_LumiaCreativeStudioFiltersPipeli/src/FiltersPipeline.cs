@@ -167,7 +167,7 @@ namespace Lumia.CreativeStudio.FiltersPipeline
 
                     // Plain blur and depth-of-field blur exclude each other. Turning one on turns
                     // the other off, but turning one off leaves the other unchanged.
-                    if (_blurEffect.BlurType != BlurType.NoBlur)
+                    if (_blurEffect.BlurType != BlurEffectType.NoBlur)
                     {
                         _isBlurActive = true;
                         _isDofActive = false;
@@ -191,7 +191,7 @@ namespace Lumia.CreativeStudio.FiltersPipeline
                 _blurBackgroundBlurMode = blurMode;
                 _blurBackgroundBlurQuality = quality;
 
-                if (_blurBackgroundBlurMode != DofBlurMode.NoBlur)
+                if (_blurBackgroundBlurMode != DofBlurMode.Off)
                 {
                     _isDofActive = true;
                     _isBlurActive = false;

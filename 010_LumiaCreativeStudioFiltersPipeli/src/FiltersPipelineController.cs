@@ -231,7 +231,7 @@ namespace Lumia.CreativeStudio.FiltersPipeline
                 var info = await imageSource.GetInfoAsync();
                 // The same edit settings are applied to the full-size source, giving a result that
                 // matches the preview.
-                _blueprintTask = _impl.CreatePipelineBlueprintAsync(imageSource, info.ImageSize);
+                _blueprintTask = _impl.CreatePipelineBlueprintAsync(imageSource, info.ImageSize, token);
                 var provider = await _blueprintTask.ConfigureAwait(false);
                 token.ThrowIfCancellationRequested();
                 using (var jpegRenderer = new JpegRenderer(provider))
@@ -281,7 +281,7 @@ namespace Lumia.CreativeStudio.FiltersPipeline
             if (effect != _effect)
             {
                 _effect = effect;
-                _impl.SafeInvoke(() => _impl.SetEffect(effect));
+                _impl.SafeInvoke(obj => obj.SetEffect(effect));
             }
         }
 

@@ -58,16 +58,13 @@ namespace Lumia.CreativeStudio.FiltersPipeline
         /// </param>
         /// <param name="pivotRotationPoint">rotation point</param>
         /// <param name="token">cancellation token</param>
-        public static Task<IBuffer> ReframeFileAsync(double rotationDegrees,
+        public static async Task<IBuffer> ReframeFileAsync(double rotationDegrees,
             Windows.Foundation.Rect cropArea,
             Windows.Foundation.Size outputSize,
             byte[] masterImageData,
             Windows.Foundation.Point pivotRotationPoint,
             CancellationToken token)
         {
-            // The using blocks dispose source, effect and renderer as soon as RenderAsync returns
-            // its task, before the render has finished, because the method is not async and does
-            // not await.
             using (var imageSource = new BufferImageSource(masterImageData.AsBuffer()))
             using (var effect = new FilterEffect(imageSource))
             using (var renderer = new JpegRenderer(effect))
@@ -78,7 +75,7 @@ namespace Lumia.CreativeStudio.FiltersPipeline
                 renderer.Size = outputSize;
                 // The token only cancels the wait on the returned task; it is passed to AsTask,
                 // not to the renderer.
-                return renderer.RenderAsync().AsTask(token);
+                return await renderer.RenderAsync().AsTask(token).ConfigureAwait(false);
             }
         }
 
@@ -109,7 +106,7 @@ namespace Lumia.CreativeStudio.FiltersPipeline
         /// </summary>
         /// <param name="buffer">Buffer with image data.</param>
         /// <param name="targetSize">Size of the resulting image.</param>
-        public static Task<Bitmap> RenderImageToBitmap(IBuffer buffer, Windows.Foundation.Size targetSize,
+        public static async Task<Bitmap> RenderImageToBitmap(IBuffer buffer, Windows.Foundation.Size targetSize,
             ColorMode colorMode, CancellationToken token)
         {
             // The bitmap is allocated at targetSize in colorMode, so the renderer scales the
@@ -122,9 +119,7 @@ namespace Lumia.CreativeStudio.FiltersPipeline
                 Bitmap = bitmap
             })
             {
-                // As in ReframeFileAsync, the source and renderer are disposed once the task is
-                // returned, not once it completes.
-                return renderer.RenderAsync().AsTask(token);
+                return await renderer.RenderAsync().AsTask(token).ConfigureAwait(false);
             }
         }
 

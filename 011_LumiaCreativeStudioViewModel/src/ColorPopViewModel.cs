@@ -165,11 +165,11 @@ namespace Lumia.CreativeStudio.ViewModel
             switch (mode)
             {
                 case ColorpopClosingMode.Apply:
-                    return ColorpopToolClosingMode.Apply;
+                    return ColorpopToolClosingMode.ConfirmAndClose;
                 case ColorpopClosingMode.Cancel:
-                    return ColorpopToolClosingMode.Cancel;
+                    return ColorpopToolClosingMode.Close;
                 case ColorpopClosingMode.Back:
-                    return ColorpopToolClosingMode.Back;
+                    return ColorpopToolClosingMode.ModuleClosing;
                 default:
                     throw new InvalidOperationException("Unknown mode");
             }

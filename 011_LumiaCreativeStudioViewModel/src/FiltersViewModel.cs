@@ -32,9 +32,9 @@ namespace Lumia.CreativeStudio.ViewModel
         {
             // Tapping the filter that is already applied toggles it off. Tapping Original while
             // Original is active does nothing, because the setter ignores it.
-            if (EffectType == effectSelection && EffectType != EffectType.Original)
+            if (EffectType == effectSelection && EffectType != EffectType.NoEffect)
             {
-                EffectType = EffectType.Original;
+                EffectType = EffectType.NoEffect;
             }
             else
             {
@@ -60,49 +60,49 @@ namespace Lumia.CreativeStudio.ViewModel
         {
             switch (id)
             {
-                case EffectType.Original:
+                case EffectType.NoEffect:
                     ShowToolName(AppResources.NLNokiaCreativeStudioFilterOriginalText);
                     break;
-                case EffectType.Vivid:
+                case EffectType.VividEffect:
                     ShowToolName(AppResources.NLNokiaCreativeStudioFilterVividText);
                     break;
-                case EffectType.Retrotone:
+                case EffectType.RetrotoneEffect:
                     ShowToolName(AppResources.NLNokiaCreativeStudioFilterRetrotoneText);
                     break;
-                case EffectType.BlackWhite:
+                case EffectType.BlackAndWhiteEffect:
                     ShowToolName(AppResources.NLNokiaCreativeStudioFilterBWText);
                     break;
-                case EffectType.Indoor:
+                case EffectType.IndoorEffect:
                     ShowToolName(AppResources.NLNokiaCreativeStudioFilterIndoorText);
                     break;
-                case EffectType.Sunset:
+                case EffectType.SunsetEffect:
                     ShowToolName(AppResources.NLNokiaCreativeStudioFilterSunsetText);
                     break;
-                case EffectType.WarmCaress:
+                case EffectType.WarmCaressEffect:
                     ShowToolName(AppResources.NLNokiaCreativeStudioFilterWarmCaressText);
                     break;
 
-                case EffectType.RetroCool:
+                case EffectType.RetroCoolEffect:
                     ShowToolName(AppResources.NLNokiaCreativeStudioFilterRetroCoolText);
                     break;
 
-                case EffectType.BWStrong:
+                case EffectType.BlackWhiteStrongEffect:
                     ShowToolName(AppResources.NLNokiaCreativeStudioFilterBWStrongText);
                     break;
 
-                case EffectType.BWAntique:
+                case EffectType.BlackWhiteAntiqueEffect:
                     ShowToolName(AppResources.NLNokiaCreativeStudioFilterBWAntiqueText);
                     break;
 
-                case EffectType.Nightlife:
+                case EffectType.NightlifeEffect:
                     ShowToolName(AppResources.NLNokiaCreativeStudioFilterNightlifeText);
                     break;
 
-                case EffectType.Opal:
+                case EffectType.OpalEffect:
                     ShowToolName(AppResources.NLNokiaCreativeStudioFilterOpalText);
                     break;
 
-                case EffectType.Seashell:
+                case EffectType.SeashellEffect:
                     ShowToolName(AppResources.NLNokiaCreativeStudioFilterSeashellText);
                     break;
             }

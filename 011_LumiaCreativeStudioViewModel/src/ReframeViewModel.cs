@@ -41,15 +41,15 @@ namespace Lumia.CreativeStudio.ViewModel
 
         public double GetNextAspectRatio()
         {
-            // Steps through the enum order. Original is skipped when the photo's own ratio is not
-            // Original, and when Original is enabled the cycle wraps at FourThirds instead, both
-            // falling back to None.
+            // Steps through the enum order. The custom (original) ratio is skipped when the photo's
+            // own ratio is a standard one, and when it is enabled the cycle wraps after it instead,
+            // both falling back to the first ratio.
             _aspectRatioEnum = (AspectRatio)((int)_aspectRatioEnum + 1);
 
-            if ((_aspectRatioEnum == AspectRatio.Original && !_isOriginalAspectRatioEnabled) ||
-                        (_aspectRatioEnum == AspectRatio.FourThirds && _isOriginalAspectRatioEnabled))
+            if ((_aspectRatioEnum == AspectRatio.AspectRatioCustom && !_isOriginalAspectRatioEnabled) ||
+                        (_aspectRatioEnum == AspectRatio.AspectRatioCustom + 1 && _isOriginalAspectRatioEnabled))
             {
-                _aspectRatioEnum = AspectRatio.None;
+                _aspectRatioEnum = AspectRatio.AspectRatio16x9;
             }
 
             return AspectRatioHelper.GetAspectRatioDependingOnOrientation(_aspectRatioEnum, Ctx.Photo.MasterOrientation, Ctx.Photo.MasterImageSize);
@@ -67,7 +67,7 @@ namespace Lumia.CreativeStudio.ViewModel
             AspectRatioFrac = AspectRatioHelper.GetAspectRatioNum(Ctx.Photo.ImageSize);
             _aspectRatioEnum = AspectRatioHelper.GetAspectRatio(Ctx.Photo.ImageSize);
             
-            if (_aspectRatioEnum == AspectRatio.Original)
+            if (_aspectRatioEnum == AspectRatio.AspectRatioCustom)
             {
                 _isOriginalAspectRatioEnabled = true;
             }

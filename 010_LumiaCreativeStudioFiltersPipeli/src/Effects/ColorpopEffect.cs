@@ -86,7 +86,7 @@ namespace Lumia.CreativeStudio.FiltersPipeline.Effects
             {
                 Filters = new List<IFilter>
                 {
-                    new GrayscaleFilter(0.302f, 0.592f, 0.110f)
+                    new GrayscaleFilter(0.302f, 0.592f, 0.110f, 0)
                 }
             };
         }

@@ -5,6 +5,7 @@ namespace Lumia.CreativeStudio.FiltersPipeline.Stages
     using System.Threading;
     using System.Threading.Tasks;
     using Annotations;
+    using NotNullAttribute = Annotations.NotNullAttribute;
     using ImagingSDK.Extensions.Native;
     using Lumia.Imaging;
     using Windows.Foundation;

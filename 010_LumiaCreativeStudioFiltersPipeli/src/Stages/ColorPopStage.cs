@@ -4,6 +4,7 @@ namespace Lumia.CreativeStudio.FiltersPipeline.Stages
     using System.Threading;
     using System.Threading.Tasks;
     using Annotations;
+    using NotNullAttribute = Annotations.NotNullAttribute;
     using Effects;
     using Lumia.Imaging;
     using Windows.Foundation;

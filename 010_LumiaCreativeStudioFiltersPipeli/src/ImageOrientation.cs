@@ -1,0 +1,8 @@
+namespace Lumia.CreativeStudio.FiltersPipeline
+{
+    public enum ImageOrientation
+    {
+        Landscape,
+        Portrait,
+    }
+}
