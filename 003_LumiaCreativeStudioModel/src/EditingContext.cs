@@ -9,7 +9,6 @@ using Lumia.CreativeStudio.FiltersPipeline.Annotations;
 using Lumia.CreativeStudio.Model.Contracts;
 using Lumia.Metadata;
 using Windows.Foundation;
-using SinglePhotoViewerUserControl = SinglePhotoViewerPage.SinglePhotoViewerUserControl;
 
 namespace Lumia.CreativeStudio.Model
 {
@@ -240,7 +239,7 @@ namespace Lumia.CreativeStudio.Model
                     // adjustments still reports OnlyReframed when the stored region differs.
                     if (this.IsOnlyReframed)
                     {
-                        return GenerateEditDetectionMode.OnlyReframed;
+                        return GenerateEditDetectionMode.Reframed;
                     }
 
                     if (this.IsOriginal)
@@ -248,7 +247,7 @@ namespace Lumia.CreativeStudio.Model
                         return GenerateEditDetectionMode.Original;
                     }
 
-                    return GenerateEditDetectionMode.OtherEdits;
+                    return GenerateEditDetectionMode.Edited;
                 default:
                     return GenerateEditDetectionMode.None;
             }

@@ -354,17 +354,17 @@ namespace Lumia.CreativeStudio.Model
                 case ImageType.Jpeg:
                     {
                         this.ImageType = ImageType.Jpeg;
-                        return Lumia.Metadata.ImageType.Jpeg;
+                        return Lumia.Metadata.ImageType.JPEG;
                     }
                 case ImageType.Png:
                     {
                         this.ImageType = ImageType.Png;
-                        return Lumia.Metadata.ImageType.Png;
+                        return Lumia.Metadata.ImageType.PNG;
                     }
                 case ImageType.Unknown:
                     {
                         this.ImageType = ImageType.Unknown;
-                        return Lumia.Metadata.ImageType.Unknown;
+                        return Lumia.Metadata.ImageType.UNKNOWN;
                     }
                 default:
                     throw new UnsupportedFileException("Not supported fileType");

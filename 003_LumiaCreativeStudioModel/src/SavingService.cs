@@ -64,7 +64,7 @@ namespace Lumia.CreativeStudio.Model
                 {
                     // Non-local images go to Saved Pictures; GenerateUniqueName in
                     // SaveOriginalAsync keeps an existing file of the same name intact.
-                    await SaveOriginalAsync(FileManager.GetPathWithJpgExtension(fileName), KnownFolders.SavedPictures);
+                    await SaveOriginalAsync(context.Photo.MasterPath, KnownFolders.SavedPictures);
                 }
                 else
                 {
@@ -262,7 +262,8 @@ namespace Lumia.CreativeStudio.Model
         private async Task SaveOriginalAsync(string filePath, StorageFolder destination = null)
         {
             StorageFile rec = await StorageFile.GetFileFromPathAsync(filePath);
-            string fileName = Path.GetFileName(filePath);
+            // The copy of a ".orig" master is a viewable picture, named without that suffix.
+            string fileName = Path.GetFileName(filePath.EndsWith(FileManager.MasterFileId) ? FileManager.GetPathWithoutExtension(filePath) : filePath);
             if (destination == null)
             {
                 // With no folder given, the copy goes into the folder that holds the source file.

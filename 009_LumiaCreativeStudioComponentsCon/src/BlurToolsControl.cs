@@ -192,7 +192,7 @@ namespace Lumia.CreativeStudio.Components.Controls
         private void BlurStateChanged(object sender, EventArgs e)
         {
             // The slider is shown only in the Horizontal blur state; every other state hides it.
-            if (BlurViewModel.BlurState == BlurToggle.Horizontal)
+            if (BlurViewModel.BlurState == BlurToggle.Manual)
             {
                 EnableSlider();
             }
@@ -204,7 +204,7 @@ namespace Lumia.CreativeStudio.Components.Controls
 
         private void EnableSlider()
         {
-            if (BlurViewModel.BlurState == BlurToggle.Horizontal)
+            if (BlurViewModel.BlurState == BlurToggle.Manual)
             {
                 switch (CurrentOrientation)
                 {

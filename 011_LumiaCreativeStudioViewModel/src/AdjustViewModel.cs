@@ -384,7 +384,7 @@ namespace Lumia.CreativeStudio.ViewModel
         {
             // The busy state is started here for both the on and the off case; it is never ended
             // in this class.
-            IsBusyViewModel.StartIsBusy(IsBusyMode.WithProgress);
+            IsBusyViewModel.StartIsBusy(IsBusyMode.TopUntilProcessed);
 
             // adjustParams refers to the same object as Ctx.ImageAdjust, so the reset below
             // changes the shared state.

@@ -1,8 +1,5 @@
 using Lumia.CreativeStudio.FiltersPipeline;
-using Lumia.CreativeStudio.ViewModel.Messages;
-using Lumia.CreativeStudio.FiltersPipeline.DataContracts;
 using System.Windows;
-using Lumia.CreativeStudio.FiltersPipeline.MaskEditor;
 using Windows.Foundation;
 
 namespace Lumia.CreativeStudio.ViewModel

@@ -128,7 +128,7 @@ namespace Lumia.CreativeStudio.ViewModel
             try
             {
                 await _controller.TappedToFloodAsync(p, _imageViewer, token);
-                ShowHintText(ColorPopHintText.ColorpopFloodCanRemove);
+                ShowHintText(ColorPopHintText.RemoveFlooding);
             }
             catch (AggregateException exception)
             {
@@ -157,18 +157,18 @@ namespace Lumia.CreativeStudio.ViewModel
         }
 
         /// <summary>
-        /// Maps the view's closing mode to the controller's; any value outside Apply, Cancel and
-        /// Back throws instead of silently choosing one.
+        /// Maps the view's closing mode to the controller's; any value outside ConfirmAndClose, Close
+        /// and ModuleClosing throws instead of silently choosing one.
         /// </summary>
         private static ColorpopToolClosingMode ConvertClosingMode(ColorpopClosingMode mode)
         {
             switch (mode)
             {
-                case ColorpopClosingMode.Apply:
+                case ColorpopClosingMode.ConfirmAndClose:
                     return ColorpopToolClosingMode.ConfirmAndClose;
-                case ColorpopClosingMode.Cancel:
+                case ColorpopClosingMode.Close:
                     return ColorpopToolClosingMode.Close;
-                case ColorpopClosingMode.Back:
+                case ColorpopClosingMode.ModuleClosing:
                     return ColorpopToolClosingMode.ModuleClosing;
                 default:
                     throw new InvalidOperationException("Unknown mode");
@@ -181,7 +181,7 @@ namespace Lumia.CreativeStudio.ViewModel
             // The flag is set only after the flooding mode is active, so a failed activation
             // leaves IsFloodingActive false.
             IsFloodingActive = true;
-            ShowHintText(ColorPopHintText.ColorpopFloodCanAdd);
+            ShowHintText(ColorPopHintText.AddFlooding);
         }
 
         public void CloseFloodingTool(ColorpopClosingMode mode)
@@ -202,7 +202,7 @@ namespace Lumia.CreativeStudio.ViewModel
                 return;
             }
 
-            IsBusyViewModel.StartIsBusy(IsBusyMode.Render);
+            IsBusyViewModel.StartIsBusy(IsBusyMode.TopUntilProcessed);
 
             // The completion source and the upload callback must be in place before
             // ApplyAndRenderColorpop starts, or a callback raised during rendering would find no
@@ -227,7 +227,7 @@ namespace Lumia.CreativeStudio.ViewModel
             // upload finishes after Close returns, and _controller is null afterwards so a second
             // close call returns at once.
             ColorPopController.CloseMaskMode(args.ImageViewer);
-            Utils.SafeDisposeAndNull(ref _controller);
+            FiltersPipeline.Utils.SafeDisposeAndNull(ref _controller);
             _closingTaskCompletionSource.SetResult(true);
         }
 
@@ -237,14 +237,14 @@ namespace Lumia.CreativeStudio.ViewModel
         /// </summary>
         public async Task EnableDominantColor(int index)
         {
-            IsBusyViewModel.StartIsBusy(IsBusyMode.NoIndication);
+            IsBusyViewModel.StartIsBusy(IsBusyMode.TopUntilStopped);
             await _controller.EnableDominantColorAsync(index, _imageViewer);
             IsBusyViewModel.StopIsBusy();
         }
 
         public async Task DisableDominantColor(int index)
         {
-            IsBusyViewModel.StartIsBusy(IsBusyMode.NoIndication);
+            IsBusyViewModel.StartIsBusy(IsBusyMode.TopUntilStopped);
             await _controller.DisableDominantColorAsync(index, _imageViewer);
             IsBusyViewModel.StopIsBusy();
         }
@@ -272,7 +272,7 @@ namespace Lumia.CreativeStudio.ViewModel
             bool showText = false;
             switch (mode)
             {
-                case ColorPopHintText.ColorPopEntryDominantColorExtraction:
+                case ColorPopHintText.First:
                     if (!_isFirstHintShown)
                     {
                         text = AppResources.NLNokiaCreativeStudioColorPopEntryHintText;
@@ -281,7 +281,7 @@ namespace Lumia.CreativeStudio.ViewModel
                     }
 
                     break;
-                case ColorPopHintText.ColorpopPanningAllowed:
+                case ColorPopHintText.Panning:
                     if (!_isPanningHintShown)
                     {
                         text = AppResources.NLNokiaCreativeStudioColorPopPanHintText;
@@ -290,7 +290,7 @@ namespace Lumia.CreativeStudio.ViewModel
                     }
 
                     break;
-                case ColorPopHintText.ColorpopFloodCanAdd:
+                case ColorPopHintText.AddFlooding:
                     if (!_isAddFloodingHintShown)
                     {
                         text = AppResources.NLNokiaCreativeStudioColorpopFloodingAddHintText;
@@ -299,7 +299,7 @@ namespace Lumia.CreativeStudio.ViewModel
                     }
 
                     break;
-                case ColorPopHintText.ColorpopFloodCanRemove:
+                case ColorPopHintText.RemoveFlooding:
                     if (!_isRemoveFloodingHintShown)
                     {
                         text = AppResources.NLNokiaCreativeStudioColorpopFloodingRemoveHintText;
@@ -308,7 +308,7 @@ namespace Lumia.CreativeStudio.ViewModel
                     }
 
                     break;
-                case ColorPopHintText.ColorpopMaskEdit:
+                case ColorPopHintText.EditMask:
                     if (!_isEditHintShown)
                     {
                         text = AppResources.NLNokiaCreativeStudioColorPoPEditMaskText;
@@ -317,7 +317,7 @@ namespace Lumia.CreativeStudio.ViewModel
                     }
 
                     break;
-                case ColorPopHintText.ColorpopError:
+                case ColorPopHintText.NoColors:
                     text = AppResources.NLNokiaCreativeStudioColorPopErrorHintText;
                     showText = true;
                     break;

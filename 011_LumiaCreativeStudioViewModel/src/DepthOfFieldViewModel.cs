@@ -307,7 +307,7 @@ namespace Lumia.CreativeStudio.ViewModel
                 case DofBlurMode.Off:
                     return BlurMode.Off;
                 case DofBlurMode.BlurAuto:
-                    return BlurMode.Auto;
+                    return BlurMode.Default;
                 case DofBlurMode.Blur:
                     return BlurMode.Manual;
                 default:
@@ -430,7 +430,7 @@ namespace Lumia.CreativeStudio.ViewModel
         /// </summary>
         public async Task<bool> CreateEffectWithSegmentationAsync(WriteableBitmap scribbles)
         {
-            IsBusyViewModel.StartIsBusy(IsBusyMode.AsBackgroundTask);
+            IsBusyViewModel.StartIsBusy(IsBusyMode.TopUntilProcessed);
             bool success = true;
             FocusButtonEnabled = false;
             BlurButtonEnabled = false;
@@ -475,7 +475,7 @@ namespace Lumia.CreativeStudio.ViewModel
 
         public void UpdateAndSetBlurLevel(double blurLevel)
         {
-            IsBusyViewModel.StartIsBusy(IsBusyMode.AsBackgroundTask);
+            IsBusyViewModel.StartIsBusy(IsBusyMode.TopUntilProcessed);
             // The slider's double is truncated to a whole number, so 3.9 becomes 3.
             EffectInfo.BlurLevel = (uint)blurLevel;
             RefreshBlur();
@@ -538,14 +538,14 @@ namespace Lumia.CreativeStudio.ViewModel
         /// </summary>
         private void RefreshBlur()
         {
-            IsBusyViewModel.StartIsBusy(IsBusyMode.AsBackgroundTask);
+            IsBusyViewModel.StartIsBusy(IsBusyMode.TopUntilProcessed);
             EffectInfo.BlurMode = DofBlurMode;
             _controller.RenderPreview(EffectInfo);
         }
 
         private void RenderOutput()
         {
-            IsBusyViewModel.StartIsBusy(IsBusyMode.AsBackgroundTask);
+            IsBusyViewModel.StartIsBusy(IsBusyMode.TopUntilProcessed);
             EffectInfo.BlurMode = DofBlurMode;
             _controller.RenderOutput(EffectInfo);
         }

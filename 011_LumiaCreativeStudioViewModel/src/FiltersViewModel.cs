@@ -48,7 +48,7 @@ namespace Lumia.CreativeStudio.ViewModel
         /// </summary>
         private void ApplyNewFilter(EffectType newEffect)
         {
-            IsBusyViewModel.StartIsBusy(IsBusyMode.AsBackgroundTask);
+            IsBusyViewModel.StartIsBusy(IsBusyMode.TopUntilProcessed);
             ShowToolName(newEffect);
             FiltersPipelineController.SetEffect(newEffect);
         }

@@ -155,18 +155,18 @@ namespace Lumia.CreativeStudio.ViewModel
         {
             switch (mode)
             {
-                case IsBusyMode.Default:
+                case IsBusyMode.TopUntilStopped:
                     IsDefaultModeBusy = true;
                     TopScreenIndicatorIsVisible = true;
                     FullScreenOverlayIsVisible = false;
                     break;
-                case IsBusyMode.DefaultFull:
+                case IsBusyMode.FullScreenUntilStopped:
                     IsDefaultModeBusy = true;
                     TopScreenIndicatorIsVisible = false;
                     FullScreenOverlayIsVisible = true;
                     FireButtonStateChangedEvent(false);
                     break;
-                case IsBusyMode.UntilProsessingReady:
+                case IsBusyMode.TopUntilProcessed:
                     IsUntilProsessingReadyModeBusy = true;
                     TopScreenIndicatorIsVisible = true;
                     FullScreenOverlayIsVisible = false;
@@ -181,7 +181,7 @@ namespace Lumia.CreativeStudio.ViewModel
                     }
 
                     break;
-                case IsBusyMode.UntilProsessingReadyFull:
+                case IsBusyMode.FullScreenUntilProcessed:
                     IsUntilProsessingReadyModeBusy = true;
                     TopScreenIndicatorIsVisible = false;
                     FullScreenOverlayIsVisible = true;

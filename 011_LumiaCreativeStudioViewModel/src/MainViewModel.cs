@@ -11,7 +11,6 @@ using Lumia.CreativeStudio.FiltersPipeline;
 using Lumia.CreativeStudio.L10n.Resx;
 using Lumia.CreativeStudio.Model;
 using Lumia.CreativeStudio.Model.Contracts;
-using Lumia.CreativeStudio.Model.Effects;
 using Lumia.ImageViewer;
 using Lumia.Metadata;
 using Lumia.Metadata.Jpeg;
@@ -70,7 +69,7 @@ namespace Lumia.CreativeStudio.ViewModel
 
         public bool IsSavingEnabled
         {
-            get { return Ctx.Photo.IsLocalImage && IsImageModified && Ctx.Photo.ImageType != ImageType.Gif; }
+            get { return Ctx.Photo.IsLocalImage && IsImageModified && Ctx.Photo.ImageType != Model.ImageType.NotSupported; }
         }
 
         public bool IsLocalImage
@@ -97,7 +96,7 @@ namespace Lumia.CreativeStudio.ViewModel
             photo.ImageData = (await FiltersPipelineController.EncodeJpegAsync(token)).ToArray();
             switch (option)
             {
-                case SavingMode.ReplaceImage:
+                case SavingMode.Replace:
                     // Masks are embedded only when replacing the original, so reopening that file
                     // can restore the depth of field and colour pop selections; a new copy carries
                     // the plain JPEG.
@@ -130,7 +129,7 @@ namespace Lumia.CreativeStudio.ViewModel
                     AppSettings.AddPictureToLatestEdited("LatestEditedPictures", Ctx.Photo.ImageName);
                     AppSettings.Save();
                     break;
-                case SavingMode.NewCopy:
+                case SavingMode.SaveAsCopy:
                     token.ThrowIfCancellationRequested();
                     await SavingService.SaveImageAsync(Ctx);
                     break;
@@ -222,10 +221,10 @@ namespace Lumia.CreativeStudio.ViewModel
                 Picture picture = null;
                 switch (mode)
                 {
-                    case QueryStringMode.PhotoToken:
+                    case QueryStringMode.Id:
                         picture = mediaLibrary.GetPictureFromToken(query);
                         break;
-                    case QueryStringMode.PhotoName:
+                    case QueryStringMode.Path:
                         // Only the file name is compared, so two library pictures with the same
                         // name resolve to the first match.
                         var name = Path.GetFileName(query);

@@ -1,5 +1,4 @@
 using Lumia.CreativeStudio.FiltersPipeline;
-using Lumia.CreativeStudio.ViewModel.Messages;
 
 namespace Lumia.CreativeStudio.ViewModel
 {

@@ -4,8 +4,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using Lumia.CreativeStudio.FiltersPipeline;
-using Lumia.CreativeStudio.ViewModel.Messages;
-using Lumia.CreativeStudio.FiltersPipeline.DataContracts;
 using Lumia.CreativeStudio.L10n.Resx;
 using Windows.Foundation;
 using Color = System.Windows.Media.Color;
@@ -62,7 +60,7 @@ namespace Lumia.CreativeStudio.ViewModel
             {
                 RedEyeController.Close(args.ImageViewer);
 
-                Utils.SafeDisposeAndNull(ref _controller);
+                FiltersPipeline.Utils.SafeDisposeAndNull(ref _controller);
                 // TrySetResult tolerates the callback firing more than once.
                 tcs.TrySetResult(true);
             };

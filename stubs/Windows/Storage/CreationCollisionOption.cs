@@ -8,6 +8,12 @@ namespace Windows.Storage
         OpenIfExists,
     }
 
+    public enum NameCollisionOption
+    {
+        GenerateUniqueName,
+        ReplaceExisting,
+    }
+
     public enum FileAccessMode
     {
         Read,

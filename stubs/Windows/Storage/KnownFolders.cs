@@ -15,6 +15,14 @@ namespace Windows.Storage
         }
 
         /// <summary>
+        /// PHONE_STORAGE/Pictures/Saved Pictures, made on first use.
+        /// </summary>
+        public static StorageFolder SavedPictures
+        {
+            get { return PhoneFolder(Path.Combine("Pictures", "Saved Pictures")); }
+        }
+
+        /// <summary>
         /// The phone's folder of that path under PHONE_STORAGE, made on first use.
         /// </summary>
         internal static StorageFolder PhoneFolder(string path)

@@ -48,19 +48,29 @@ namespace Windows.Storage
         {
             return Task.Run(() =>
             {
-                string path = global::System.IO.Path.Combine(Path, desiredName);
-                string name = global::System.IO.Path.GetFileNameWithoutExtension(desiredName);
-                string extension = global::System.IO.Path.GetExtension(desiredName);
-                for (int number = 2; options == CreationCollisionOption.GenerateUniqueName && File.Exists(path); number++)
-                {
-                    path = global::System.IO.Path.Combine(Path, name + " (" + number + ")" + extension);
-                }
+                string path = PathFor(desiredName, options == CreationCollisionOption.GenerateUniqueName);
                 if (options != CreationCollisionOption.OpenIfExists || !File.Exists(path))
                 {
                     File.WriteAllBytes(path, new byte[0]);
                 }
                 return new StorageFile(path);
             }).AsAsyncOperation();
+        }
+
+        /// <summary>
+        /// The path of that name in the folder; made unique, where asked and a file has the name,
+        /// with " (2)", " (3)" … before its extension.
+        /// </summary>
+        internal string PathFor(string desiredName, bool unique)
+        {
+            string path = global::System.IO.Path.Combine(Path, desiredName);
+            string name = global::System.IO.Path.GetFileNameWithoutExtension(desiredName);
+            string extension = global::System.IO.Path.GetExtension(desiredName);
+            for (int number = 2; unique && File.Exists(path); number++)
+            {
+                path = global::System.IO.Path.Combine(Path, name + " (" + number + ")" + extension);
+            }
+            return path;
         }
     }
 
@@ -149,6 +159,34 @@ namespace Windows.Storage
         public IAsyncAction DeleteAsync(StorageDeleteOption option)
         {
             return DeleteAsync();
+        }
+
+        /// <summary>
+        /// Copies this file into the folder under that name, over a file of the name
+        /// (ReplaceExisting) or beside it under a unique name (GenerateUniqueName).
+        /// </summary>
+        public IAsyncOperation<StorageFile> CopyAsync(StorageFolder destinationFolder, string desiredNewName, NameCollisionOption option)
+        {
+            return Task.Run(() =>
+            {
+                string path = destinationFolder.PathFor(desiredNewName, option == NameCollisionOption.GenerateUniqueName);
+                File.Copy(Path, path, true);
+                return new StorageFile(path);
+            }).AsAsyncOperation();
+        }
+
+        /// <summary>
+        /// Moves this file into the folder under that name, as CopyAsync places it; this file then
+        /// has that path.
+        /// </summary>
+        public IAsyncAction MoveAsync(StorageFolder destinationFolder, string desiredNewName, NameCollisionOption option)
+        {
+            return Task.Run(() =>
+            {
+                string path = destinationFolder.PathFor(desiredNewName, option == NameCollisionOption.GenerateUniqueName);
+                File.Move(Path, path, true);
+                Path = path;
+            }).AsAsyncAction();
         }
 
         /// <summary>

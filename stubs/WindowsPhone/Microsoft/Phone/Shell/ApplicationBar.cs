@@ -52,13 +52,23 @@ namespace Microsoft.Phone.Shell
         public IList MenuItems { get; } = new ArrayList();
     }
 
+    public interface IApplicationBarMenuItem
+    {
+        bool IsEnabled { get; set; }
+    }
+
     /// <summary>
     /// A menu item of the bar: its text, and its click while it is enabled.
     /// </summary>
-    public class ApplicationBarMenuItem
+    public class ApplicationBarMenuItem : IApplicationBarMenuItem
     {
         public ApplicationBarMenuItem()
         {
+        }
+
+        public ApplicationBarMenuItem(string text)
+        {
+            Text = text;
         }
 
         public string Text { get; set; }
