@@ -12,8 +12,6 @@ using System.Windows.Media;
 using Lumia.CreativeStudio.ViewModel;
 using Microsoft.Phone.Controls;
 using Lumia.CreativeStudio.Model;
-using Lumia.CreativeStudio.Components.Extensions;
-using Lumia.CreativeStudio.Model.Analytics;
 using Lumia.ImageViewer;
 using SinglePhotoViewerPage.Extensions;
 
@@ -163,7 +161,7 @@ namespace Lumia.CreativeStudio.Components.Controls
                 case ColorPopEditingState.Flooding:
                     CloseFloodingMode(mode);
                     break;
-                case ColorPopEditingState.Drawing:
+                case ColorPopEditingState.ManualEdit:
                     CloseDrawingMode(mode);
                     break;
                 // In Closed state there is nothing to tear down, yet the event above has still
@@ -180,7 +178,7 @@ namespace Lumia.CreativeStudio.Components.Controls
         {
             // IsBusyViewModel is never assigned in the code shown here, so it must be set before
             // this call.
-            IsBusyViewModel.StartIsBusy(IsBusyMode.CreateColorPop);
+            IsBusyViewModel.StartIsBusy(IsBusyMode.FullScreenUntilStopped);
             try
             {
                 // _imageViewer is stored only after activation succeeds. Drawing handlers use it,
@@ -192,15 +190,15 @@ namespace Lumia.CreativeStudio.Components.Controls
                 CreateColorBtns();
 
                 // Visible btn
-                ChangeButtonState(ColorpopButtonMode.Editing);
+                ChangeButtonState(ColorpopButtonMode.DominantColorsMode);
 
                 // Set closed mode
-                _editingState = ColorPopEditingState.Closed;
-                ColorPopViewModel.ShowHintText(ColorPopHintText.Hello);
+                _editingState = ColorPopEditingState.Idle;
+                ColorPopViewModel.ShowHintText(ColorPopHintText.First);
             }
             catch (InvalidOperationException)
             {
-                ColorPopViewModel.ShowHintText(ColorPopHintText.ActivationFailed);
+                ColorPopViewModel.ShowHintText(ColorPopHintText.NoColors);
                 throw;
             }
             finally
@@ -220,12 +218,12 @@ namespace Lumia.CreativeStudio.Components.Controls
         public async Task DeactivateAsync(ColorPopDeactivateMode mode)
         {
             // Get edit state
-            if (EditingState != ColorPopEditingState.Closed)
+            if (EditingState != ColorPopEditingState.Idle)
             {
                 CloseColorPopTool(ColorpopClosingMode.Close);
             }
 
-            if (mode == ColorPopDeactivateMode.Default)
+            if (mode == ColorPopDeactivateMode.CloseModule)
             {
                 // apply and close
                 await ColorPopViewModel.CloseAndRenderColorPop();                
@@ -246,7 +244,7 @@ namespace Lumia.CreativeStudio.Components.Controls
         {
             switch (_editingState)
             {
-                case ColorPopEditingState.Drawing:
+                case ColorPopEditingState.ManualEdit:
                     // After a refresh, for example a rotation, the drawing handlers are attached
                     // again only if draw or erase is still selected. Otherwise drawing stays off
                     // until a button is pressed.
@@ -257,7 +255,7 @@ namespace Lumia.CreativeStudio.Components.Controls
                     }
                     break;
 
-                case ColorPopEditingState.Closed:
+                case ColorPopEditingState.Idle:
                 case ColorPopEditingState.Flooding:
                 default:
                     break;
@@ -308,8 +306,8 @@ namespace Lumia.CreativeStudio.Components.Controls
         private void CloseFloodingMode(ColorpopClosingMode mode)
         {
             ColorPopViewModel.CloseFloodingTool(mode);
-            ChangeButtonState(ColorpopButtonMode.Editing);
-            _editingState = ColorPopEditingState.Closed;
+            ChangeButtonState(ColorpopButtonMode.DominantColorsMode);
+            _editingState = ColorPopEditingState.Idle;
             LayoutRoot.Visibility = Visibility.Visible;
         }
 
@@ -342,7 +340,7 @@ namespace Lumia.CreativeStudio.Components.Controls
         /// </summary>
         private async Task EnableFloodingTool()
         {
-            ChangeButtonState(ColorpopButtonMode.Flooding);
+            ChangeButtonState(ColorpopButtonMode.FloodingMode);
             // The whole toolbar is collapsed during flooding so taps reach the image.
             // CloseFloodingMode shows it again.
             LayoutRoot.Visibility = Visibility.Collapsed;
@@ -439,11 +437,11 @@ namespace Lumia.CreativeStudio.Components.Controls
             await ColorPopViewModel.ActivateDrawingModeAsync();
             // Drawing mode starts with both draw and erase unchecked, so nothing is painted until
             // one of them is chosen.
-            ChangeButtonState(ColorpopButtonMode.Drawing);
-            ColorPopViewModel.ShowHintText(ColorPopHintText.Draw);
+            ChangeButtonState(ColorpopButtonMode.DrawingMode);
+            ColorPopViewModel.ShowHintText(ColorPopHintText.EditMask);
             // The state must be Drawing before the event is raised, because listeners receive it
             // in the args.
-            _editingState = ColorPopEditingState.Drawing;
+            _editingState = ColorPopEditingState.ManualEdit;
 
             if (OnColorPopConfirmToolStateChanged != null)
             {
@@ -464,7 +462,7 @@ namespace Lumia.CreativeStudio.Components.Controls
         {
             switch (mode)
             {
-                case ColorpopButtonMode.Editing:
+                case ColorpopButtonMode.DominantColorsMode:
                     ColorButtonsContainer.Visibility = Visibility.Visible;
                     ToolSelectionButtonsContainer.Visibility = Visibility.Visible;
                     // Editing mode shows the color and tool rows. The draw/erase row shares grid
@@ -476,7 +474,7 @@ namespace Lumia.CreativeStudio.Components.Controls
                     EditBtn.IsEnabled = true;
                     break;
 
-                case ColorpopButtonMode.Drawing:
+                case ColorpopButtonMode.DrawingMode:
                     ColorButtonsContainer.Visibility = Visibility.Collapsed;
                     ToolSelectionButtonsContainer.Visibility = Visibility.Collapsed;
                     EditButtonsContainer.Visibility = Visibility.Visible;
@@ -485,7 +483,7 @@ namespace Lumia.CreativeStudio.Components.Controls
                     DrawColorBtn.IsChecked = false;
                     break;
 
-                case ColorpopButtonMode.Flooding:
+                case ColorpopButtonMode.FloodingMode:
                     ColorButtonsContainer.Visibility = Visibility.Collapsed;
                     ToolSelectionButtonsContainer.Visibility = Visibility.Collapsed;
                     // In flooding mode only these two rows are hidden. EditButtonsContainer keeps
@@ -548,8 +546,8 @@ namespace Lumia.CreativeStudio.Components.Controls
                 DeactivateDrawing();
             }
             ColorPopViewModel.DeactivateMaskEditing(mode);
-            ChangeButtonState(ColorpopButtonMode.Editing);
-            _editingState = ColorPopEditingState.Closed;
+            ChangeButtonState(ColorpopButtonMode.DominantColorsMode);
+            _editingState = ColorPopEditingState.Idle;
         }
         /// <summary>
         /// Invoke on drawing manipulation start

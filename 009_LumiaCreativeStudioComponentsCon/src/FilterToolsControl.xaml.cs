@@ -240,10 +240,10 @@ namespace Lumia.CreativeStudio.Components.Controls
             {
                 case PageOrientation.Landscape:
                 case PageOrientation.LandscapeLeft:
-                    ScrollViewer.ScrollToVerticalOffset(_offset);
+                    ScrollViewer.ScrollToVerticalOffset(_invertedOffset);
                     break;
                 case PageOrientation.LandscapeRight:
-                    ScrollViewer.ScrollToVerticalOffset(_invertedOffset);
+                    ScrollViewer.ScrollToVerticalOffset(_offset);
                     break;
                 default:
                     ScrollViewer.ScrollToHorizontalOffset(_offset);
@@ -409,7 +409,7 @@ namespace Lumia.CreativeStudio.Components.Controls
             });
             _btnTranslateXAnimation.KeyFrames.Add(new EasingDoubleKeyFrame
             {
-                KeyTime = KeyTime.FromTimeSpan(GetTransitionKeyTimeOne()),
+                KeyTime = KeyTime.FromTimeSpan(GetTransitionDuration()),
                 Value = 0,
                 EasingFunction = _transitionAnimationEasingFunction
             });
@@ -430,7 +430,7 @@ namespace Lumia.CreativeStudio.Components.Controls
             });
             _btnTranslateXAnimation.KeyFrames.Add(new EasingDoubleKeyFrame
             {
-                KeyTime = KeyTime.FromTimeSpan(GetTransitionKeyTimeOne()),
+                KeyTime = KeyTime.FromTimeSpan(GetTransitionDuration()),
                 Value = 0,
                 EasingFunction = _transitionAnimationEasingFunction
             });
@@ -451,7 +451,7 @@ namespace Lumia.CreativeStudio.Components.Controls
             });
             _btnTranslateYAnimation.KeyFrames.Add(new EasingDoubleKeyFrame
             {
-                KeyTime = KeyTime.FromTimeSpan(GetTransitionKeyTimeOne()),
+                KeyTime = KeyTime.FromTimeSpan(GetTransitionDuration()),
                 Value = 0,
                 EasingFunction = _transitionAnimationEasingFunction
             });
@@ -502,7 +502,7 @@ namespace Lumia.CreativeStudio.Components.Controls
         /// </summary>
         private void ScrollToVerticalPosition()
         {
-            double offset = CurrentOrientation == PageOrientation.LandscapeLeft ? _invertedOffset : _offset;
+            double offset = CurrentOrientation == PageOrientation.LandscapeLeft || CurrentOrientation == PageOrientation.Landscape ? _invertedOffset : _offset;
             ScrollViewer.ScrollToVerticalOffset(offset);
             if (ScrollViewer.VerticalOffset != offset)
             {

@@ -128,6 +128,34 @@ namespace Windows.UI.Xaml.Media.Animation
         }
     }
 
+    public abstract class DoubleKeyFrame : DependencyObject
+    {
+        public KeyTime KeyTime { get; set; }
+
+        public double Value { get; set; }
+    }
+
+    public sealed class DiscreteDoubleKeyFrame : DoubleKeyFrame
+    {
+    }
+
+    public sealed class EasingDoubleKeyFrame : DoubleKeyFrame
+    {
+        public EasingFunctionBase EasingFunction { get; set; }
+    }
+
+    [Markup.ContentProperty(Name = "KeyFrames")]
+    public sealed class DoubleAnimationUsingKeyFrames : Timeline
+    {
+        public List<DoubleKeyFrame> KeyFrames { get; } = new List<DoubleKeyFrame>();
+
+        internal override object GetEndValue(object current)
+        {
+            var last = KeyFrames.OrderBy(frame => frame.KeyTime.TimeSpan).LastOrDefault();
+            return last != null ? last.Value : DependencyProperty.UnsetValue;
+        }
+    }
+
     [Markup.ContentProperty(Name = "Children")]
     public sealed class Storyboard : Timeline
     {

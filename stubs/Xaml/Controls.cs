@@ -332,6 +332,36 @@ namespace Windows.UI.Xaml.Controls
             get { return (Media.ImageSource)GetValue(SourceProperty); }
             set { SetValue(SourceProperty, value); }
         }
+
+        public Media.Stretch Stretch { get; set; }
+    }
+
+    public enum ScrollBarVisibility
+    {
+        Disabled,
+        Auto,
+    }
+
+    /// <summary>
+    /// Scrolls its content; nothing is drawn, so the offsets it is scrolled to are only kept.
+    /// </summary>
+    public sealed class ScrollViewer : ContentControl
+    {
+        public ScrollBarVisibility HorizontalScrollBarVisibility { get; set; }
+
+        public double HorizontalOffset { get; private set; }
+
+        public double VerticalOffset { get; private set; }
+
+        public void ScrollToHorizontalOffset(double offset)
+        {
+            HorizontalOffset = offset;
+        }
+
+        public void ScrollToVerticalOffset(double offset)
+        {
+            VerticalOffset = offset;
+        }
     }
 
     public class ProgressBar : Control

@@ -16,6 +16,12 @@ namespace Windows.UI.Xaml
             Path = path;
         }
 
+#if SILVERLIGHT
+        public PropertyPath(DependencyProperty dependencyProperty) : this(dependencyProperty.Name)
+        {
+        }
+#endif
+
         public string Path { get; }
     }
 
@@ -185,7 +191,15 @@ namespace Windows.UI.Xaml.Data
                 }
                 var step = Host.PropertyAccess.Find(value, part);
                 found = step != null;
-                value = found ? step.Get() : null;
+                try
+                {
+                    value = found ? step.Get() : null;
+                }
+                catch (global::System.Reflection.TargetInvocationException)
+                {
+                    // A source whose getter throws gives no value, as with the frameworks' bindings.
+                    return;
+                }
             }
             if (!found)
             {

@@ -74,6 +74,12 @@ namespace Windows.UI.Xaml.Media
     {
     }
 
+    public enum Stretch
+    {
+        Uniform,
+        UniformToFill,
+    }
+
     public abstract class GeneralTransform : DependencyObject
     {
         /// <summary>

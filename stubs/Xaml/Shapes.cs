@@ -21,6 +21,10 @@ namespace Windows.UI.Xaml.Shapes
         public double RadiusY { get; set; }
     }
 
+    public sealed class Ellipse : Shape
+    {
+    }
+
     public sealed class Line : Shape
     {
         public double X1 { get; set; }

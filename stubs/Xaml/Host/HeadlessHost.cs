@@ -91,6 +91,7 @@ namespace Windows.UI.Xaml.Host
 
         private static HostPlatform s_platform;
         private static TextWriter s_output;
+        private static int s_modalsShown;
 
         public static UIElement Root
         {
@@ -117,7 +118,21 @@ namespace Windows.UI.Xaml.Host
                     {
                         continue;
                     }
-                    Print(Submit(line).Result);
+                    // A modal dialog that opens meanwhile holds the command until a later one
+                    // answers it: the host reads on, and the command's line comes when it ends.
+                    int modalsShown = Volatile.Read(ref s_modalsShown);
+                    var result = Submit(line);
+                    while (!result.Wait(50) && modalsShown == Volatile.Read(ref s_modalsShown))
+                    {
+                    }
+                    if (result.IsCompleted)
+                    {
+                        Print(result.Result);
+                    }
+                    else
+                    {
+                        result.ContinueWith(done => Print(done.Result));
+                    }
                     if (line.Trim() == "quit")
                     {
                         return;
@@ -142,6 +157,16 @@ namespace Windows.UI.Xaml.Host
                 output.WriteLine(line);
                 output.Flush();
             }
+        }
+
+        /// <summary>
+        /// Runs the loop's work on its thread until answered holds, or the loop stops: a modal
+        /// dialog waits so for its answer, which the host's commands give.
+        /// </summary>
+        public static void RunModal(Func<bool> answered)
+        {
+            Interlocked.Increment(ref s_modalsShown);
+            UiLoop.Current.Run(() => Layout.Update(Root), answered);
         }
 
         /// <summary>

@@ -111,11 +111,12 @@ namespace Windows.UI.Xaml.Host
         }
 
         /// <summary>
-        /// Runs until Stop; idle is called whenever no work is waiting, and returns whether it did some.
+        /// Runs until Stop, or until done holds when given; idle is called whenever no work is
+        /// waiting, and returns whether it did some.
         /// </summary>
-        public void Run(Func<bool> idle)
+        public void Run(Func<bool> idle, Func<bool> done = null)
         {
-            while (true)
+            while (done == null || !done())
             {
                 Action next = null;
                 lock (m_queue)

@@ -36,7 +36,7 @@ namespace Lumia.Tests.CreativeStudio
     public class EditorViewModelTests : IAsyncLifetime
     {
         private const int Width = 400, Height = 300;
-        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
+        internal static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
 
         private readonly string m_storage = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
         private readonly string m_previousStorage = Environment.GetEnvironmentVariable("PHONE_STORAGE");
@@ -77,7 +77,7 @@ namespace Lumia.Tests.CreativeStudio
         /// <summary>
         /// The app's part that a later issue brings: the container, and the resources its App.xaml holds.
         /// </summary>
-        private sealed class EditorApp : Application, IContainerProvider
+        internal sealed class EditorApp : Application, IContainerProvider
         {
             public EditorApp()
             {
@@ -115,7 +115,7 @@ namespace Lumia.Tests.CreativeStudio
             }
         }
 
-        private static byte[] Picture()
+        internal static byte[] Picture()
         {
             var rgb = new byte[Width * Height * 3];
             for (int y = 0; y < Height; y++)
@@ -180,7 +180,7 @@ namespace Lumia.Tests.CreativeStudio
         /// <summary>
         /// Runs the step, and waits for the pipeline's next frame to be in the viewer.
         /// </summary>
-        private static async Task Shown(Func<Task> step)
+        internal static async Task Shown(Func<Task> step)
         {
             var shown = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             EventHandler<ImageUploadEventArgs> handler = (sender, e) => shown.TrySetResult(true);
@@ -196,7 +196,7 @@ namespace Lumia.Tests.CreativeStudio
             }
         }
 
-        private static Task Shown(Action step)
+        internal static Task Shown(Action step)
         {
             return Shown(() =>
             {
@@ -597,7 +597,7 @@ namespace Lumia.Tests.CreativeStudio
         /// Runs the phone's app headless on a thread of its own, as the stand-in's host runs it, with
         /// no commands but the test's work posted to its UI loop.
         /// </summary>
-        private sealed class PhoneHost : IDisposable
+        internal sealed class PhoneHost : IDisposable
         {
             private readonly ManualResetEventSlim m_closed = new ManualResetEventSlim();
             private readonly Thread m_thread;

@@ -298,5 +298,50 @@ namespace Lumia.CreativeStudio.L10n.Resx
         {
             get { return s_resources.GetString("NLNokiaCreativeStudioBlurRadialText"); }
         }
+
+        public static string ResourceFlowDirection
+        {
+            get { return s_resources.GetString("ResourceFlowDirection"); }
+        }
+
+        public static string NLNokiaCreativeStudioFtuDoFTitleText
+        {
+            get { return s_resources.GetString("NLNokiaCreativeStudioFtuDoFTitleText"); }
+        }
+
+        public static string NLNokiaCreativeStudioFtuDoFText
+        {
+            get { return s_resources.GetString("NLNokiaCreativeStudioFtuDoFText"); }
+        }
+
+        public static string NLNokiaCreativeStudioFtuDoFStepOneText
+        {
+            get { return s_resources.GetString("NLNokiaCreativeStudioFtuDoFStepOneText"); }
+        }
+
+        public static string NLNokiaCreativeStudioFtuDoFStepTwoText
+        {
+            get { return s_resources.GetString("NLNokiaCreativeStudioFtuDoFStepTwoText"); }
+        }
+
+        public static string NLNokiaCreativeStudioFtuSavingText
+        {
+            get { return s_resources.GetString("NLNokiaCreativeStudioFtuSavingText"); }
+        }
+
+        public static string NLNokiaCreativeStudioOkButtonText
+        {
+            get { return s_resources.GetString("NLNokiaCreativeStudioOkButtonText"); }
+        }
+
+        public static string NLNokiaCreativeStudioRedEyeHintText
+        {
+            get { return s_resources.GetString("NLNokiaCreativeStudioRedEyeHintText"); }
+        }
+
+        public static string NLNokiaCreativeStudioRedEyeErrorText
+        {
+            get { return s_resources.GetString("NLNokiaCreativeStudioRedEyeErrorText"); }
+        }
     }
 }

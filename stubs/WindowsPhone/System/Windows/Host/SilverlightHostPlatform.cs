@@ -131,13 +131,18 @@ namespace System.Windows.Host
             get
             {
                 string bar = ApplicationBars.Describe(Page?.ApplicationBar);
-                return Microsoft.Phone.Tasks.PhotoChooserTask.IsOpen ? (bar != null ? bar + Environment.NewLine : string.Empty) + "photo chooser: open" : bar;
+                bar = Microsoft.Phone.Tasks.PhotoChooserTask.IsOpen ? (bar != null ? bar + Environment.NewLine : string.Empty) + "photo chooser: open" : bar;
+                string box = MessageBox.DescribeOpen();
+                return box != null ? (bar != null ? bar + Environment.NewLine : string.Empty) + box : bar;
             }
         }
 
+        /// <summary>
+        /// An open message box takes the taps; else the application bar.
+        /// </summary>
         public override string TapText(string text)
         {
-            return ApplicationBars.Press(Page?.ApplicationBar, text);
+            return MessageBox.Pick(text) ?? ApplicationBars.Press(Page?.ApplicationBar, text);
         }
 
         public override string Call(string argument)
