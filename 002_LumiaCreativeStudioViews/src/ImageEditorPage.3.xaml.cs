@@ -4,9 +4,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Microsoft.Phone.Controls;
-using Nokia.Graphics.Imaging;
 using Lumia.CreativeStudio.Components;
-using Lumia.CreativeStudio.Controls.Lenses;
 using Lumia.CreativeStudio.Model;
 using Lumia.CreativeStudio.ViewModel;
 using Lumia.CreativeStudio.ViewModel.IoC;
@@ -23,15 +21,15 @@ namespace Lumia.CreativeStudio.Views
         {
             // Blocking busy state starts for every mode. The progress text is set only for Save
             // and SaveCopy.
-            IsBusyViewModel.StartIsBusy(IsBusyMode.Blocking);
+            IsBusyViewModel.StartIsBusy(IsBusyMode.FullScreenUntilStopped);
 
             switch (savingMode)
             {
-                case SavingMode.Save:
+                case SavingMode.Replace:
                     IsBusyViewModel.InProgressText = L10n.Resx.AppResources.NLNokiaCreativeStudioSavingProgressText;
                     break;
 
-                case SavingMode.SaveCopy:
+                case SavingMode.SaveAsCopy:
                     IsBusyViewModel.InProgressText = L10n.Resx.AppResources.NLNokiaCreativeStudioSavingCopyProgressText;
                     break;
 
@@ -50,12 +48,12 @@ namespace Lumia.CreativeStudio.Views
             // While the flood-change confirm state is active, the manipulation handlers are
             // detached. They are attached again when it ends. Other editing states leave the
             // subscriptions unchanged.
-            if (args.IsActive && args.ColorPopEditingState == ColorPopEditingState.FloodChange)
+            if (args.IsActive && args.ColorPopEditingState == ColorPopEditingState.Flooding)
             {
                 ColorPopToolsControl.OnColorpopManipulationCompleted -= OnColorpopManipulationCompleted;
                 ColorPopToolsControl.OnColorpopManipulationStarted -= OnColorpopManipulationStarted;
             }
-            else if (args.ColorPopEditingState == ColorPopEditingState.FloodChange && !args.IsActive)
+            else if (args.ColorPopEditingState == ColorPopEditingState.Flooding && !args.IsActive)
             {
                 ColorPopToolsControl.OnColorpopManipulationCompleted += OnColorpopManipulationCompleted;
                 ColorPopToolsControl.OnColorpopManipulationStarted += OnColorpopManipulationStarted;
@@ -79,7 +77,7 @@ namespace Lumia.CreativeStudio.Views
             else
             {
                 _holdRecognizer.Enable();
-                AppBarController.ResetAppBarToNormalState(AppBarButtonOnClick, AppBarMenuItemOnClick);
+                AppBarController.ResetAppBarToNormalState(ModeSelectionButtonClick, ApplicationBar_MenuItemClick);
             }
         }
 
@@ -105,7 +103,7 @@ namespace Lumia.CreativeStudio.Views
             if (applicationBarIconButton != null && !ColorPopToolsControl.IsProcessing)
             {
                 applicationBarIconButton.Click -= OnColorPopFloodingConfirmClick;
-                ColorPopToolsControl.CloseColorPopTool(ColorpopClosingMode.Confirm);
+                ColorPopToolsControl.CloseColorPopTool(ColorpopClosingMode.ConfirmAndClose);
             }
         }
 
@@ -122,11 +120,6 @@ namespace Lumia.CreativeStudio.Views
         private void ImageViewer_OnDoubleTap(object sender, GestureEventArgs e)
         {
             _imageViewerTapTimer.Stop();
-        }
-
-        private async Task HandleColorpopTap(Point position)
-        {
-            await ColorPopToolsControl.HandleColorpopTapAsync(position);
         }
 
         /// <summary>
@@ -147,108 +140,33 @@ namespace Lumia.CreativeStudio.Views
             switch (ViewModel.ActiveModule)
             {
                 case ModuleId.RedEye:
-                    // Red-eye uses the hold recognizer's touch point, not the stored tap
-                    // positions.
-                    ViewModel.RedEye.HandleTap(_holdRecognizer.TouchPoint);
+                    await RedEyeControl.ProcessTapAsync(_tapDisplayPosition, ImageViewer.MapToImageCoordinates(_tapDrawingSurfacePosition, ViewModel.Ctx.Photo.ImageSize));
                     break;
                 case ModuleId.Reframe:
                     // Reframe ignores taps completely, including the chrome toggle.
                     return;
-                case ModuleId.BlurTools:
-                    ViewModel.BlurTools.HandleTap(_tapDrawingSurfacePosition, _tapDisplayPosition);
+                case ModuleId.Blur:
                     await ToggleChromeVisibility();
                     break;
                 case ModuleId.DepthOfField:
-                    if (DepthOfFieldToolsControl.IsInEditMode)
-                    {
-                        HandleMaskTap(_tapDrawingSurfacePosition);
-                    }
-                    else
+                    // While the mask is edited, the editing control takes the strokes.
+                    if (!DepthOfFieldToolsControl.IsInEditMode)
                     {
                         await ToggleChromeVisibility();
                     }
                     break;
                 case ModuleId.ColorPop:
-                    await HandleColorpopTap(_tapDisplayPosition);
+                    await HandleColorpopTap(ImageViewer.MapToImageCoordinates(_tapDrawingSurfacePosition, ViewModel.Ctx.Photo.ImageSize));
                     break;
                 default:
                     await ToggleChromeVisibility();
                     break;
-            }
-        }
-
-        /// <summary>
-        /// Does nothing while the floating text animates. Hiding the chrome comes before
-        /// deactivating the viewer module, and activation comes before showing it, so the steps
-        /// mirror each other.
-        /// </summary>
-        private async Task ToggleChromeVisibility()
-        {
-            if (FloatingTextControl.IsAnimating)
-                return;
-            if (ViewModel.IsChromeVisible)
-            {
-                await HideChromeAsync();
-                await DeactivateImageViewerModule();
-            }
-            else
-            {
-                await ActivateImageViewerModule();
-                await ShowChromeAsync();
             }
         }
 
         private void ViewModel_OnButtonStateChanged(object sender, ButtonEventArgs e)
         {
             AppBarController.SetIsEnabledForAllApplicationBarItems(e.ButtonsEnabled);
-        }
-
-        private async void OnHoldReleased(object sender, HoldReleasedEventArgs e)
-        {
-            if (IsTraySuppressed()) return;
-            // With the chrome hidden, a hold release does not bring it back while a red-eye or
-            // blur selector is visible or the image is in an invalid state.
-            if (!ViewModel.IsChromeVisible && (ViewModel.RedEye.SelectorVisibility != Visibility.Collapsed || ViewModel.BlurTools.SelectorVisibility != Visibility.Collapsed ||
-                                               ViewModel.IsImageInValidState == false))
-            {
-                return;
-            }
-            await ToggleChromeVisibility();
-        }
-
-        private async void OnHoldRecognized(object sender, HoldRecognizedEventArgs e)
-        {
-            if (IsTraySuppressed()) return;
-            switch (ViewModel.ActiveModule)
-            {
-                // These modules toggle only the chrome on hold, unlike ToggleChromeVisibility,
-                // which also changes the image viewer module.
-                case ModuleId.Reframe:
-                case ModuleId.DepthOfField:
-                case ModuleId.BlurTools:
-                case ModuleId.ColorPop:
-                    if (FloatingTextControl.IsAnimating)
-                        return;
-                    if (ViewModel.IsChromeVisible)
-                    {
-                        await HideChromeAsync();
-                    }
-                    else
-                    {
-                        await ShowChromeAsync();
-                    }
-                    break;
-                case ModuleId.RedEye:
-                    // A hold in red-eye acts as a tap at the hold point, unless a selection is
-                    // already in progress.
-                    if (!ViewModel.RedEye.IsInSelectionState)
-                    {
-                        ViewModel.RedEye.HandleTap(_holdRecognizer.TouchPoint);
-                    }
-                    break;
-                default:
-                    break;
-            }
         }
 
         private void AdjustToolsControlOnAdjustValueSliderVisibility(bool shown)

@@ -6,10 +6,10 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Navigation;
 using Lumia.CreativeStudio.Components;
-using Lumia.CreativeStudio.Controls;
 using Lumia.CreativeStudio.Model;
 using Lumia.CreativeStudio.ViewModel;
 using Lumia.CreativeStudio.ViewModel.IoC;
+using Lumia.CreativeStudio.Components.Controls;
 
 namespace Lumia.CreativeStudio.Views
 {
@@ -64,7 +64,7 @@ namespace Lumia.CreativeStudio.Views
             // chrome that the user showed or hid by tapping.
             if (!_isChromeVisibilitySetWithTap)
             {
-                await HideChromeAsync(HidingMode.Complete);
+                await HideChromeAsync(HidingMode.HideWithAnimation);
             }
         }
 
@@ -95,7 +95,7 @@ namespace Lumia.CreativeStudio.Views
 
             // The module is shown only when the view model still reports an active module; hiding
             // has no such check, so the bar and module are always hidden together.
-            if (_currentModule != null && this.ViewModel.ActiveModule != ModuleId.None)
+            if (_currentModule != null && this.ViewModel.ActiveModule != ModuleId.Undefined)
             {
                 await _currentModule.ShowAsync();
             }
@@ -118,7 +118,7 @@ namespace Lumia.CreativeStudio.Views
         /// </summary>
         private async Task ToggleChromeVisibility()
         {
-            await (_isApplicationBarVisible ? HideChromeAsync(HidingMode.Complete) : ShowChromeAsync());
+            await (ApplicationBar.IsVisible ? HideChromeAsync(HidingMode.HideWithAnimation) : ShowChromeAsync());
         }
 
         /// <summary>
@@ -156,13 +156,13 @@ namespace Lumia.CreativeStudio.Views
         {
             // A tool editing session inside Depth or Color Pop is closed on its own first, leaving
             // the module open; only when no such session is active is the whole module closed.
-            if (this.ViewModel.ActiveModule == ModuleId.Depth && this.DepthOfFieldToolsControl.IsEditActive)
+            if (this.ViewModel.ActiveModule == ModuleId.DepthOfField && this.DepthOfFieldToolsControl.IsInEditMode)
             {
                 DepthOfFieldToolsControl.CloseMaskEditing(false);
             }
-            else if (this.ViewModel.ActiveModule == ModuleId.ColorPop && this.ColorPopToolsControl.EditingState != ColorPopEditingState.Inactive)
+            else if (this.ViewModel.ActiveModule == ModuleId.ColorPop && this.ColorPopToolsControl.EditingState != ColorPopEditingState.Idle)
             {
-                ColorPopToolsControl.CloseColorPopTool(ColorpopClosingMode.ImageLeftUnmodified);
+                ColorPopToolsControl.CloseColorPopTool(ColorpopClosingMode.Close);
             }
             else
             {
@@ -171,11 +171,11 @@ namespace Lumia.CreativeStudio.Views
                 // through to the other branches.
                 _cancellationTokenSource = new CancellationTokenSource();
 
-                this.IsBusyViewModel.StartIsBusy(IsBusyMode.Regular);
+                this.IsBusyViewModel.StartIsBusy(IsBusyMode.TopUntilStopped);
 
                 try
                 {
-                    await HandleClosingModuleAsync(ModuleClosingMode.Disposing, _cancellationTokenSource.Token);
+                    await HandleClosingModuleAsync(ModuleClosingMode.UnsetAllButtons, _cancellationTokenSource.Token);
                 }
                 catch (OperationCanceledException)
                 {
@@ -248,18 +248,10 @@ namespace Lumia.CreativeStudio.Views
 
         private Task HideToolOrModule()
         {
-            // Checked in priority order: module, then adjustment, then effect, then filter. With
-            // nothing open, back shows the ftu over the tool panel area rather than leaving the
-            // page.
-            return this.ViewModel.IsModuleActive
-                ? this.CloseModuleAsync(this.ViewModel.ActiveModule, HidingMode.Panel)
-                : this.ViewModel.IsPropertySelectionActive
-                    ? this.ViewModel.CloseAdjustment()
-                    : this.ViewModel.DisplayEffects
-                        ? this.ViewModel.CloseEffect()
-                        : this.ViewModel.DisplayFilters
-                            ? this.ViewModel.CloseFilter()
-                        : this.OpenFtuToToolPanelAreaAsync();
+            // Closes the open module; with none open there is nothing to hide.
+            return this.ViewModel.IsToolPanelActive
+                ? this.HandleClosingModuleAsync(ModuleClosingMode.UnsetAllButtons, CancellationToken.None)
+                : Task.FromResult(0);
         }
 
         private void OnSaveConfirmation(IAsyncResult result)
@@ -313,8 +305,8 @@ namespace Lumia.CreativeStudio.Views
         /// </param>
         private async Task HandleClosingModuleAsync(ModuleClosingMode mode, CancellationToken token)
         {
-            await this.CloseModuleAsync(this.ViewModel.ActiveModule, HidingMode.Panel, token);
-            if (mode == ModuleClosingMode.Disposing)
+            await this.CloseCurrentModuleAsync(this.ViewModel.ActiveModule, HidingMode.HideWithAnimation, token);
+            if (mode == ModuleClosingMode.UnsetAllButtons)
             {
                 // Only the disposing mode clears the app bar buttons; other modes close the module
                 // but keep its buttons.
@@ -336,12 +328,12 @@ namespace Lumia.CreativeStudio.Views
             // keeps the editor state for returning.
             if (e.NavigationMode == NavigationMode.Back && this._isPageLoaded)
             {
-                this.IsBusyViewModel.StartIsBusy(IsBusyMode.Regular);
+                this.IsBusyViewModel.StartIsBusy(IsBusyMode.TopUntilStopped);
                 // Events are unhooked before closing editing so that handlers do not react to the
                 // teardown itself.
                 this.UnregisterEvents();
 
-                await this.CloseImageEditingAsync();
+                this.DeInitializeImageEditingComponentsAsync();
 
                 this._isPageLoaded = false;
                 this.IsBusyViewModel.StopIsBusy();
@@ -356,27 +348,5 @@ namespace Lumia.CreativeStudio.Views
             this.ProcessBackNavigation();
         }
 
-        /// <summary>
-        /// Saves the image using yielded interaction.
-        /// </summary>
-        private async Task SaveImageWithInteractionAsync(CancellationToken token)
-        {
-            try
-            {
-                this.ImageViewer.IsEnabled = false;
-                this.AppBarController.SetIsEnabledForAllApplicationBarItems(false);
-
-                // Without saving enabled, only a thumbnail is written.
-                var mode = this.ViewModel.IsSavingEnabled ? SavingMode.Full : SavingMode.ThumbnailOnly;
-                await SaveAsync(mode, SavingOrigin.Normal, token);
-            }
-            finally
-            {
-                // Input and app bar items are re-enabled in finally, so a cancelled or failed save
-                // never leaves the page locked.
-                this.ImageViewer.IsEnabled = true;
-                this.AppBarController.SetIsEnabledForAllApplicationBarItems(true);
-            }
-        }
     }
 }

@@ -1,6 +1,4 @@
 using Lumia.CreativeStudio.Components;
-using Lumia.CreativeStudio.Components.Util;
-using Lumia.CreativeStudio.Localization;
 using Lumia.CreativeStudio.Model;
 using Lumia.CreativeStudio.ViewModel;
 using Lumia.CreativeStudio.ViewModel.IoC;
@@ -11,8 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Lumia.CreativeStudio.Components.Controls;
-using Lumia.CreativeStudio.Components.Monitoring;
-using Lumia.CreativeStudio.Util;
 
 namespace Lumia.CreativeStudio.Views
 {
@@ -28,7 +24,7 @@ namespace Lumia.CreativeStudio.Views
         {
             // ActiveModule is cleared before any await, so the page already counts as having no
             // open tool while the module's own teardown and the panel hide are still running.
-            this.ViewModel.ActiveModule = ModuleId.None;
+            this.ViewModel.ActiveModule = ModuleId.Undefined;
 
             switch (module)
             {
@@ -60,7 +56,7 @@ namespace Lumia.CreativeStudio.Views
 
                 case ModuleId.ColorPop:
                     {
-                        await this.ColorPopToolsControl.DeactivateAsync(ColorPopDeactivateMode.AcceptCurrentMask);
+                        await this.ColorPopToolsControl.DeactivateAsync(ColorPopDeactivateMode.CloseModule);
 
                         this.EnableZoom();
                         this.UnlockOrientation();
@@ -122,9 +118,9 @@ namespace Lumia.CreativeStudio.Views
             try
             {
                 this._isProcessingSelection = true;
-                this.IsBusyViewModel.StartIsBusy(IsBusyMode.NotSet);
+                this.IsBusyViewModel.StartIsBusy(IsBusyMode.TopUntilStopped);
                 // The pressed app bar button is mapped to a module through its index in the bar.
-                var selectedModule = GetModule(this.AppBarController.GetButtonIndex(sender));
+                var selectedModule = (ModuleId)this.AppBarController.GetButtonIndex(sender);
                 await this.HandleModuleSelection(selectedModule, CancellationToken.None);
             }
             finally
@@ -139,13 +135,13 @@ namespace Lumia.CreativeStudio.Views
             // When no module is open, the selected one is always opened.
             var openSelectedModule = true;
 
-            if (this.ViewModel.ActiveModule != ModuleId.None)
+            if (this.ViewModel.ActiveModule != ModuleId.Undefined)
             {
                 // selecting the active module again only closes it
                 openSelectedModule = selectedModule != this.ViewModel.ActiveModule;
 
                 // Close active tools and remove unapplied edits and effects.
-                await this.HandleClosingModuleAsync(ModuleClosingMode.ApplyChanges, CancellationToken.None);
+                await this.HandleClosingModuleAsync(ModuleClosingMode.KeepButtonState, CancellationToken.None);
             }
 
             // If the active module was selected again it has already been closed above and nothing
@@ -164,7 +160,7 @@ namespace Lumia.CreativeStudio.Views
                 // closed again with ApplyChanges.
                 if (token.IsCancellationRequested)
                 {
-                    await this.HandleClosingModuleAsync(ModuleClosingMode.ApplyChanges, CancellationToken.None);
+                    await this.HandleClosingModuleAsync(ModuleClosingMode.KeepButtonState, CancellationToken.None);
                 }
             }
         }
@@ -203,10 +199,10 @@ namespace Lumia.CreativeStudio.Views
                     {
 						// This might happen when the depth map is missing, 
                         // this happens if mcapture is skipped or missing for other reasons
-                        Debug.WriteLine(this, "Exception ", ex);
+                        System.Diagnostics.Debug.WriteLine(this + " Exception " + ex);
                         // A failed depth-of-field activation leaves no module active and skips
                         // showing the panel and the app bar.
-                        this.ViewModel.ActiveModule = ModuleId.None;
+                        this.ViewModel.ActiveModule = ModuleId.Undefined;
                         return;
                     }
 
@@ -221,7 +217,7 @@ namespace Lumia.CreativeStudio.Views
                     {
                         // Only InvalidOperationException is handled here; any other exception from
                         // Color Pop activation goes up to the caller.
-                        this.ViewModel.ActiveModule = ModuleId.None;
+                        this.ViewModel.ActiveModule = ModuleId.Undefined;
                         return;
                     }
 

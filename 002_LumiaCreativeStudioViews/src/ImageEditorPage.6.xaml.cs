@@ -3,9 +3,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Lumia.CreativeStudio.Components;
+using Lumia.CreativeStudio.Components.Controls;
 using Lumia.CreativeStudio.Model;
-using Lumia.CreativeStudio.Resources;
-using Lumia.CreativeStudio.Services;
 using Lumia.CreativeStudio.ViewModel;
 using Lumia.CreativeStudio.ViewModel.IoC;
 
@@ -26,7 +25,7 @@ namespace Lumia.CreativeStudio.Views
             if (this._isChromeVisibilitySetWithTap)
                 await this.ShowChromeAsync();
             else
-                await this.HideChromeAsync(HidingMode.CheckButton);
+                await this.HideChromeAsync(HidingMode.HideWithAnimation);
 
             this._isProcessingChromeVisibility = false;
             // The flag flips only after the animation finishes. True means the next call shows the
@@ -35,7 +34,7 @@ namespace Lumia.CreativeStudio.Views
         }
         public async Task HandleColorpopTap(Point position)
         {
-            this.IsBusyViewModel.StartIsBusy(IsBusyMode.NonCancellableOperation);
+            this.IsBusyViewModel.StartIsBusy(IsBusyMode.FullScreenUntilStopped);
             this._cancellationTokenSource = new CancellationTokenSource();
             try
             {
@@ -53,52 +52,7 @@ namespace Lumia.CreativeStudio.Views
             }
         }
 
-        private async void OnModuleChanged(ModuleId moduleId)
-        {
-            this._imageViewerTapTimer.Stop();
-            switch (this.ViewModel.ActiveModule)
-            {
-                case ModuleId.FiltersPreviewSubModule:
-                case ModuleId.FiltersStackListSubModule:
-                case ModuleId.Effects:
-                case ModuleId.Edit:
-                case ModuleId.FaceDetect:
-                case ModuleId.Frames:
-                    {
-                        await this.ToggleChromeVisibility();
-                    }
-
-                    break;
-
-                case ModuleId.LiveUnfocus:
-                    {
-                        if (!this.ViewModel.IsFloodingActive)
-                        {
-                            await this.ToggleChromeVisibility();
-                        }
-                        else if (!this.IsBusyViewModel.IsBusy)
-                        {
-                            // Skipped while busy so two colour-pop operations never overlap.
-                            await this.HandleColorpopTap(this.ImageViewer.MapToImageCoordinates(this._tapDrawingSurfacePosition, this.ViewModel.Ctx.Photo.ImageSize));
-                        }
-                    }
-
-                    break;
-
-                case ModuleId.RedEye:
-                    {
-                        await this.RedEyeControl.ProcessTapAsync(this._tapDisplayPosition, this.ImageViewer.MapToImageCoordinates(this._tapDrawingSurfacePosition, this.ViewModel.Ctx.Photo.ImageSize));
-                    }
-
-                    break;
-                default:
-                    // Any module not listed throws. In an async void method this escapes to the
-                    // synchronization context.
-                    throw new ArgumentOutOfRangeException();
-            }
-        }
-
-        private async void OnHoldRecognized(HoldRecognizedEventArgs e)
+        private async void OnHoldRecognized(object sender, HoldRecognizedEventArgs e)
         {
             if (this.ViewModel.IsOriginal)
                 return;
@@ -112,7 +66,7 @@ namespace Lumia.CreativeStudio.Views
                 // Hide the chrome only if it is currently visible. OnHoldReleased restores it
                 // under the same test.
                 if (!this._isChromeVisibilitySetWithTap)
-                    await this.HideChromeAsync(HidingMode.CheckButton);
+                    await this.HideChromeAsync(HidingMode.HideWithAnimation);
             }
             catch(OperationCanceledException)
             {

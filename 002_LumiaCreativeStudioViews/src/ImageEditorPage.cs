@@ -7,6 +7,7 @@ namespace Lumia.CreativeStudio.Views
     using Lumia.CreativeStudio.Model;
     using Lumia.CreativeStudio.ViewModel;
     using Lumia.CreativeStudio.ViewModel.IoC;
+    using Lumia.CreativeStudio.Components.Controls;
     using Microsoft.Phone.Shell;
 
     public partial class ImageEditorPage : InjectablePage
@@ -15,17 +16,17 @@ namespace Lumia.CreativeStudio.Views
         {
             switch (moduleId)
             {
-                case ModuleId.NONE:
+                case ModuleId.Undefined:
                     return;
 
-                case ModuleId.REFRAME:
-                case ModuleId.MONOCHROME:
-                case ModuleId.SELFIERETOUCH:
-                case ModuleId.COLORBOOST:
+                case ModuleId.Reframe:
+                case ModuleId.Filters:
+                case ModuleId.Adjust:
+                case ModuleId.Blur:
                     AppBarController.ChangeAppBarButtonState(moduleId);
                     break;
 
-                case ModuleId.BLURS:
+                case ModuleId.DepthOfField:
                     AppBarController.UnsetAllAppBarButtons();
 
                     // The depth-of-field intro shows only while the "dofFTU" setting is absent;
@@ -38,8 +39,8 @@ namespace Lumia.CreativeStudio.Views
 
                     break;
 
-                case ModuleId.COLORPOP:
-                case ModuleId.REDEYE:
+                case ModuleId.ColorPop:
+                case ModuleId.RedEye:
                     {
                         AppBarController.UnsetAllAppBarButtons();
 
@@ -54,7 +55,7 @@ namespace Lumia.CreativeStudio.Views
             // intro return earlier and never delay the app bar or change module.
             DelayAppBarActionIfNeeded();
 
-            await ChangeModuleAsync(moduleId, token);
+            await HandleModuleSelection(moduleId, token);
         }
 
         private async void ApplicationBar_MenuItemClick(object sender, EventArgs e)
@@ -92,21 +93,21 @@ namespace Lumia.CreativeStudio.Views
         /// </summary>
         private async Task SwitchToMainModuleAsync(ApplicationBarMenuItem menuItem)
         {
-            IsBusyViewModel.StartIsBusy(IsBusyMode.FullScreenProgressIndicatorWithCancel);  
+            IsBusyViewModel.StartIsBusy(IsBusyMode.FullScreenUntilStopped);  
             if (!ViewModel.IsOriginal)
             {
                 // Reframe reverts the image before resetting its region and closing, while the
                 // other tools close first and revert afterwards, so the revert order depends on
                 // the active tool.
-                if (ViewModel.ActiveModule == ModuleId.REFRAME)
+                if (ViewModel.ActiveModule == ModuleId.Reframe)
                 {
                     await ViewModel.RevertToOriginalAsync();  
                     await ResetReframe();
-                    await HandleClosingModuleAsync();  
+                    await HandleClosingModuleAsync(ModuleClosingMode.UnsetAllButtons);  
                 }
                 else
                 {
-                    await HandleClosingModuleAsync();  
+                    await HandleClosingModuleAsync(ModuleClosingMode.UnsetAllButtons);  
                     await ViewModel.RevertToOriginalAsync();   
                 }
 
@@ -114,12 +115,12 @@ namespace Lumia.CreativeStudio.Views
             }
             else
             {
-                if (ViewModel.ActiveModule == ModuleId.REFRAME)
+                if (ViewModel.ActiveModule == ModuleId.Reframe)
                 {
                     await ResetReframe();
                 }
 
-                await HandleClosingModuleAsync();
+                await HandleClosingModuleAsync(ModuleClosingMode.UnsetAllButtons);
 
                 this.IsBusyViewModel.CancelIsBusy();
             }
@@ -136,19 +137,19 @@ namespace Lumia.CreativeStudio.Views
 
         private async Task Save(CancellationToken token)
         {
-            await SaveAsync(SavingMode.InternalSaving, SavingOrigin.BottomBarSave, token);
+            await SaveAsync(SavingMode.Replace, SavingOrigin.FromMenu, token);
         }
 
         private async Task SaveAndShareAsync(CancellationToken token)
         {
-            await SaveAsync(SavingMode.ExternalSavingWithReturn, SavingOrigin.BottomBarSave, token);
+            await SaveAsync(SavingMode.SaveAsCopy, SavingOrigin.FromMenu, token);
         }
 
         private async void CloseDofFtu()
         {
             HideDofFtu();
 
-            await ChangeModuleAsync(ModuleId.BLURS, CancellationToken.None);
+            await HandleModuleSelection(ModuleId.DepthOfField, CancellationToken.None);
         }
 
         /// <summary>
@@ -163,7 +164,7 @@ namespace Lumia.CreativeStudio.Views
                 // The active module is deactivated and closed silently before encoding, so the
                 // saved JPEG is taken from the image without an open tool.
                 await DeactivateActiveModuleBeforeSaving(token);
-                await CloseModuleAsync(ViewModel.ActiveModule, HidingMode.SilentDeactivation, token);
+                await CloseCurrentModuleAsync(ViewModel.ActiveModule, HidingMode.HideWithoutAnimation, token);
                 await ViewModel.SaveJpegAsync(savingMode, token);
                 FinalizeSaving(savingMode, origin);
             }
@@ -182,13 +183,13 @@ namespace Lumia.CreativeStudio.Views
         {
             switch (ViewModel.ActiveModule)
             {
-                case ModuleId.COLORPOP:
+                case ModuleId.ColorPop:
                     ColorPopToolsControl.ApplyColorpop();
                     break;
-                case ModuleId.REDEYE:
+                case ModuleId.RedEye:
                     await RedEyeControl.DeactivateAsync();
                     break;
-                case ModuleId.REFRAME:
+                case ModuleId.Reframe:
                     await ReframeToolsControl.ProcessReframingAsync(ResetMaskEdits, token);
 
                     // A cancelled reframe skips reloading the filter pipeline.

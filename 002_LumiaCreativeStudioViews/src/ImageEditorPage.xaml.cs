@@ -107,19 +107,23 @@ namespace Lumia.CreativeStudio.Views
         private async Task ProcessNewNavigation()
         {
             ViewModel.SetAppPageOrientation(Orientation);
+            // The token is read on both branches before any await; the back key cancels it.
+            _cancellationTokenSource = new CancellationTokenSource();
+            IsBusyViewModel.StartIsBusy(IsBusyMode.TopUntilStopped);
 
             try
             {
                 if (NavigationContext.QueryString.ContainsKey(QueryString.FromTombstone))
                 {
-                    // _cancellationTokenSource must be non-null here, because its Token is read on
-                    // both branches before any await.
                     await CreateContextFromTombstoneAsync(_cancellationTokenSource.Token);
                 }
                 else
                 {
                     await CreateContextFromQueryParameterAsync(_cancellationTokenSource.Token);
                 }
+
+                await InitializePageAsync(_cancellationTokenSource.Token);
+                _isPageLoaded = true;
             }
             catch (OperationCanceledException)
             {
@@ -128,23 +132,20 @@ namespace Lumia.CreativeStudio.Views
             catch (Exception exception)
             {
                 // When Unknown error occured
-                await ExceptionHandler.HandleAndLogExceptionAsync(exception);
-                return;
+                ViewModel.LogExceptions("ImageEditorPage", exception.Message);
             }
 
-            // This line is reached after success and after a cancellation, but not after an
-            // unexpected exception. In that last case TombstonedQueryString keeps its old value.
-            ViewModel.TombstonedQueryString = null;
+            // Ends the busy state and enables the application bar once the page is loaded.
+            IsBusyViewModel.StopIsBusy();
         }
 
         private async Task CreateContextFromTombstoneAsync(CancellationToken token)
         {
             // Editing context has been already serialized, deserialize it.
             // Sequence of Stream read doesn't make sense, so don't run them parallel.
-            await ViewModel.ContextFactory.DeserializeContextAsync(ViewModel.ContextSource, token);
-            // The tombstoned query string is cleared right after deserialization, so a later
-            // navigation will not deserialize the same context again.
-            ViewModel.TombstonedQueryString = null;
+            MainViewModel.RecoverFromTombstone();
+            await ViewModel.ContextFactory.CreateContextAsync(token);
+            ViewModel.LoadAdjustmentsFromAppSettings();
 
             // Get the queryString set of the base page
             var argQueryString = (NavigationContext.QueryString.ContainsKey(QueryString.NavigateBackArgs))
@@ -160,27 +161,11 @@ namespace Lumia.CreativeStudio.Views
                 var module = GetModule(arg);
                 if (module == ModuleId.Reframe)
                 {
-                    // Opened from background or operating system illegally left ApplicationBar visible with reframe.
-                    // Make sure that image editor was launched when starting the application 
-                    // because we need crop rectangles for reframe.
-                    var hostContext = ViewModel.ContextFactory.CurrentContext as IToolAwareEditingContext;
-                    // If the context is not tool-aware, hostContext is null and reframe is
-                    // reactivated anyway. Editing is closed only when a tool-aware context says it
-                    // does not support reframe.
-                    if (hostContext != null && !hostContext.SupportedModules.HasFlag(ModuleId.Reframe))
-                    {
-                        // No crop rectangles available, close image editor because you 
-                        // cannot continue editing:
-                        await CloseImageEditingAsync();
-                    }
-                    else
-                    {
-                        // Enable preview
-                        await PrepareImage(token);
+                    // Enable preview
+                    await PrepareImage(token);
 
-                        // Reactivate reframe
-                        ActivateSpvModule();
-                    }
+                    // Reactivate reframe
+                    ActivateSpvModule();
                 }
             }
         }
@@ -331,7 +316,7 @@ namespace Lumia.CreativeStudio.Views
             if (_holdRecognizer != null)
             {
                 _holdRecognizer.HoldRecognized -= OnHoldRecognized;
-                Utils.SafeDisposeAndNull(ref _holdRecognizer);
+                FiltersPipeline.Utils.SafeDisposeAndNull(ref _holdRecognizer);
             }
         }
 
@@ -342,12 +327,6 @@ namespace Lumia.CreativeStudio.Views
            
             using (new StopWatchTracer("CloseImageEditingAsync()"))
             {
-                // Waiting for all four reinitialization tasks first means no reinitialization is
-                // still running while the same controls are torn down below. If one of these tasks
-                // faults, the exception comes out of WhenAll, and neither teardown nor navigation
-                // happens.
-                await Task.WhenAll(ReframeToolsControl.ReframeReinitialization, FilterToolsControl.FilterReinitialization, BlurToolsControl.BlurControlReinitialization, ColorPopToolsControl.ColorpopReinitialization);
-
                 // This is an async void method, so only the part before its first await runs
                 // before navigation. The SPV and color pop teardown can still be running after
                 // GoBack or the gallery launch has started.
@@ -364,7 +343,7 @@ namespace Lumia.CreativeStudio.Views
                     // When on boarding, gallery is not present in back stack.
                     // So go to gallery using main viewmodel. This action also
                     // makes gallery to be in back stack.
-                    (DataContext as MainViewModel).LaunchGalleryCommand.Execute(NavigationService);
+                    NavigationService.Navigate(new Uri("/Views/MainPage.xaml", UriKind.Relative));
                 }
             }
         }
@@ -394,7 +373,7 @@ namespace Lumia.CreativeStudio.Views
         {
             // The busy state wraps only the synchronous setup. StopIsBusy runs right after
             // ReframeToolsControl.ActivateSpvModule returns.
-            IsBusyViewModel.StartIsBusy(IsBusyMode.Tool);
+            IsBusyViewModel.StartIsBusy(IsBusyMode.TopUntilStopped);
             // These handlers are attached on each call and nothing here detaches them. Calling
             // this again adds a second subscription.
             ImageViewer.ManipulationDelta += HideChromeOnManipulation;
@@ -407,13 +386,15 @@ namespace Lumia.CreativeStudio.Views
 
         private async Task InitializeImageEditingComponentsAsync(CancellationToken token)
         {
+            ActivateImageViewerModule();
             await PrepareImage(token);
 
             // Grab needed references for current context:
-            ViewModel.GrabReferences(_aspectRatio.ImageWidth >= _aspectRatio.ImageHeight);
+            MainViewModel.InitializeFiltersPipeline(ImageViewer);
+            await ViewModel.LoadImageToFilterPipeLineAsync(token);
             // The token source is disposed and set to null once the image is prepared. Code that
             // runs after this must not read _cancellationTokenSource.Token.
-            Utils.SafeDisposeAndNull(ref _cancellationTokenSource);
+            FiltersPipeline.Utils.SafeDisposeAndNull(ref _cancellationTokenSource);
         }
 
         private Task PrepareImage(CancellationToken token)
@@ -431,28 +412,21 @@ namespace Lumia.CreativeStudio.Views
 
         private async void DeInitializeImageEditingComponentsAsync()
         {
-            // The filter processing flag is cleared first, so nothing treats a filter as still
-            // running while the components below are torn down.
-            ViewModel.EditingContext.IsProcessingFilter = false;
-
-            Utils.SafeDisposeAndNull(ref _cancellationTokenSource);
+            FiltersPipeline.Utils.SafeDisposeAndNull(ref _cancellationTokenSource);
 
             DeactivateImageViewerModule();
 
-            await ReframeToolsControl.UninitializeSpv();
+            ReframeToolsControl.DeInitSpv();
 
-            await ColorPopToolsControl.DeInitColorpop();
-
-            FilterToolsControl.UninitializeFilterTool();
-            BlurToolsControl.UninitializeBlurTool();
+            await MainViewModel.ReleaseFiltersPipelineAsync();
         }
 
         private static ModuleId GetModule(int index)
         {
             // Indices that no case handles, including SaveCopy, Revert, About and any out-of-range
-            // value, give ModuleId.Unknown. CreateContextFromTombstoneAsync then reactivates
+            // value, give ModuleId.Undefined. CreateContextFromTombstoneAsync then reactivates
             // nothing.
-            var module = ModuleId.Unknown;
+            var module = ModuleId.Undefined;
             switch (index)
             {
                 case MenuIndexDepthOfField:
@@ -491,7 +465,7 @@ namespace Lumia.CreativeStudio.Views
             querystring = null;
             string type = null;
             
-            QueryStringMode mode = QueryStringMode.Unknown;
+            QueryStringMode mode = QueryStringMode.None;
 
             if (queryDictionary.TryGetValue("Type", out type)) 
             {
@@ -499,14 +473,14 @@ namespace Lumia.CreativeStudio.Views
                 // loaded from the media library.
                 if (queryDictionary.TryGetValue("FileId", out querystring)) 
                 {
-                    mode = QueryStringMode.MediaLibrary;
+                    mode = QueryStringMode.Id;
                 }
                 else
                 {
                     // If "Type" is present but neither FileId nor FilePath is, the mode is still
                     // ExternalFile and querystring stays null.
                     queryDictionary.TryGetValue("FilePath", out querystring);
-                    mode = QueryStringMode.ExternalFile;
+                    mode = QueryStringMode.Path;
                 }
             }
 
@@ -535,7 +509,7 @@ namespace Lumia.CreativeStudio.Views
             // Once the focus area has been set meaning at least one tap has been done -> delete current ftu
             if (DepthOfFieldToolsControl.IsFocalPointSet && _isDofFtuVisible)
             {
-                await ControlExtensions.UnregisterPreferredDofHint();
+                HideDofFtu();
                 _isDofFtuVisible = false;
             }
 
@@ -620,40 +594,7 @@ namespace Lumia.CreativeStudio.Views
             // the chrome, manipulations leave its visibility alone.
             if (!_isChromeVisibilitySetWithTap)
             {
-                await HideChromeAsync(HidingMode.Manipulation);
-            }
-        }
-
-        /// <summary>
-        /// Hides chrome
-        /// </summary>
-        private async Task HideChromeAsync(HidingMode hidingMode)
-        {
-            await IsBusyViewModel.SetIsBusyAsync(true);
-           
-            // Disable ApplicationChrome and back key
-            RootFrame.SetApplicationChromeVisibility(false);
-            
-            this.IsBackKeyHandled = true;
-            // Be extra careful with this  
-            try
-            {
-                await ViewModel.EnterFullScreenAsync(hidingMode);
-            }
-            catch (OperationCanceledException)
-            {
-                //Just swallow, nothing to do
-            }
-            catch (Exception ex)
-            {
-                //Will log exceptions, but not showing to user since nothing to display.
-                await ExceptionHandler.HandleAndLogExceptionAsync(ex);
-            }
-            finally
-            {
-                // The busy flag is cleared in finally, so a failed or cancelled full-screen change
-                // does not leave the page stuck in the busy state.
-                await IsBusyViewModel.SetIsBusyAsync(false);
+                await HideChromeAsync(HidingMode.HideWithoutAnimation);
             }
         }
 
@@ -667,37 +608,6 @@ namespace Lumia.CreativeStudio.Views
             if (!_isChromeVisibilitySetWithTap)
             {
                 await ShowChromeAsync();
-            }
-        }
-
-        private async Task ShowChromeAsync()
-        {
-            // The steps run in reverse order to hiding. The chrome and back key are restored
-            // before the busy state and the exit from full screen, so they come back even if
-            // ExitFromFullScreenAsync throws.
-            RootFrame.SetApplicationChromeVisibility(true);
-            this.IsBackKeyHandled = false;
-
-            await IsBusyViewModel.SetIsBusyAsync(true);
-
-            try
-            {
-                await ViewModel.ExitFromFullScreenAsync();
-            }
-            catch (OperationCanceledException)
-            {
-                //Just swallow, nothing to do
-            }
-            catch (Exception ex)
-            {
-                //Will log exceptions, but not showing to user since nothing to display.
-                await ExceptionHandler.HandleAndLogExceptionAsync(ex);
-            }
-            finally
-            {
-                // As in HideChromeAsync, the busy flag is always cleared, whatever the outcome of
-                // the exit.
-                await IsBusyViewModel.SetIsBusyAsync(false);
             }
         }
 
@@ -716,7 +626,7 @@ namespace Lumia.CreativeStudio.Views
         /// </summary>
         private async void BlurAreaControlOnOnBlurAreaTap(object sender, EventArgs eventArgs)
         {
-            await HideChromeAsync(HidingMode.Tap);
+            await HideChromeAsync(HidingMode.HideWithAnimation);
             // The flag is set only after hiding has finished. A manipulation that starts during
             // the await can therefore still toggle the chrome.
             _isChromeVisibilitySetWithTap = true;

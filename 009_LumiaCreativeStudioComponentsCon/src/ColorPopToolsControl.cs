@@ -67,6 +67,15 @@ namespace Lumia.CreativeStudio.Components.Controls
         /// <summary>
         /// Indicates wheter processing is on going
         /// </summary>
+        /// <summary>
+        /// Whether the panel's buttons are hidden, so that the picture shows alone.
+        /// </summary>
+        public bool IsFullScreenMode
+        {
+            get { return LayoutRoot.Visibility == Visibility.Collapsed; }
+            set { LayoutRoot.Visibility = value ? Visibility.Collapsed : Visibility.Visible; }
+        }
+
         public bool IsProcessing
         {
             get

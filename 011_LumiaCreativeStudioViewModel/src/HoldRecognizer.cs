@@ -20,6 +20,14 @@ namespace Lumia.CreativeStudio.ViewModel
         public event EventHandler<HoldRecognizedEventArgs> HoldRecognized;
         public event EventHandler<HoldReleasedEventArgs> HoldReleased;
 
+        /// <summary>
+        /// Whether a hold was recognized and its finger is still down.
+        /// </summary>
+        public bool IsHoldRecognized
+        {
+            get { return _holdCts != null; }
+        }
+
         public HoldRecognizer(UIElement uiElement)
         {
             _uiElement = uiElement;

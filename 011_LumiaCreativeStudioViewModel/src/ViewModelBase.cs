@@ -7,13 +7,20 @@ using Lumia.CreativeStudio.FiltersPipeline;
 using Lumia.CreativeStudio.Model;
 using Lumia.CreativeStudio.Model.Contracts;
 using Microsoft.Phone.Controls;
+using Windows.Storage;
 using Rect = Windows.Foundation.Rect;
 
 namespace Lumia.CreativeStudio.ViewModel
 {
     public class ViewModelBase : INotifyPropertyChanged
     {
-        private const string PHONE_PICTURE_FOLDER = @"c:\data\users\public\pictures\";
+        /// <summary>
+        /// The phone's pictures folder, as the lower-case start of its pictures' paths.
+        /// </summary>
+        private static string PHONE_PICTURE_FOLDER
+        {
+            get { return (KnownFolders.PicturesLibrary.Path + System.IO.Path.DirectorySeparatorChar).ToLower(); }
+        }
         private const string SD_CARD_PICTURE_FOLDER = @"d:\pictures\";
         
         protected FiltersPipelineController FiltersPipelineController

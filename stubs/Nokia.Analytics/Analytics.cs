@@ -1,4 +1,4 @@
-// Stand-in for the analytics service (Nokia.Analytics): it takes the app's sessions, screens and user activities and sends nothing.
+// Stand-in for the analytics service (Nokia.Analytics): it takes the app's sessions, screens and user activities, sends nothing and prints the activities on standard error.
 using System.Collections.Generic;
 
 namespace Nokia.Analytics
@@ -84,8 +84,13 @@ namespace Nokia.Analytics
         {
         }
 
+        /// <summary>
+        /// Prints the activity on standard error.
+        /// </summary>
         public void LogUserActivity(string screen, string eventIdentifier, AnalyticsCustomParameters parameters)
         {
+            System.Console.Error.WriteLine("analytics: " + screen + " " + eventIdentifier
+                + (parameters != null ? string.Concat(System.Linq.Enumerable.Select(parameters, p => " " + p.Key + "=" + p.Value)) : string.Empty));
         }
     }
 

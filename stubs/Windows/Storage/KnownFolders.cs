@@ -15,6 +15,14 @@ namespace Windows.Storage
         }
 
         /// <summary>
+        /// PHONE_STORAGE/Pictures, made on first use.
+        /// </summary>
+        public static StorageFolder PicturesLibrary
+        {
+            get { return PhoneFolder("Pictures"); }
+        }
+
+        /// <summary>
         /// PHONE_STORAGE/Pictures/Saved Pictures, made on first use.
         /// </summary>
         public static StorageFolder SavedPictures

@@ -346,6 +346,15 @@ namespace Windows.UI.Xaml.Host
             {
                 return null;
             }
+            // NAME/N is the named element's unnamed child N, as show lists it.
+            int slash = name.LastIndexOf('/');
+            if (slash > 0)
+            {
+                int index;
+                var parent = FindInTree(root, name.Substring(0, slash));
+                return parent != null && int.TryParse(name.Substring(slash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out index)
+                    ? parent.VisualChildren.ElementAtOrDefault(index) as FrameworkElement : null;
+            }
             var element = root as FrameworkElement;
             if (element != null && element.Name == name)
             {
@@ -373,13 +382,14 @@ namespace Windows.UI.Xaml.Host
             return string.Join(Environment.NewLine, lines);
         }
 
-        private static void ShowNamed(UIElement element, int depth, List<string> lines)
+        private static void ShowNamed(UIElement element, int depth, List<string> lines, string name = null)
         {
             var fe = element as FrameworkElement;
-            if (fe != null && !string.IsNullOrEmpty(fe.Name))
+            name = name ?? fe?.Name;
+            if (fe != null && !string.IsNullOrEmpty(name))
             {
-                var line = new string(' ', depth * 2) + fe.Name + ": " + fe.GetType().Name;
-                foreach (var property in new[] { "Text", "Content", "Value", "IsChecked", "Source" })
+                var line = new string(' ', depth * 2) + name + ": " + fe.GetType().Name;
+                foreach (var property in new[] { "Text", "Content", "Value", "IsChecked", "Source", "Tag" })
                 {
                     var info = fe.GetType().GetProperty(property, BindingFlags.Public | BindingFlags.Instance);
                     object value = info != null && info.GetIndexParameters().Length == 0 ? info.GetValue(fe) : null;
@@ -400,9 +410,13 @@ namespace Windows.UI.Xaml.Host
                 lines.Add(line);
                 depth++;
             }
+            int index = 0;
             foreach (var child in element.VisualChildren)
             {
-                ShowNamed(child, depth, lines);
+                // An unnamed child that answers a tap is shown as NAME/N.
+                bool listed = !string.IsNullOrEmpty(name) && string.IsNullOrEmpty((child as FrameworkElement)?.Name) && s_platform.Handles(child, "tap");
+                ShowNamed(child, depth, lines, listed ? name + "/" + index : null);
+                index++;
             }
         }
 

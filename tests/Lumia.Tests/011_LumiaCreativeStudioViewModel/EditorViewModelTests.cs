@@ -602,16 +602,16 @@ namespace Lumia.Tests.CreativeStudio
             private readonly ManualResetEventSlim m_closed = new ManualResetEventSlim();
             private readonly Thread m_thread;
 
-            public PhoneHost(Func<Application> create)
+            public PhoneHost(Func<Application> create, Uri start = null)
             {
                 var started = new ManualResetEventSlim();
-                Func<Application> start = () =>
+                Func<Application> made = () =>
                 {
                     var app = create();
                     started.Set();
                     return app;
                 };
-                m_thread = new Thread(() => Application.Run(start, null, new HeldInput(m_closed), TextWriter.Null));
+                m_thread = new Thread(() => Application.Run(made, start, new HeldInput(m_closed), TextWriter.Null));
                 m_thread.Start();
                 Assert.True(started.Wait(Timeout), "The app did not start.");
             }

@@ -343,5 +343,25 @@ namespace Lumia.CreativeStudio.L10n.Resx
         {
             get { return s_resources.GetString("NLNokiaCreativeStudioRedEyeErrorText"); }
         }
+
+        public static string NLNokiaCreativeStudioSavingProgressText
+        {
+            get { return s_resources.GetString("NLNokiaCreativeStudioSavingProgressText"); }
+        }
+
+        public static string NLNokiaCreativeStudioSavingCopyProgressText
+        {
+            get { return s_resources.GetString("NLNokiaCreativeStudioSavingCopyProgressText"); }
+        }
+
+        public static string NLNokiaCreativeStudioSaveConfirmationText
+        {
+            get { return s_resources.GetString("NLNokiaCreativeStudioSaveConfirmationText"); }
+        }
+
+        public static string NLNokiaCreativeStudioSaveErrorText
+        {
+            get { return s_resources.GetString("NLNokiaCreativeStudioSaveErrorText"); }
+        }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Silverlight message box (System.Windows.MessageBox): the headless host prints a box when it is shown, and the box holds the code that showed it, as a modal one does, until the host's tap picks its button.
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Host;
 
 namespace System.Windows
@@ -8,16 +9,21 @@ namespace System.Windows
     {
         None = 0,
         OK = 1,
+        Cancel = 2,
+    }
+
+    public enum MessageBoxButton
+    {
+        OK = 0,
+        OKCancel = 1,
     }
 
     public static class MessageBox
     {
-        private const string OkButton = "OK";
-
         /// <summary>
-        /// The texts of the boxes shown and not yet answered, the last shown on top.
+        /// The boxes shown and not yet answered, the last shown on top.
         /// </summary>
-        private static readonly List<string> s_open = new List<string>();
+        private static readonly List<Box> s_open = new List<Box>();
 
         /// <summary>
         /// Shows the text with an OK button until the button is picked; the UI thread's work goes on
@@ -25,16 +31,24 @@ namespace System.Windows
         /// </summary>
         public static MessageBoxResult Show(string messageBoxText)
         {
-            s_open.Add(messageBoxText);
-            int depth = s_open.Count;
-            HeadlessHost.Print("message box shown: " + Describe(messageBoxText));
-            HeadlessHost.RunModal(() => s_open.Count < depth);
-            if (s_open.Count < depth)
+            return Show(messageBoxText, string.Empty, MessageBoxButton.OK);
+        }
+
+        /// <summary>
+        /// Shows the caption and text with its buttons until one is picked.
+        /// </summary>
+        public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button)
+        {
+            var box = new Box
             {
-                return MessageBoxResult.OK;
-            }
-            s_open.RemoveAt(depth - 1);
-            return MessageBoxResult.None;
+                Text = string.IsNullOrEmpty(caption) ? messageBoxText : caption + ": " + messageBoxText,
+                Buttons = button == MessageBoxButton.OKCancel ? new[] { MessageBoxResult.OK, MessageBoxResult.Cancel } : new[] { MessageBoxResult.OK },
+            };
+            s_open.Add(box);
+            HeadlessHost.Print("message box shown: " + box);
+            HeadlessHost.RunModal(() => box.Result != MessageBoxResult.None);
+            s_open.Remove(box);
+            return box.Result;
         }
 
         /// <summary>
@@ -47,7 +61,7 @@ namespace System.Windows
                 return null;
             }
             string under = s_open.Count > 1 ? " (" + (s_open.Count - 1) + " more under it)" : string.Empty;
-            return "message box: " + Describe(s_open[s_open.Count - 1]) + under;
+            return "message box: " + s_open[s_open.Count - 1] + under;
         }
 
         /// <summary>
@@ -60,18 +74,26 @@ namespace System.Windows
             {
                 return null;
             }
-            string text = s_open[s_open.Count - 1];
-            if (!string.Equals(label, OkButton, StringComparison.OrdinalIgnoreCase))
+            Box box = s_open[s_open.Count - 1];
+            var picked = box.Buttons.Where(b => string.Equals(label, b.ToString(), StringComparison.OrdinalIgnoreCase)).ToList();
+            if (picked.Count == 0)
             {
-                return "the open message box has no button " + label + ": " + Describe(text);
+                return "the open message box has no button " + label + ": " + box;
             }
-            s_open.RemoveAt(s_open.Count - 1);
-            return "picked " + OkButton + " on the message box \"" + text + "\"";
+            box.Result = picked[0];
+            return "picked " + box.Result + " on the message box \"" + box.Text + "\"";
         }
 
-        private static string Describe(string text)
+        private sealed class Box
         {
-            return "\"" + text + "\", buttons [" + OkButton + "]";
+            public string Text;
+            public MessageBoxResult[] Buttons;
+            public MessageBoxResult Result;
+
+            public override string ToString()
+            {
+                return "\"" + Text + "\", buttons [" + string.Join(", ", Buttons) + "]";
+            }
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Microsoft.Phone.Tasks
 {
     /// <summary>
     /// Show opens the chooser; the host's pick command ends it through Pick, which raises
-    /// Completed on the UI loop.
+    /// Completed on the UI loop, and the app's page is navigated to again, as back from the chooser.
     /// </summary>
     public sealed class PhotoChooserTask
     {
@@ -99,6 +99,7 @@ namespace Microsoft.Phone.Tasks
                 {
                     completed(task, result);
                 }
+                (Application.Current.RootVisual as System.Windows.Controls.Frame)?.ReturnFromTask();
             });
             return done;
         }

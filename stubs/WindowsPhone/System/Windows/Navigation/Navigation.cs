@@ -168,6 +168,17 @@ namespace System.Windows.Controls
             return true;
         }
 
+        /// <summary>
+        /// The page shown is shown again, as when the app comes back from a chooser task.
+        /// </summary>
+        internal void ReturnFromTask()
+        {
+            if (Content is Page)
+            {
+                Show(m_current, (Page)Content, NavigationMode.Back);
+            }
+        }
+
         public void GoBack()
         {
             if (!CanGoBack)
