@@ -270,12 +270,12 @@ namespace Lumia.CreativeStudio.Views
             {
                 case 0:
 
-                    return HandleModuleSelection(ModuleId.DepthOfField, token);
+                    return OpenModuleAsync(ModuleId.DepthOfField, token);
                 case 1:
 
-                    return HandleModuleSelection(ModuleId.ColorPop, token);
+                    return OpenModuleAsync(ModuleId.ColorPop, token);
                 case 2:
-                    return HandleModuleSelection(ModuleId.RedEye, token);
+                    return OpenModuleAsync(ModuleId.RedEye, token);
                 case 3:
                     return HandleSaveAsync(token);
                 case 4:

@@ -121,7 +121,7 @@ namespace Lumia.CreativeStudio.Views
                 this.IsBusyViewModel.StartIsBusy(IsBusyMode.TopUntilStopped);
                 // The pressed app bar button is mapped to a module through its index in the bar.
                 var selectedModule = (ModuleId)this.AppBarController.GetButtonIndex(sender);
-                await this.HandleModuleSelection(selectedModule, CancellationToken.None);
+                await this.OpenModuleAsync(selectedModule, CancellationToken.None);
             }
             finally
             {
@@ -228,7 +228,7 @@ namespace Lumia.CreativeStudio.Views
                     break;
 
                 default:
-                    // Unknown modules, None among them, return without changing ActiveModule or
+                    // Unknown modules, Undefined among them, return without changing ActiveModule or
                     // the panel.
                     return;
             }

@@ -178,7 +178,7 @@ namespace Lumia.CreativeStudio.Views
             // 3) From file explorer etc, file path as FilePath
 
             string querystring;
-            // The mode is Unknown unless a "Type" key is present. LoadPictureFromQueryParameters
+            // The mode is None unless a "Type" key is present. LoadPictureFromQueryParameters
             // receives a null querystring in that case.
             QueryStringMode mode = CheckQueryDictionary(NavigationContext.QueryString, out querystring);
             ViewModel.LoadPictureFromQueryParameters(mode, querystring);
@@ -484,7 +484,7 @@ namespace Lumia.CreativeStudio.Views
                 }
             }
 
-            // The launch is logged on every call, including when the mode is Unknown. In that case
+            // The launch is logged on every call, including when the mode is None. In that case
             // type is null, and the source is logged as "OtherApps".
             ViewModel.Nac.LogUserActivity("ImageEditorPage", "ApplicationLaunchedFromDeeplink", new Dictionary<string, object> { { "Source", GetLaunchSource(type) } });
 

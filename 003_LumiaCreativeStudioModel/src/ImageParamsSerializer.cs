@@ -32,9 +32,10 @@ namespace Lumia.CreativeStudio.Model
             };
 
 
-            LoadColorPop(metadata.ColorPop, metadata.ColorpopMask, adjustParams);
+            // The editor writes its masks deflate-packed into their segments.
+            LoadColorPop(metadata.ColorPop, CompressionHelper.SafeUncompress(metadata.ColorpopMask), adjustParams);
             LoadEffect(metadata.Effect, adjustParams);
-            LoadDepthOfField(metadata.DepthOfFieldValues, metadata.DofMask, adjustParams);
+            LoadDepthOfField(metadata.DepthOfFieldValues, CompressionHelper.SafeUncompress(metadata.DofMask), adjustParams);
             LoadAdjustments(metadata.Filters, adjustParams);
             LoadBlur(metadata.BlurValues, adjustParams);
             LoadRedEyes(metadata.RedEyes, adjustParams);

@@ -269,6 +269,11 @@ namespace Windows.UI.Xaml.Host
             var bounds = (parts.Count > 0 ? parts : new List<UIElement> { element }).Select(Layout.BoundsOf).ToList();
             double left = bounds.Min(b => b.Left), top = bounds.Min(b => b.Top);
             var point = new Point((left + bounds.Max(b => b.Right)) / 2, (top + bounds.Max(b => b.Bottom)) / 2);
+            if (gesture != "drag" && words.Length >= 4)
+            {
+                // tap or hold NAME DX DY: that far from the middle.
+                point = new Point(point.X + double.Parse(words[2], CultureInfo.InvariantCulture), point.Y + double.Parse(words[3], CultureInfo.InvariantCulture));
+            }
             var target = parts.LastOrDefault(e => Layout.Contains(e, point)) ?? parts.FirstOrDefault() ?? element;
             string done = gesture + " " + words[1] + " at " + point + " on " + Describe(target);
             var thumb = Ancestors(target).OfType<Controls.Primitives.Thumb>().FirstOrDefault();

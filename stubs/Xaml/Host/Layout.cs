@@ -106,7 +106,7 @@ namespace Windows.UI.Xaml.Host
             var text = element as Controls.TextBlock;
             if (text != null)
             {
-                return new Size(text.Text.Length * text.FontSize * 0.5, text.FontSize * 1.33);
+                return new Size((text.Text ?? string.Empty).Length * text.FontSize * 0.5, text.FontSize * 1.33);
             }
             if (element is Controls.Canvas)
             {

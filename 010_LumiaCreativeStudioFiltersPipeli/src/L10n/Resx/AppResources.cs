@@ -363,5 +363,10 @@ namespace Lumia.CreativeStudio.L10n.Resx
         {
             get { return s_resources.GetString("NLNokiaCreativeStudioSaveErrorText"); }
         }
+
+        public static string NLNokiaCreativeStudioAboutPageText
+        {
+            get { return s_resources.GetString("NLNokiaCreativeStudioAboutPageText"); }
+        }
     }
 }

@@ -39,20 +39,20 @@ namespace System.Windows.Host
             return element is Controls.Primitives.ButtonBase || Array.Exists(events, e => HeadlessHost.HasHandler(element, e));
         }
 
+        /// <summary>
+        /// A finger down starts a manipulation, as on the phone, which ends when it lifts.
+        /// </summary>
         public override void Press(UIElement target, Point point)
         {
             HeadlessHost.RaiseRouted(target, "MouseLeftButtonDown", new MouseButtonEventArgs { WindowPoint = point });
+            m_last = point;
+            m_container = target;
+            HeadlessHost.RaiseRouted(target, "ManipulationStarted", new ManipulationStartedEventArgs { ManipulationOrigin = Origin(point), ManipulationContainer = target });
         }
 
         public override void Move(UIElement target, Point point, Point start)
         {
             HeadlessHost.RaiseRouted(target, "MouseMove", new MouseEventArgs { WindowPoint = point });
-            if (m_last == null)
-            {
-                m_last = start;
-                m_container = target;
-                HeadlessHost.RaiseRouted(target, "ManipulationStarted", new ManipulationStartedEventArgs { ManipulationOrigin = Origin(start), ManipulationContainer = target });
-            }
             var delta = new ManipulationDelta { Translation = new Point(point.X - m_last.Value.X, point.Y - m_last.Value.Y), Scale = new Point(1, 1) };
             var cumulative = new ManipulationDelta { Translation = new Point(point.X - start.X, point.Y - start.Y), Scale = new Point(1, 1) };
             m_last = point;
