@@ -12,6 +12,7 @@ using Lumia.CreativeStudio.ViewModel;
 using Lumia.CreativeStudio.Views;
 using StbImageSharp;
 using StbImageWriteSharp;
+using Lumia.Tests.Hosting;
 using Xunit;
 using static Lumia.Tests.CreativeStudio.EditorViewModelTests;
 
@@ -26,8 +27,7 @@ namespace Lumia.Tests.CreativeStudio
     [Collection("UI")]
     public class EditorJobsTests : IAsyncLifetime
     {
-        private readonly string m_storage = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
-        private readonly string m_previousStorage = Environment.GetEnvironmentVariable("PHONE_STORAGE");
+        private readonly PhoneFolder m_folder = new PhoneFolder();
         private readonly string m_roll;
         private readonly string m_path;
         private readonly byte[] m_jpeg = Picture(800, 600);
@@ -35,9 +35,7 @@ namespace Lumia.Tests.CreativeStudio
 
         public EditorJobsTests()
         {
-            Environment.SetEnvironmentVariable("PHONE_STORAGE", m_storage);
-            m_roll = Path.Combine(m_storage, "Pictures", "Camera Roll");
-            Directory.CreateDirectory(m_roll);
+            m_roll = m_folder.Roll;
             m_path = Path.Combine(m_roll, "WP_1.jpg");
             File.WriteAllBytes(m_path, m_jpeg);
             File.SetLastWriteTime(m_path, DateTime.Now.AddMinutes(-10));
@@ -84,14 +82,7 @@ namespace Lumia.Tests.CreativeStudio
         {
             await m_host.OnUi(MainViewModel.ReleaseFiltersPipelineAsync);
             m_host.Dispose();
-            Environment.SetEnvironmentVariable("PHONE_STORAGE", m_previousStorage);
-            try
-            {
-                Directory.Delete(m_storage, true);
-            }
-            catch (IOException)
-            {
-            }
+            m_folder.Dispose();
         }
 
         private static Task<string> Send(string command)

@@ -8,6 +8,7 @@ using Lumia.CreativeStudio;
 using Lumia.CreativeStudio.ViewModel;
 using Lumia.CreativeStudio.Views;
 using StbImageWriteSharp;
+using Lumia.Tests.Hosting;
 using Xunit;
 using static Lumia.Tests.CreativeStudio.EditorViewModelTests;
 
@@ -20,16 +21,13 @@ namespace Lumia.Tests.CreativeStudio
     [Collection("UI")]
     public class EditorStartTests : IAsyncLifetime
     {
-        private readonly string m_storage = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
-        private readonly string m_previousStorage = Environment.GetEnvironmentVariable("PHONE_STORAGE");
+        private readonly PhoneFolder m_folder = new PhoneFolder();
         private readonly string m_roll;
         private PhoneHost m_host;
 
         public EditorStartTests()
         {
-            Environment.SetEnvironmentVariable("PHONE_STORAGE", m_storage);
-            m_roll = Path.Combine(m_storage, "Pictures", "Camera Roll");
-            Directory.CreateDirectory(m_roll);
+            m_roll = m_folder.Roll;
             var png = new MemoryStream();
             new ImageWriter().WritePng(new byte[64 * 64 * 3], 64, 64, ColorComponents.RedGreenBlue, png);
             var files = new[] { ("WP_1.jpg", Picture()), ("WP_2.jpg", Picture()), ("WP_3.png", png.ToArray()) };
@@ -53,14 +51,7 @@ namespace Lumia.Tests.CreativeStudio
                 await m_host.OnUi(MainViewModel.ReleaseFiltersPipelineAsync);
                 m_host.Dispose();
             }
-            Environment.SetEnvironmentVariable("PHONE_STORAGE", m_previousStorage);
-            try
-            {
-                Directory.Delete(m_storage, true);
-            }
-            catch (IOException)
-            {
-            }
+            m_folder.Dispose();
         }
 
         private static Task<string> Send(string command)

@@ -18,6 +18,7 @@ using Lumia.CreativeStudio.ViewModel.IoC;
 using Lumia.ImageViewer;
 using Lumia.Imaging;
 using Microsoft.Phone.Controls;
+using Lumia.Tests.Hosting;
 using Xunit;
 using static Lumia.Tests.CreativeStudio.EditorViewModelTests;
 using Size = Windows.Foundation.Size;
@@ -32,16 +33,14 @@ namespace Lumia.Tests.CreativeStudio
     [Collection("UI")]
     public class ToolPanelTests : IAsyncLifetime
     {
-        private readonly string m_storage = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
-        private readonly string m_previousStorage = Environment.GetEnvironmentVariable("PHONE_STORAGE");
+        private PhoneFolder m_folder;
         private PhoneHost m_host;
         private EditorPage m_page;
 
         public async Task InitializeAsync()
         {
-            Environment.SetEnvironmentVariable("PHONE_STORAGE", m_storage);
-            string path = Path.Combine(m_storage, "Pictures", "Camera Roll", "WP_20260512_001.jpg");
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            m_folder = new PhoneFolder();
+            string path = Path.Combine(m_folder.Roll, "WP_20260512_001.jpg");
             File.WriteAllBytes(path, Picture());
             m_host = new PhoneHost(() => new EditorApp());
             m_page = await m_host.OnUi(async () =>
@@ -64,14 +63,7 @@ namespace Lumia.Tests.CreativeStudio
         {
             await m_host.OnUi(MainViewModel.ReleaseFiltersPipelineAsync);
             m_host.Dispose();
-            Environment.SetEnvironmentVariable("PHONE_STORAGE", m_previousStorage);
-            try
-            {
-                Directory.Delete(m_storage, true);
-            }
-            catch (IOException)
-            {
-            }
+            m_folder.Dispose();
         }
 
         /// <summary>

@@ -19,6 +19,7 @@ using Lumia.Metadata;
 using SinglePhotoViewerUserControl;
 using StbImageSharp;
 using StbImageWriteSharp;
+using Lumia.Tests.Hosting;
 using Xunit;
 using Color = System.Windows.Media.Color;
 using Point = Windows.Foundation.Point;
@@ -38,8 +39,7 @@ namespace Lumia.Tests.CreativeStudio
         private const int Width = 400, Height = 300;
         internal static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
 
-        private readonly string m_storage = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
-        private readonly string m_previousStorage = Environment.GetEnvironmentVariable("PHONE_STORAGE");
+        private readonly PhoneFolder m_folder = new PhoneFolder();
         private readonly string m_path;
         private readonly byte[] m_jpeg = Picture();
         private PhoneHost m_host;
@@ -47,10 +47,7 @@ namespace Lumia.Tests.CreativeStudio
 
         public EditorViewModelTests()
         {
-            Environment.SetEnvironmentVariable("PHONE_STORAGE", m_storage);
-            string roll = Path.Combine(m_storage, "Pictures", "Camera Roll");
-            Directory.CreateDirectory(roll);
-            m_path = Path.Combine(roll, "WP_20260512_001.jpg");
+            m_path = Path.Combine(m_folder.Roll, "WP_20260512_001.jpg");
             File.WriteAllBytes(m_path, m_jpeg);
         }
 
@@ -64,14 +61,7 @@ namespace Lumia.Tests.CreativeStudio
         {
             await m_host.OnUi(MainViewModel.ReleaseFiltersPipelineAsync);
             m_host.Dispose();
-            Environment.SetEnvironmentVariable("PHONE_STORAGE", m_previousStorage);
-            try
-            {
-                Directory.Delete(m_storage, true);
-            }
-            catch (IOException)
-            {
-            }
+            m_folder.Dispose();
         }
 
         /// <summary>
@@ -377,7 +367,7 @@ namespace Lumia.Tests.CreativeStudio
 
             var expected = new[] { "WP_20260512_001.jpg" }.Concat(earlier.Take(12)).ToList();
             Assert.Equal(expected, AppSettings.GetLatestEditedPictures());
-            var kept = JsonNode.Parse(File.ReadAllText(Path.Combine(m_storage, "IsolatedStorage", "settings.json")));
+            var kept = JsonNode.Parse(File.ReadAllText(Path.Combine(m_folder.Root, "IsolatedStorage", "settings.json")));
             Assert.Equal(expected, kept["LatestEditedPictures"]["value"].AsArray().Select(n => (string)n).ToList());
         }
 
@@ -441,7 +431,7 @@ namespace Lumia.Tests.CreativeStudio
                 ((IContainerProvider)Application.Current).Container.ResetLifetimeScope();
             });
 
-            var kept = JsonNode.Parse(File.ReadAllText(Path.Combine(m_storage, "IsolatedStorage", "settings.json")));
+            var kept = JsonNode.Parse(File.ReadAllText(Path.Combine(m_folder.Root, "IsolatedStorage", "settings.json")));
             Assert.Equal("VividEffect", (string)kept["ImageAdjust"]["value"]["Effect"]);
 
             var page = await OpenAsync(null);
