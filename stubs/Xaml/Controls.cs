@@ -343,10 +343,24 @@ namespace Windows.UI.Xaml.Controls
     }
 
     /// <summary>
-    /// Scrolls its content; nothing is drawn, so the offsets it is scrolled to are only kept.
+    /// Scrolls its content, no further than its ends: a finger's drag moves it along.
     /// </summary>
     public sealed class ScrollViewer : ContentControl
     {
+        public ScrollViewer()
+        {
+            ManipulationDelta += (sender, e) =>
+            {
+#if SILVERLIGHT
+                var translation = e.DeltaManipulation.Translation;
+#else
+                var translation = e.Delta.Translation;
+#endif
+                ScrollToHorizontalOffset(HorizontalOffset - translation.X);
+                ScrollToVerticalOffset(VerticalOffset - translation.Y);
+            };
+        }
+
         public ScrollBarVisibility HorizontalScrollBarVisibility { get; set; }
 
         public double HorizontalOffset { get; private set; }
@@ -355,12 +369,14 @@ namespace Windows.UI.Xaml.Controls
 
         public void ScrollToHorizontalOffset(double offset)
         {
-            HorizontalOffset = offset;
+            HorizontalOffset = Math.Max(0, Math.Min(offset, ((Content as FrameworkElement)?.ActualWidth ?? 0) - ActualWidth));
+            Host.Layout.Invalidate();
         }
 
         public void ScrollToVerticalOffset(double offset)
         {
-            VerticalOffset = offset;
+            VerticalOffset = Math.Max(0, Math.Min(offset, ((Content as FrameworkElement)?.ActualHeight ?? 0) - ActualHeight));
+            Host.Layout.Invalidate();
         }
     }
 

@@ -225,7 +225,9 @@ namespace Windows.UI.Xaml.Host
                 return Task.FromResult("unknown command: " + string.Join(" ", words));
             }
             Layout.Update(s_platform.Root);
-            var element = FindInTree(s_platform.Root, words[1]);
+            // Where several elements bear the name, the one a finger can touch is reached.
+            var named = AllNamed(s_platform.Root, words[1]).ToList();
+            var element = named.FirstOrDefault(CanTouch) ?? named.FirstOrDefault();
             if (element == null)
             {
                 return Task.FromResult("no element named " + words[1]);
@@ -260,15 +262,17 @@ namespace Windows.UI.Xaml.Host
 
         private static Task<string> Gesture(string gesture, UIElement element, string[] words)
         {
-            if (Ancestors(element).Any(e => e.Visibility != Visibility.Visible || !e.IsHitTestVisible))
+            if (!CanTouch(element))
             {
                 return Task.FromResult(words[1] + " can't be touched: it is hidden or lets touches through");
             }
-            // The finger lands in the middle of the parts that answer the gesture, on the topmost of them.
+            // The finger lands in the middle of the parts that answer the gesture, as far as they lie
+            // on the screen, on the topmost of them.
             var parts = Touchable(element).Where(e => s_platform.Handles(e, gesture) || (gesture != "hold" && e is Controls.Primitives.Thumb)).ToList();
             var bounds = (parts.Count > 0 ? parts : new List<UIElement> { element }).Select(Layout.BoundsOf).ToList();
-            double left = bounds.Min(b => b.Left), top = bounds.Min(b => b.Top);
-            var point = new Point((left + bounds.Max(b => b.Right)) / 2, (top + bounds.Max(b => b.Bottom)) / 2);
+            double left = Math.Max(0, bounds.Min(b => b.Left)), top = Math.Max(0, bounds.Min(b => b.Top));
+            double right = Math.Min(Layout.WindowWidth, bounds.Max(b => b.Right)), bottom = Math.Min(Layout.WindowHeight, bounds.Max(b => b.Bottom));
+            var point = new Point((left + right) / 2, (top + bottom) / 2);
             if (gesture != "drag" && words.Length >= 4)
             {
                 // tap or hold NAME DX DY: that far from the middle.
@@ -292,8 +296,8 @@ namespace Windows.UI.Xaml.Host
                     UiLoop.Current.AddTimer(HoldMilliseconds, () =>
                     {
                         s_platform.Hold(target, point);
-                        s_platform.Release(target, point, point);
-                        held.SetResult(done);
+                        // The hold ends once what the app does on the release is done.
+                        UiLoop.Current.RunTracked(() => s_platform.Release(target, point, point), () => held.TrySetResult(done));
                     });
                     return held.Task;
                 default:
@@ -347,25 +351,35 @@ namespace Windows.UI.Xaml.Host
 
         public static FrameworkElement FindInTree(UIElement root, string name)
         {
+            return AllNamed(root, name).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The elements of that name under root, in the tree's order.
+        /// </summary>
+        private static IEnumerable<FrameworkElement> AllNamed(UIElement root, string name)
+        {
             if (root == null)
             {
-                return null;
+                return Enumerable.Empty<FrameworkElement>();
             }
             // NAME/N is the named element's unnamed child N, as show lists it.
             int slash = name.LastIndexOf('/');
             if (slash > 0)
             {
                 int index;
-                var parent = FindInTree(root, name.Substring(0, slash));
-                return parent != null && int.TryParse(name.Substring(slash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out index)
-                    ? parent.VisualChildren.ElementAtOrDefault(index) as FrameworkElement : null;
+                return int.TryParse(name.Substring(slash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out index)
+                    ? AllNamed(root, name.Substring(0, slash)).Select(parent => parent.VisualChildren.ElementAtOrDefault(index) as FrameworkElement).Where(child => child != null)
+                    : Enumerable.Empty<FrameworkElement>();
             }
             var element = root as FrameworkElement;
-            if (element != null && element.Name == name)
-            {
-                return element;
-            }
-            return root.VisualChildren.Select(child => FindInTree(child, name)).FirstOrDefault(found => found != null);
+            var own = element != null && element.Name == name ? new[] { element } : Enumerable.Empty<FrameworkElement>();
+            return own.Concat(root.VisualChildren.SelectMany(child => AllNamed(child, name)));
+        }
+
+        private static bool CanTouch(UIElement element)
+        {
+            return !Ancestors(element).Any(e => e.Visibility != Visibility.Visible || !e.IsHitTestVisible);
         }
 
         private static string Show()

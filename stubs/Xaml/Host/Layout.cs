@@ -112,10 +112,28 @@ namespace Windows.UI.Xaml.Host
             {
                 return new Size(0, 0);
             }
+            var grid = element as Controls.Grid;
+            if (grid != null)
+            {
+                // Each column and row as wide as it is set, or as its widest child.
+                return new Size(Sum(grid.ColumnDefinitions.Select(c => c.Width).ToList(), grid, Controls.Grid.ColumnProperty, true),
+                    Sum(grid.RowDefinitions.Select(r => r.Height).ToList(), grid, Controls.Grid.RowProperty, false));
+            }
             var sizes = element.VisualChildren.Select(child => Outer(child, Measure(child))).ToList();
             if (sizes.Count == 0)
             {
+#if SILVERLIGHT
+                // A button that shows only its template's icon, drawn by nothing here, is a finger's
+                // touch target: five to the screen's width.
+                return element is Controls.Primitives.ButtonBase ? new Size(96, 96) : new Size(0, 0);
+#else
                 return new Size(0, 0);
+#endif
+            }
+            if (element is Controls.ScrollViewer)
+            {
+                // Its content scrolls within the screen.
+                return new Size(Math.Min(WindowWidth, sizes[0].Width), Math.Min(WindowHeight, sizes[0].Height));
             }
             var stack = element as Controls.StackPanel;
             if (stack != null && stack.Orientation == Controls.Orientation.Vertical)
@@ -223,10 +241,45 @@ namespace Windows.UI.Xaml.Host
                 }
                 return;
             }
+            var viewer = element as Controls.ScrollViewer;
             foreach (var child in children)
             {
-                Arrange(child, new Rect(0, 0, width, height), world, false, changed);
+                var slot = new Rect(0, 0, width, height);
+                if (viewer != null)
+                {
+                    var size = Outer(child, Measure(child));
+                    slot = new Rect(-viewer.HorizontalOffset, -viewer.VerticalOffset, Math.Max(width, size.Width), Math.Max(height, size.Height));
+                }
+#if SILVERLIGHT
+                // A phone page lies above its application bar.
+                slot.Height -= (child as Microsoft.Phone.Controls.PhoneApplicationPage)?.ApplicationBarHeight ?? 0;
+#endif
+                Arrange(child, slot, world, false, changed);
             }
+        }
+
+        /// <summary>
+        /// The size of a grid's columns or rows: each fixed one as set, the others as their largest
+        /// child.
+        /// </summary>
+        private static double Sum(List<Controls.GridLength> lengths, Controls.Grid grid, DependencyProperty index, bool horizontal)
+        {
+            int count = Math.Max(1, lengths.Count);
+            var sizes = new double[count];
+            foreach (var child in grid.VisualChildren)
+            {
+                var size = Outer(child, Measure(child));
+                int i = Math.Min((int)child.GetValue(index), count - 1);
+                sizes[i] = Math.Max(sizes[i], horizontal ? size.Width : size.Height);
+            }
+            for (int i = 0; i < lengths.Count; i++)
+            {
+                if (lengths[i].GridUnitType == Controls.GridUnitType.Pixel)
+                {
+                    sizes[i] = lengths[i].Value;
+                }
+            }
+            return sizes.Sum();
         }
 
         /// <summary>

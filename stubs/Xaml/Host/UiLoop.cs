@@ -53,6 +53,27 @@ namespace Windows.UI.Xaml.Host
             return s_current;
         }
 
+        /// <summary>
+        /// Runs the action on this thread, then calls done there once the async work it started
+        /// (its async void handlers, with all they await on this loop) is over.
+        /// </summary>
+        public void RunTracked(Action action, Action done)
+        {
+            var previous = SynchronizationContext.Current;
+            var context = new LoopContext(this, done);
+            SynchronizationContext.SetSynchronizationContext(context);
+            context.OperationStarted();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+                context.OperationCompleted();
+            }
+        }
+
         public bool HasThreadAccess
         {
             get { return Thread == null || Thread == Thread.CurrentThread; }
@@ -171,18 +192,57 @@ namespace Windows.UI.Xaml.Host
             }
         }
 
+        /// <summary>
+        /// Posts to the loop; one made for tracked work also counts the operations begun under it,
+        /// and calls done when none is left.
+        /// </summary>
         private sealed class LoopContext : SynchronizationContext
         {
             private readonly UiLoop m_loop;
+            private readonly Action m_done;
+            private int m_operations;
 
-            public LoopContext(UiLoop loop)
+            public LoopContext(UiLoop loop, Action done = null)
             {
                 m_loop = loop;
+                m_done = done;
             }
 
             public override void Post(SendOrPostCallback d, object state)
             {
-                m_loop.Post(() => d(state));
+                if (m_done == null)
+                {
+                    m_loop.Post(() => d(state));
+                    return;
+                }
+                // What the tracked work posts runs under this context too, so its own awaits
+                // and handlers are tracked in turn.
+                m_loop.Post(() =>
+                {
+                    var previous = Current;
+                    SetSynchronizationContext(this);
+                    try
+                    {
+                        d(state);
+                    }
+                    finally
+                    {
+                        SetSynchronizationContext(previous);
+                    }
+                });
+            }
+
+            public override void OperationStarted()
+            {
+                Interlocked.Increment(ref m_operations);
+            }
+
+            public override void OperationCompleted()
+            {
+                if (Interlocked.Decrement(ref m_operations) == 0 && m_done != null)
+                {
+                    m_loop.Post(m_done);
+                }
             }
 
             public override void Send(SendOrPostCallback d, object state)

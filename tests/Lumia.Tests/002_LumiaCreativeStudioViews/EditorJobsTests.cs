@@ -275,7 +275,7 @@ namespace Lumia.Tests.CreativeStudio
         [Fact]
         public async Task RedEyeOnATappedEyeTakesTheRedOutOfThatPupil()
         {
-            await Do("tap red eye", "tap ImageViewer -36 -24");
+            await Do("tap red eye", "tap ImageViewer -36 12");
             await Poll(() => Adjust.RedEyesEffect.SelectedAreas.Count == 1, "no area added");
             await Do("tap red eye", "tap save");
             var saved = Read("WP_1.jpg");
@@ -301,10 +301,19 @@ namespace Lumia.Tests.CreativeStudio
         public async Task HoldingThePictureShowsTheOriginalUntilReleased()
         {
             await Do("tap filters", "tap VividBtn", "tap filters");
-            var held = Send("hold ImageViewer");
+            var held = HeadlessHost.Submit("hold ImageViewer");
             await Until(s => s.Contains("drawing DefaultLayer 800x600, BaseFilter 800x600;"));
-            await held;
-            await Until(s => s.Contains("drawing DefaultLayer 800x600, BaseFilter empty;"));
+            // The next command comes the moment the hold ends, as the host's input gives it.
+            string shown = await held.ContinueWith(done => HeadlessHost.Submit("show"), TaskContinuationOptions.ExecuteSynchronously).Unwrap().WaitAsync(Timeout);
+            Assert.Contains("drawing DefaultLayer 800x600, BaseFilter empty;", shown);
+            Assert.Contains("application bar: button \"reframe\"", shown);
+        }
+
+        [Fact]
+        public async Task ANameThatTwoPanelsBearReachesTheOpenPanelsElement()
+        {
+            await Do("tap colour pop", "tap EditBtn", "tap DrawColorBtn");
+            Assert.Contains("DrawColorBtn: IconToggleButton ischecked=\"True\"", await Send("show"));
         }
 
         [Fact]

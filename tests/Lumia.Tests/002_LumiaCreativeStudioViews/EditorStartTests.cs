@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -102,6 +103,29 @@ namespace Lumia.Tests.CreativeStudio
             Assert.StartsWith("ImageEditorPage", editor.Shown);
             Assert.Contains("DrawingSurfaceBackground: DrawingSurfaceBackgroundGrid drawing DefaultLayer 400x300", editor.Shown);
             Assert.Equal(Path.Combine(m_roll, "WP_1.jpg"), editor.Path);
+        }
+
+        [Fact]
+        public void TheProgramEndsOnQuitWithTheEditorOpen()
+        {
+            var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Lumia.CreativeStudio.dll") + "\"")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                UseShellExecute = false,
+            };
+            using (var program = Process.Start(start))
+            {
+                program.StandardInput.Write("tap LatestPictures/0\nwait 2000\nshow\nquit\n");
+                program.StandardInput.Flush();
+                bool ended = program.WaitForExit(15000);
+                if (!ended)
+                {
+                    program.Kill(true);
+                }
+                Assert.True(ended, "the program goes on after quit");
+                Assert.Contains("\nImageEditorPage", program.StandardOutput.ReadToEnd());
+            }
         }
 
         [Theory]

@@ -11,11 +11,14 @@ namespace System.Windows
         /// <summary>
         /// Runs the application headless, as the phone's runtime does: it makes the app, whose root
         /// visual is its frame, and navigates the frame to the start page; a screen 480 x 800, the
-        /// dispatcher loop on this thread, and the host's commands read from standard input.
+        /// dispatcher loop on this thread, and the host's commands read from standard input; the
+        /// process ends when the app does.
         /// </summary>
         public static void Start(Func<Application> createApplication, Uri startPage)
         {
             Run(createApplication, startPage, Console.In, Console.Out);
+            // On the phone the app's process ends with the app, whatever threads it has left.
+            Environment.Exit(0);
         }
 
         internal static void Run(Func<Application> createApplication, Uri startPage, TextReader input, TextWriter output)

@@ -54,7 +54,19 @@ namespace Microsoft.Phone.Controls
         public IApplicationBar ApplicationBar
         {
             get { return m_applicationBar; }
-            set { m_applicationBar = value; }
+            set
+            {
+                m_applicationBar = value;
+                System.Windows.Host.Layout.Invalidate();
+            }
+        }
+
+        /// <summary>
+        /// The height of the screen's strip that the page's bar takes: 72, or 30 when minimized.
+        /// </summary>
+        internal double ApplicationBarHeight
+        {
+            get { return m_applicationBar == null || !m_applicationBar.IsVisible ? 0 : m_applicationBar.Mode == ApplicationBarMode.Minimized ? 30 : 72; }
         }
 
         public SupportedPageOrientation SupportedOrientations

@@ -35,13 +35,35 @@ namespace Microsoft.Phone.Shell
         IList MenuItems { get; }
     }
 
+    /// <summary>
+    /// An opaque bar: the page lies above it while it shows.
+    /// </summary>
     public sealed class ApplicationBar : IApplicationBar
     {
+        private bool m_isVisible = true;
+        private ApplicationBarMode m_mode;
+
         public event EventHandler<ApplicationBarStateChangedEventArgs> StateChanged;
 
-        public bool IsVisible { get; set; } = true;
+        public bool IsVisible
+        {
+            get { return m_isVisible; }
+            set
+            {
+                m_isVisible = value;
+                System.Windows.Host.Layout.Invalidate();
+            }
+        }
 
-        public ApplicationBarMode Mode { get; set; }
+        public ApplicationBarMode Mode
+        {
+            get { return m_mode; }
+            set
+            {
+                m_mode = value;
+                System.Windows.Host.Layout.Invalidate();
+            }
+        }
 
         public Color ForegroundColor { get; set; }
 
