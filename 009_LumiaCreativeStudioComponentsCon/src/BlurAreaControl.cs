@@ -50,7 +50,7 @@ namespace Lumia.CreativeStudio.Components.Controls
         {
             InitializeComponent();
 
-            // BlurViewModel is still null at this point, so the DataContext set here is null.
+            // The base class has injected BlurViewModel, so the outlines' bindings reach it.
             DataContext = BlurViewModel;
 
             _blurAreaAnimationTimer = new DispatcherTimer();
@@ -67,6 +67,8 @@ namespace Lumia.CreativeStudio.Components.Controls
 
             BlurViewModel.BlurModeChanged += OnBlurModeChanged;
             BlurViewModel.BlurStateChanged += OnBlurStateChanged;
+            // A finger on the picture moves the area while the blur tool is open.
+            IsHitTestVisible = true;
 
             // Sizes the control for the orientation already current, because no orientation event
             // fires for it.
@@ -82,6 +84,7 @@ namespace Lumia.CreativeStudio.Components.Controls
 
             BlurViewModel.BlurModeChanged -= OnBlurModeChanged;
             BlurViewModel.BlurStateChanged -= OnBlurStateChanged;
+            IsHitTestVisible = false;
         }
 
         public void ResetBlurArea()

@@ -10,7 +10,8 @@ namespace Lumia.CreativeStudio.ViewModel
     /// The blur tool: a tilt-shift band (LinearBlur) or a circle (RadialBlur) stays sharp and the
     /// rest of the picture is blurred. The shape, the state (off, the default level, or the level
     /// of the slider) and the sharp area make up Ctx.ImageAdjust.BlurEffect, which is sent to the
-    /// pipeline whenever it changes.
+    /// pipeline whenever it changes. The area control's outline shows the sharp area on the screen
+    /// through the Rectangular… and Circular… properties, and moving or pinching it sets them.
     /// </summary>
     public class BlurViewModel : SliderViewModelBase
     {
@@ -54,6 +55,60 @@ namespace Lumia.CreativeStudio.ViewModel
         }
 
         /// <summary>
+        /// The band's top and height on the screen.
+        /// </summary>
+        public double RectangularAreaTop
+        {
+            get { return DisplayArea.Y; }
+            set { _blurArea = new Rect(BlurArea.X, ToImage(value - GetImageDisplayRect().Y), BlurArea.Width, BlurArea.Height); }
+        }
+
+        public double RectangularAreaHeight
+        {
+            get { return DisplayArea.Height; }
+            set { _blurArea = new Rect(BlurArea.X, BlurArea.Y, BlurArea.Width, ToImage(value)); }
+        }
+
+        /// <summary>
+        /// The circle's left, top and diameter on the screen.
+        /// </summary>
+        public double CircularAreaLeft
+        {
+            get { return DisplayArea.X; }
+            set { _blurArea = new Rect(ToImage(value - GetImageDisplayRect().X), BlurArea.Y, BlurArea.Width, BlurArea.Height); }
+        }
+
+        public double CircularAreaTop
+        {
+            get { return DisplayArea.Y; }
+            set { _blurArea = new Rect(BlurArea.X, ToImage(value - GetImageDisplayRect().Y), BlurArea.Width, BlurArea.Height); }
+        }
+
+        public double CircularAreaDiameter
+        {
+            get { return DisplayArea.Width; }
+            set { _blurArea = new Rect(BlurArea.X, BlurArea.Y, ToImage(value), ToImage(value)); }
+        }
+
+        private Rect BlurArea
+        {
+            get { return _blurArea ?? GetDefaultBlurArea(); }
+        }
+
+        /// <summary>
+        /// The sharp area where the picture shows on the screen.
+        /// </summary>
+        private Rect DisplayArea
+        {
+            get
+            {
+                var display = GetImageDisplayRect();
+                double ratio = GetDisplayToOriginalImageRatio();
+                return new Rect(display.X + BlurArea.X * ratio, display.Y + BlurArea.Y * ratio, BlurArea.Width * ratio, BlurArea.Height * ratio);
+            }
+        }
+
+        /// <summary>
         /// Takes the shape, state, level and area from the context, which a revert, a reframe or a
         /// reopened edit may have changed since the tool was last open.
         /// </summary>
@@ -83,6 +138,7 @@ namespace Lumia.CreativeStudio.ViewModel
             }
 
             RaiseSliderPropertyChanges();
+            OnBlurAreaChanged();
             OnBlurStateChanged();
         }
 
@@ -133,6 +189,7 @@ namespace Lumia.CreativeStudio.ViewModel
             var stateChanged = state != BlurState;
             BlurState = state;
             ApplyBlurEffect();
+            OnBlurAreaChanged();
 
             if (BlurModeChanged != null)
             {
@@ -182,9 +239,7 @@ namespace Lumia.CreativeStudio.ViewModel
         }
 
         /// <summary>
-        /// Applies the sharp area after the area control was moved. The control moves its outline
-        /// only, so the area is the one held here: the selected shape's default, or the one
-        /// taken from the context on activation.
+        /// Applies the sharp area after the area control's outline was moved or pinched.
         /// </summary>
         public void UpdateBlurArea()
         {
@@ -202,6 +257,7 @@ namespace Lumia.CreativeStudio.ViewModel
         {
             _blurArea = null;
             UpdateBlurArea();
+            OnBlurAreaChanged();
         }
 
         private bool IsBlurOn
@@ -240,8 +296,13 @@ namespace Lumia.CreativeStudio.ViewModel
             {
                 BlurType = SelectedBlur,
                 BlurLevel = BlurState == BlurToggle.Manual ? (int)SliderValue : DefaultBlurLevel,
-                BlurArea = _blurArea ?? GetDefaultBlurArea()
+                BlurArea = BlurArea
             };
+        }
+
+        private double ToImage(double displayLength)
+        {
+            return displayLength / GetDisplayToOriginalImageRatio();
         }
 
         /// <summary>
@@ -259,6 +320,18 @@ namespace Lumia.CreativeStudio.ViewModel
 
             var diameter = Math.Min(size.Width, size.Height) * DefaultAreaFraction;
             return new Rect((size.Width - diameter) / 2, (size.Height - diameter) / 2, diameter, diameter);
+        }
+
+        /// <summary>
+        /// The outline moves to the area.
+        /// </summary>
+        private void OnBlurAreaChanged()
+        {
+            OnPropertyChanged(nameof(RectangularAreaTop));
+            OnPropertyChanged(nameof(RectangularAreaHeight));
+            OnPropertyChanged(nameof(CircularAreaLeft));
+            OnPropertyChanged(nameof(CircularAreaTop));
+            OnPropertyChanged(nameof(CircularAreaDiameter));
         }
 
         private void OnBlurStateChanged()

@@ -270,8 +270,14 @@ namespace Windows.UI.Xaml.Host
             // on the screen, on the topmost of them.
             var parts = Touchable(element).Where(e => s_platform.Handles(e, gesture) || (gesture != "hold" && e is Controls.Primitives.Thumb)).ToList();
             var bounds = (parts.Count > 0 ? parts : new List<UIElement> { element }).Select(Layout.BoundsOf).ToList();
-            double left = Math.Max(0, bounds.Min(b => b.Left)), top = Math.Max(0, bounds.Min(b => b.Top));
-            double right = Math.Min(Layout.WindowWidth, bounds.Max(b => b.Right)), bottom = Math.Min(Layout.WindowHeight, bounds.Max(b => b.Bottom));
+            double left = bounds.Min(b => b.Left), top = bounds.Min(b => b.Top), right = bounds.Max(b => b.Right), bottom = bounds.Max(b => b.Bottom);
+            if (left < Layout.WindowWidth && right > 0 && top < Layout.WindowHeight && bottom > 0)
+            {
+                left = Math.Max(0, left);
+                top = Math.Max(0, top);
+                right = Math.Min(Layout.WindowWidth, right);
+                bottom = Math.Min(Layout.WindowHeight, bottom);
+            }
             var point = new Point((left + right) / 2, (top + bottom) / 2);
             if (gesture != "drag" && words.Length >= 4)
             {
@@ -279,6 +285,15 @@ namespace Windows.UI.Xaml.Host
                 point = new Point(point.X + double.Parse(words[2], CultureInfo.InvariantCulture), point.Y + double.Parse(words[3], CultureInfo.InvariantCulture));
             }
             var target = parts.LastOrDefault(e => Layout.Contains(e, point)) ?? parts.FirstOrDefault() ?? element;
+            // A layer above the element, over the whole of it, that answers the gesture takes the
+            // finger, as a transparent layer over a picture does.
+            var whole = Layout.BoundsOf(element);
+            var over = Touchable(s_platform.Root).SkipWhile(e => e != element).Where(e => !Ancestors(e).Contains(element))
+                .LastOrDefault(e => s_platform.Handles(e, gesture) && Layout.Contains(e, point) && Covers(Layout.BoundsOf(e), whole));
+            if (over != null)
+            {
+                target = over;
+            }
             string done = gesture + " " + words[1] + " at " + point + " on " + Describe(target);
             var thumb = Ancestors(target).OfType<Controls.Primitives.Thumb>().FirstOrDefault();
             switch (gesture)
@@ -314,6 +329,11 @@ namespace Windows.UI.Xaml.Host
                     thumb?.OnDragCompleted();
                     return Task.FromResult(done + " by " + words[2] + "," + words[3]);
             }
+        }
+
+        private static bool Covers(Rect outer, Rect inner)
+        {
+            return outer.Left <= inner.Left && outer.Top <= inner.Top && outer.Right >= inner.Right && outer.Bottom >= inner.Bottom;
         }
 
         private static IEnumerable<UIElement> Ancestors(UIElement element)
@@ -416,6 +436,12 @@ namespace Windows.UI.Xaml.Host
                     {
                         line += " " + property.ToLowerInvariant() + "=\"" + Convert.ToString(value, CultureInfo.InvariantCulture) + "\"";
                     }
+                }
+                if (fe is Shapes.Shape)
+                {
+                    // An outline's place is what it shows.
+                    var bounds = Layout.BoundsOf(fe);
+                    line += string.Format(CultureInfo.InvariantCulture, " at {0},{1} {2}x{3}", bounds.X, bounds.Y, bounds.Width, bounds.Height);
                 }
                 string drawn = s_platform.Drawn(fe);
                 if (drawn != null)

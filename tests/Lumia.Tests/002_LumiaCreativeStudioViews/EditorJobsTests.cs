@@ -298,6 +298,19 @@ namespace Lumia.Tests.CreativeStudio
         }
 
         [Fact]
+        public async Task ADragOnThePictureMovesTheTiltShiftBandThatIsSavedAndOpenedAgain()
+        {
+            await Do("tap blur", "tap TiltBtn", "drag ImageViewer 0 150");
+            Assert.Contains("RectangularBlurArea: Rectangle at 0,460 480x120", await Send("show"));
+            await Do("tap blur", "tap save");
+            var saved = Read("WP_1.jpg");
+            Assert.True(Stripes(saved, 100, 500) > 30 && Stripes(saved, 100, 300) < 15, "the sharp band is not the moved one");
+            await Do("key back", "tap LatestPictures/0");
+            await Until(s => s.Contains("drawing DefaultLayer 800x600;"));
+            Assert.Equal(new Windows.Foundation.Rect(0, 400, 800, 200), (await Edits()).BlurEffect.BlurArea);
+        }
+
+        [Fact]
         public async Task HoldingThePictureShowsTheOriginalUntilReleased()
         {
             await Do("tap filters", "tap VividBtn", "tap filters");
