@@ -11,7 +11,8 @@ namespace Lumia.CreativeStudio.ViewModel
     /// rest of the picture is blurred. The shape, the state (off, the default level, or the level
     /// of the slider) and the sharp area make up Ctx.ImageAdjust.BlurEffect, which is sent to the
     /// pipeline whenever it changes. The area control's outline shows the sharp area on the screen
-    /// through the Rectangular… and Circular… properties, and moving or pinching it sets them.
+    /// through the BlurArea…, RectangularArea… and CircularArea… properties, and moving or
+    /// pinching it sets them.
     /// </summary>
     public class BlurViewModel : SliderViewModelBase
     {
@@ -55,39 +56,52 @@ namespace Lumia.CreativeStudio.ViewModel
         }
 
         /// <summary>
-        /// The band's top and height on the screen.
+        /// The top of the band or the circle on the screen.
         /// </summary>
-        public double RectangularAreaTop
+        public double BlurAreaTop
         {
             get { return DisplayArea.Y; }
-            set { _blurArea = new Rect(BlurArea.X, ToImage(value - GetImageDisplayRect().Y), BlurArea.Width, BlurArea.Height); }
-        }
-
-        public double RectangularAreaHeight
-        {
-            get { return DisplayArea.Height; }
-            set { _blurArea = new Rect(BlurArea.X, BlurArea.Y, BlurArea.Width, ToImage(value)); }
+            set
+            {
+                var area = BlurArea;
+                _blurArea = new Rect(area.X, ToImage(value - GetImageDisplayRect().Y), area.Width, area.Height);
+            }
         }
 
         /// <summary>
-        /// The circle's left, top and diameter on the screen.
+        /// The band's height on the screen.
+        /// </summary>
+        public double RectangularAreaHeight
+        {
+            get { return DisplayArea.Height; }
+            set
+            {
+                var area = BlurArea;
+                _blurArea = new Rect(area.X, area.Y, area.Width, ToImage(value));
+            }
+        }
+
+        /// <summary>
+        /// The circle's left and diameter on the screen.
         /// </summary>
         public double CircularAreaLeft
         {
             get { return DisplayArea.X; }
-            set { _blurArea = new Rect(ToImage(value - GetImageDisplayRect().X), BlurArea.Y, BlurArea.Width, BlurArea.Height); }
-        }
-
-        public double CircularAreaTop
-        {
-            get { return DisplayArea.Y; }
-            set { _blurArea = new Rect(BlurArea.X, ToImage(value - GetImageDisplayRect().Y), BlurArea.Width, BlurArea.Height); }
+            set
+            {
+                var area = BlurArea;
+                _blurArea = new Rect(ToImage(value - GetImageDisplayRect().X), area.Y, area.Width, area.Height);
+            }
         }
 
         public double CircularAreaDiameter
         {
             get { return DisplayArea.Width; }
-            set { _blurArea = new Rect(BlurArea.X, BlurArea.Y, ToImage(value), ToImage(value)); }
+            set
+            {
+                var area = BlurArea;
+                _blurArea = new Rect(area.X, area.Y, ToImage(value), ToImage(value));
+            }
         }
 
         private Rect BlurArea
@@ -102,9 +116,10 @@ namespace Lumia.CreativeStudio.ViewModel
         {
             get
             {
+                var area = BlurArea;
                 var display = GetImageDisplayRect();
                 double ratio = GetDisplayToOriginalImageRatio();
-                return new Rect(display.X + BlurArea.X * ratio, display.Y + BlurArea.Y * ratio, BlurArea.Width * ratio, BlurArea.Height * ratio);
+                return new Rect(display.X + area.X * ratio, display.Y + area.Y * ratio, area.Width * ratio, area.Height * ratio);
             }
         }
 
@@ -327,10 +342,9 @@ namespace Lumia.CreativeStudio.ViewModel
         /// </summary>
         private void OnBlurAreaChanged()
         {
-            OnPropertyChanged(nameof(RectangularAreaTop));
+            OnPropertyChanged(nameof(BlurAreaTop));
             OnPropertyChanged(nameof(RectangularAreaHeight));
             OnPropertyChanged(nameof(CircularAreaLeft));
-            OnPropertyChanged(nameof(CircularAreaTop));
             OnPropertyChanged(nameof(CircularAreaDiameter));
         }
 

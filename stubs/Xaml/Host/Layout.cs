@@ -264,14 +264,7 @@ namespace Windows.UI.Xaml.Host
         /// </summary>
         private static double Sum(List<Controls.GridLength> lengths, Controls.Grid grid, DependencyProperty index, bool horizontal)
         {
-            int count = Math.Max(1, lengths.Count);
-            var sizes = new double[count];
-            foreach (var child in grid.VisualChildren)
-            {
-                var size = Outer(child, Measure(child));
-                int i = Math.Min((int)child.GetValue(index), count - 1);
-                sizes[i] = Math.Max(sizes[i], horizontal ? size.Width : size.Height);
-            }
+            var sizes = Largest(grid.VisualChildren, Math.Max(1, lengths.Count), index, horizontal);
             for (int i = 0; i < lengths.Count; i++)
             {
                 if (lengths[i].GridUnitType == Controls.GridUnitType.Pixel)
@@ -280,6 +273,22 @@ namespace Windows.UI.Xaml.Host
                 }
             }
             return sizes.Sum();
+        }
+
+        /// <summary>
+        /// The size of the largest child of each of a grid's count columns or rows; a child past
+        /// the last is in the last, as it is arranged.
+        /// </summary>
+        private static double[] Largest(IEnumerable<UIElement> children, int count, DependencyProperty index, bool horizontal)
+        {
+            var sizes = new double[count];
+            foreach (var child in children)
+            {
+                var size = Outer(child, Measure(child));
+                int i = Math.Min((int)child.GetValue(index), count - 1);
+                sizes[i] = Math.Max(sizes[i], horizontal ? size.Width : size.Height);
+            }
+            return sizes;
         }
 
         /// <summary>
@@ -292,6 +301,7 @@ namespace Windows.UI.Xaml.Host
                 lengths.Add(new Controls.GridLength(1, Controls.GridUnitType.Star));
             }
             var sizes = new double[lengths.Count];
+            var largest = Largest(children, lengths.Count, index, horizontal);
             for (int i = 0; i < lengths.Count; i++)
             {
                 if (lengths[i].GridUnitType == Controls.GridUnitType.Pixel)
@@ -300,8 +310,7 @@ namespace Windows.UI.Xaml.Host
                 }
                 else if (lengths[i].GridUnitType == Controls.GridUnitType.Auto)
                 {
-                    sizes[i] = children.Where(c => (int)c.GetValue(index) == i)
-                        .Select(c => Outer(c, Measure(c))).Select(s => horizontal ? s.Width : s.Height).DefaultIfEmpty(0).Max();
+                    sizes[i] = largest[i];
                 }
             }
             double stars = lengths.Where(l => l.GridUnitType == Controls.GridUnitType.Star).Sum(l => l.Value);
