@@ -102,7 +102,20 @@ namespace Lumia.Imaging
             // status of it, because we report the complete Task there anyway.
             await CoreApplication.MainView.CoreWindow.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () =>
             {
-                temp = action(); // The user provided action will be called when the CoreDispatcher starts running
+                try
+                {
+                    temp = action(); // The user provided action will be called when the CoreDispatcher starts running
+                }
+                catch (Exception e)
+                {
+                    tcs.TrySetException(e);
+                    return;
+                }
+                if (temp == null)
+                {
+                    tcs.TrySetException(new InvalidOperationException("The action returned no task."));
+                    return;
+                }
                 // The three exclusive continuations forward exactly one outcome of the user task
                 // to tcs.
                 temp.ContinueWith((_)=>                                //  Note: the return value unused
