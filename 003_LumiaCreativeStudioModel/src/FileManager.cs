@@ -197,7 +197,7 @@ namespace Lumia.CreativeStudio.Model
         /// <returns>task instance for completion</returns>
         public Task SaveNewFileAsync(string fileName, StorageFolder folder, Action<Stream> func, CreationCollisionOption option)
         {
-            return CreateFileAsync(fileName, folder, func);
+            return CreateFileAsync(fileName, folder, func, option);
         }
 
         /// <summary>
@@ -231,6 +231,7 @@ namespace Lumia.CreativeStudio.Model
         {
             using (var stream = await file.OpenStreamForWriteAsync())
             {
+                stream.SetLength(0);
                 func(stream);
                 // The flush happens inside the using so the content func wrote reaches the file
                 // before the stream is disposed.
@@ -256,6 +257,7 @@ namespace Lumia.CreativeStudio.Model
 
                 using (FileStream fileStream = File.OpenWrite(imagePath))
                 {
+                    fileStream.SetLength(0);
                     ms.CopyTo(fileStream);
                     fileStream.Flush();
                 }
@@ -298,12 +300,13 @@ namespace Lumia.CreativeStudio.Model
             return FileHelper.DeleteImage(imagePath) == 1;
         }
 
-        private async Task CreateFileAsync(string fileName, StorageFolder folder, Action<Stream> func)
+        private async Task CreateFileAsync(string fileName, StorageFolder folder, Action<Stream> func,
+            CreationCollisionOption option = CreationCollisionOption.GenerateUniqueName)
         {
             // GenerateUniqueName never overwrites an existing file. If the name is taken, the file
             // is created under a new name, so the name the caller passed may not be the name that
             // ends up on disk.
-            StorageFile file = await folder.CreateFileAsync(fileName, CreationCollisionOption.GenerateUniqueName);
+            StorageFile file = await folder.CreateFileAsync(fileName, option);
 
             using (Stream stream = await file.OpenStreamForWriteAsync())
             {

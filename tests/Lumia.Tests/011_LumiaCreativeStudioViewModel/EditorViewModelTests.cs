@@ -355,6 +355,14 @@ namespace Lumia.Tests.CreativeStudio
         }
 
         [Fact]
+        public void ReplacingAFilesContentLeavesNothingOfTheLongerContentBefore()
+        {
+            new FileManager().ReplaceFileContent(m_path, stream => stream.Write(m_jpeg, 0, 100));
+
+            Assert.Equal(m_jpeg.Take(100), File.ReadAllBytes(m_path));
+        }
+
+        [Fact]
         public async Task ASavedPictureLeadsTheLatestEditedList_KeptToThirteenInTheSettingsFile()
         {
             var earlier = Enumerable.Range(1, 13).Select(i => "WP_older_" + i + ".jpg").ToList();
