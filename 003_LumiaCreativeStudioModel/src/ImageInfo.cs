@@ -287,7 +287,13 @@ namespace Lumia.CreativeStudio.Model
             // length cannot be read this way.
             stream.Rewind();
             var returnValue = new byte[stream.Length];
-            await stream.ReadAsync(returnValue, 0, returnValue.Length, token);
+            var offset = 0;
+            int read;
+            while (offset < returnValue.Length &&
+                   (read = await stream.ReadAsync(returnValue, offset, returnValue.Length - offset, token)) > 0)
+            {
+                offset += read;
+            }
             token.ThrowIfCancellationRequested();
             return returnValue;
         }
