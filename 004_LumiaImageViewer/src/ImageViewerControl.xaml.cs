@@ -587,11 +587,6 @@ namespace Lumia.ImageViewer
                 var fingerOnePoint = pinch.Current.PrimaryContact;
                 var fingerTwoPoint = pinch.Current.SecondaryContact;
 
-                // This must run before the check below. On the first pinch delta it records the
-                // finger positions, so the renderer is first updated only from the second delta,
-                // once an angle can be measured.
-                CalculateRotationAngle(pinch);
-
                 // A value of -1 marks "no previous pinch sample". The completion handler sets it
                 // back so the next gesture starts fresh.
                 if (_previousTouchFingerOnePoint.X != -1)
@@ -604,6 +599,11 @@ namespace Lumia.ImageViewer
                     var transformedOrigo = localToGlobalTransform.Transform(origo);
                     _d3DInterop.OnManipulationDelta(transformedOrigo.ToPoint(), pinch.DeltaScale, angle);
                 }
+
+                // This must run after the check above. On the first pinch delta it records the
+                // finger positions, so the renderer is first updated only from the second delta,
+                // once an angle can be measured.
+                CalculateRotationAngle(pinch);
             }
         }
 
@@ -613,8 +613,8 @@ namespace Lumia.ImageViewer
         }
 
         /// <summary>
-        /// The result is in radians. The second angle passes its arguments to Atan2 in the order
-        /// (x, y).
+        /// The result is in radians. Both angles pass their arguments to Atan2 in the order
+        /// (y, x).
         /// </summary>
         private static double AngleBetweenTwoLines(System.Windows.Point firstLineStart, System.Windows.Point firstLineEnd,
             System.Windows.Point secondLineStart, System.Windows.Point secondLineEnd)
@@ -626,7 +626,7 @@ namespace Lumia.ImageViewer
             var vector2Y = secondLineEnd.Y - secondLineStart.Y;
 
             var vector1Angle = Math.Atan2(vector1Y, vector1X);
-            var vector2Angle = Math.Atan2(vector2X, vector2Y);
+            var vector2Angle = Math.Atan2(vector2Y, vector2X);
 
             return vector2Angle - vector1Angle;
         }
