@@ -34,7 +34,23 @@ namespace Lumia.AppTk.Framework.MVVM.Jupiter
                     // The assembly is loaded by simple name only, taken from the file name without
                     // its extension.
                     AssemblyName name = new AssemblyName { Name = System.IO.Path.GetFileNameWithoutExtension(file.Name) };
-                    Assembly asm = Assembly.Load(name);
+                    Assembly asm;
+                    try
+                    {
+                        asm = Assembly.Load(name);
+                    }
+                    catch (BadImageFormatException)
+                    {
+                        continue;
+                    }
+                    catch (System.IO.FileLoadException)
+                    {
+                        continue;
+                    }
+                    catch (System.IO.FileNotFoundException)
+                    {
+                        continue;
+                    }
                     assemblies.Add(asm);
                 }
             }
