@@ -52,8 +52,10 @@ namespace Lumia.AppTk.Framework.MVVM.Jupiter
                         Type typeOfArgument = genericArg.GenericTypeArguments[0];
                         object arguments = Activator.CreateInstance(typeOfArgument);
                         // The parameter must be a string here. A navigation made without arguments
-                        // passes a null parameter, and Trim then throws.
-                        arguments.DeserializeFromUriString((e.Parameter as string).Trim());
+                        // passes a null parameter, and the arguments then keep their defaults.
+                        string parameter = e.Parameter as string;
+                        if (parameter != null)
+                            arguments.DeserializeFromUriString(parameter.Trim());
 
                         // Activator resolves the (NavigationMode, TArguments) constructor of
                         // NavigatedToContext<T>.
