@@ -14,7 +14,7 @@ namespace Lumia.AppTk.Framework.Reflection
     {
         /// <summary>
         /// Lazy: the assembly's types are scanned only as the result is enumerated, and only the
-        /// attribute declared on each type is returned.
+        /// attributes declared on each type are returned, one tuple for each.
         /// </summary>
         public static IEnumerable<Tuple<Type, TAttribute>> ClassesWithAttribute<TAttribute>(this Assembly assembly) where TAttribute : Attribute
         {
@@ -23,8 +23,7 @@ namespace Lumia.AppTk.Framework.Reflection
             var assemblyTypes = assembly.DefinedTypes;
             foreach (var type in assemblyTypes)
             {
-                var attribute = type.GetCustomAttribute<TAttribute>();
-                if (attribute != null)
+                foreach (var attribute in type.GetCustomAttributes<TAttribute>())
                     yield return Tuple.Create(type.AsType(), attribute);
             }
         }
