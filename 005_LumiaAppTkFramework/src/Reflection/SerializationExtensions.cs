@@ -75,17 +75,18 @@ namespace Lumia.AppTk.Framework.Reflection
                     if (properties.TryGetValue(item.Key, out prop))
                     {
                         object val = null;
-                        if (prop.PropertyType.GetTypeInfo().IsEnum)
+                        var targetType = Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType;
+                        if (targetType.GetTypeInfo().IsEnum)
                         {
                             // Enum values are parsed by name, matching the ToString output used
                             // when serializing.
-                            val = Enum.Parse(prop.PropertyType, item.Value);
+                            val = Enum.Parse(targetType, item.Value);
                         }
                         else
                         {
                             // Other values are converted from the string, so the property type
                             // must be convertible from a string; e.g. "42" to int.
-                            val = Convert.ChangeType(item.Value, prop.PropertyType, null);
+                            val = Convert.ChangeType(item.Value, targetType, null);
                         }
                         prop.SetValue(thiz, val, null);
                     }
