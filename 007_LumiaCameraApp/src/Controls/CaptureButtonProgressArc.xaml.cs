@@ -148,6 +148,7 @@ namespace Lumia.CameraApp.Controls
         public void Hide()
         {
             this.Visibility = Visibility.Collapsed;
+            isShutterDelayActive = false;
             ShutterDelayStoryboard.Stop();
             FastProgressStoryboard.Stop();
             ProgressStoryboard.Stop();
