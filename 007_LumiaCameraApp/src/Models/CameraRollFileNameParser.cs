@@ -63,7 +63,7 @@ namespace Lumia.CameraApp.Models
 
         public static string ConvertToFileName(DateTime dateTime, int index)
         {
-            string fileName = IMAGE_NAME_PREFIX + dateTime.ToString(DATE_FORMAT_STRING);
+            string fileName = IMAGE_NAME_PREFIX + dateTime.ToString(DATE_FORMAT_STRING, CultureInfo.InvariantCulture);
 
             // Index 0 and negative indexes get no brackets, which round-trips with ParseIndex
             // returning 0.

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -200,6 +201,25 @@ namespace Lumia.Tests.CameraApp
 
             // Saved items keep 0-4 and the processing ones 5 (7 s) and 6 (4 s).
             Assert.Equal(new[] { 0, 1, 2, 6, 3, 4, 5 }, Enumerable.Range(0, 7).Select(mapper.MapIndex));
+        }
+
+        [Fact]
+        public void ACaptureIsNamedByItsTimeAndIndex_ReadBackTheSameWhateverThePhonesCalendar()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+            try
+            {
+                var time = new DateTime(2014, 1, 2, 3, 4, 5);
+                string name = CameraRollFileNameParser.ConvertToFileName(time, 2);
+                Assert.Equal("WP_20140102_03_04_05(2).jpg", name);
+                Assert.Equal(time, CameraRollFileNameParser.ParseDateTime(name));
+                Assert.Equal(2, CameraRollFileNameParser.ParseIndex(name));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
