@@ -183,6 +183,7 @@ namespace Lumia.CameraApp.Models
                 {
                     // we have found a scene belonging to this
                     // (rotating playback) position
+                    transitionValue = 0.0f;
                     if (scene.m_backgroundImage != null)
                     {
                         backgroundImageId =
