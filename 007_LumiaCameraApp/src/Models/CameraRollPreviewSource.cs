@@ -55,7 +55,8 @@ namespace Lumia.CameraApp.Models
         }
 
         /// <summary>
-        /// Returns the large thumbnail of the media file at this path, not the full file.
+        /// Returns the large thumbnail of the media file at this path, or the full file while the
+        /// media library has not indexed it yet.
         /// </summary>
         public IAsyncOperation<IBuffer> GetDataAsync()
         {
@@ -66,7 +67,7 @@ namespace Lumia.CameraApp.Models
                     IMediaFile mediaFile = mediaPortal.GetMediaFileByFilePath(m_filePath);
                     // A fresh media portal is created on each call to look up the file by its
                     // path.
-                    IBuffer data = FilesystemUtils.ReadFile(mediaFile.ThumbnailLargePath);
+                    IBuffer data = FilesystemUtils.ReadFile(mediaFile != null ? mediaFile.ThumbnailLargePath : m_filePath);
                     return data;
                 });
         }
