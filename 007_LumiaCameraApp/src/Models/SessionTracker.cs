@@ -57,8 +57,8 @@ namespace Lumia.CameraApp.Models
 
         /// <summary>
         /// Removes the initial count and waits up to timeout milliseconds (default 7000) for every
-        /// session to release. The guards are then replaced whether or not the wait succeeded, so
-        /// releases of sessions still running after a timeout hit the new counter.
+        /// session to release. If the wait times out, the initial count is restored and the guards
+        /// are kept, so releases of sessions still running reach the same counter.
         /// </summary>
         public void WaitSessions(int timeout = 7000)
         {
@@ -66,7 +66,16 @@ namespace Lumia.CameraApp.Models
             {
                 m_sessionCount.Signal();
             }
-            m_sessionCount.Wait(timeout);
+            if (!m_sessionCount.Wait(timeout))
+            {
+                lock (m_sessionMutex)
+                {
+                    if (m_sessionCount.TryAddCount())
+                    {
+                        return;
+                    }
+                }
+            }
             ResetGuards();
         }
 

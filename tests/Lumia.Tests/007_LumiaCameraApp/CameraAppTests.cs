@@ -204,5 +204,18 @@ namespace Lumia.Tests.CameraApp
             timer.DisplayHundreds = true;
             Assert.Equal("01:05.50", text.Text);
         }
+
+        [Fact]
+        public void ASuspendThatStopsWaitingForACaptureLetsItsLateReleaseAndTheNextCaptureThrough()
+        {
+            var sessions = Lumia.CameraApp.Models.SessionTracker.Instance;
+            sessions.AcquireSession();
+            sessions.WaitSessions(10);
+
+            sessions.ReleaseSession();
+            sessions.AcquireSession();
+            sessions.ReleaseSession();
+            sessions.WaitSessions(10);
+        }
     }
 }
