@@ -258,7 +258,7 @@ namespace Lumia.CaptureFramework.Cameras
             for (int i = 0; i < m_availablePhotoProps.Count; i++)
             {
                 VideoEncodingProperties props = m_availablePhotoProps[i] as VideoEncodingProperties;
-                if (props.Width == width && props.Height == height)
+                if (props != null && props.Width == width && props.Height == height)
                 {
                     // The property is set before the await, so it already shows the new size while
                     // the device is still switching.
