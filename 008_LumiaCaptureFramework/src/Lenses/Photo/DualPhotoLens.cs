@@ -453,6 +453,7 @@ namespace Lumia.CaptureFramework.Lenses.Photo
             {
                 m_vps = null;
                 UnloadBarc();
+                throw;
             }
 
             if (m_vps != null)
