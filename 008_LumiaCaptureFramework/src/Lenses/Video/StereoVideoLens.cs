@@ -161,7 +161,17 @@ namespace Lumia.CaptureFramework.Lenses.Video
                     throw new Exception(string.Format("Muxer open error {0}", result));
                 }
 
-                await StartVideoSinkAsync();
+                try
+                {
+                    await StartVideoSinkAsync();
+                }
+                catch
+                {
+                    StopAudioCaptureDevices();
+                    UnInitializeMuxer();
+                    UnInitializeAudioCaptureDevices();
+                    throw;
+                }
 
                 if (this.CaptureStarted != null)
                 {
