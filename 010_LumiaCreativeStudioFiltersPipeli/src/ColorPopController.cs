@@ -428,7 +428,10 @@ namespace Lumia.CreativeStudio.FiltersPipeline
             {
                 if (source.ColorMode != ColorMode.Bgra8888)
                 {
-                    source = await ImageProcessing.ChangeBitmapColorMode(source, ColorMode.Bgra8888);
+                    using (Bitmap converted = await ImageProcessing.ChangeBitmapColorMode(source, ColorMode.Bgra8888))
+                    {
+                        return DominantColorsSegmenter.CreateSegmentationMask(converted, dominantColors);
+                    }
                 }
 
                 return DominantColorsSegmenter.CreateSegmentationMask(source, dominantColors);
