@@ -110,15 +110,15 @@ namespace Lumia.CreativeStudio.FiltersPipeline
 
         /// <summary>
         /// Only the mask pixels and the enabled colors are compared; the flags, ButtonStates and
-        /// BwImage are ignored. SequenceEqual depends on the sets' enumeration order, so two sets
-        /// holding the same colors in a different order count as unequal.
+        /// BwImage are ignored. The enabled colors are compared as sets, so two sets holding the
+        /// same colors count as equal whatever their order.
         /// </summary>
         protected bool Equals(ColorPopEffectInfo other)
         {
             var maskEquals = HasMask
                            ? other.HasMask && BlendMask.PixelsEqual(other.BlendMask)
                            : !other.HasMask;
-            return maskEquals && EnabledDominantColors.SequenceEqual(other.EnabledDominantColors);
+            return maskEquals && EnabledDominantColors.SetEquals(other.EnabledDominantColors);
         }
     }
 }
