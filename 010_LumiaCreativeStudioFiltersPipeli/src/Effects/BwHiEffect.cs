@@ -40,7 +40,7 @@ namespace Lumia.CreativeStudio.FiltersPipeline.Effects
 
             LayerList.AddRange(
                 new AdjustmentLayer(LayerStyle.Normal(),
-                                                new CurvesFilter(redCurveHi, blueCurveHi, greenCurveHi),
+                                                new CurvesFilter(redCurveHi, greenCurveHi, blueCurveHi),
                                                 new GrayscaleFilter(0.39, 0.55, 0.32, -0.1))
                 );
         }
