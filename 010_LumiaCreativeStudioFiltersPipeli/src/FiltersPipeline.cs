@@ -205,7 +205,14 @@ namespace Lumia.CreativeStudio.FiltersPipeline
 
         public void Wakeup()
         {
-            _incomingEvent.Set();
+            try
+            {
+                _incomingEvent.Set();
+            }
+            catch (ObjectDisposedException)
+            {
+                // Run has already exited and released the event, so there is no worker to wake.
+            }
         }
 
         private void Lock(Action func)
@@ -216,7 +223,7 @@ namespace Lumia.CreativeStudio.FiltersPipeline
         private void LockAndNotify(Action func)
         {
             Lock(func);
-            _incomingEvent.Set();
+            Wakeup();
         }
 
         /// <summary>
@@ -351,29 +358,32 @@ namespace Lumia.CreativeStudio.FiltersPipeline
         {
             return await Task.Run(() =>
             {
-                // Pushes the current settings into the stages outside the worker loop, so the
-                // blueprint matches what the preview shows.
-                UpdateStageData();
-                try
+                lock (_cloneLock)
                 {
-                    lock (_lock)
+                    // Pushes the current settings into the stages outside the worker loop, so the
+                    // blueprint matches what the preview shows.
+                    UpdateStageData();
+                    try
                     {
-                        var stage = GetLastStage();
-                        // Blocking on .Result wraps failures in AggregateException. A cancellation
-                        // yields null despite the NotNull attribute, and other errors are
-                        // rethrown.
-                        return stage
-                            .CreateBlueprintAsync(source, imageSize, token)
-                            .Result;
+                        lock (_lock)
+                        {
+                            var stage = GetLastStage();
+                            // Blocking on .Result wraps failures in AggregateException. A cancellation
+                            // yields null despite the NotNull attribute, and other errors are
+                            // rethrown.
+                            return stage
+                                .CreateBlueprintAsync(source, imageSize, token)
+                                .Result;
+                        }
                     }
-                }
-                catch (AggregateException e)
-                {
-                    if (e.InnerException is TaskCanceledException)
+                    catch (AggregateException e)
                     {
-                        return null;
+                        if (e.InnerException is TaskCanceledException)
+                        {
+                            return null;
+                        }
+                        throw;
                     }
-                    throw;
                 }
             }, token);
         }
