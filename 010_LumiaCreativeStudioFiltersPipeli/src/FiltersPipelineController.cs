@@ -29,7 +29,7 @@ namespace Lumia.CreativeStudio.FiltersPipeline
         /// </summary>
         private FiltersPipeline _impl;
         private EffectType _effect;
-        private readonly BlurEffectInfo _blurEffect;
+        private BlurEffectInfo _blurEffect;
         private readonly AdjustValuesStruct _adjustValues = new AdjustValuesStruct();
         private readonly List<Rect> _selectedAreas = new List<Rect>();
 
@@ -70,13 +70,13 @@ namespace Lumia.CreativeStudio.FiltersPipeline
         /// </summary>
         public async Task LoadAsync(byte[] imageData, CancellationToken token)
         {
-            // The token only cancels before the work starts; a load already running finishes, so
-            // the check after it drops the result instead.
+            // The token only cancels before the work starts; a load already running finishes, and
+            // the check after it reports the cancellation.
             await Task.Run(() => Load(imageData.AsBuffer()), token).ConfigureAwait(false);
-            token.ThrowIfCancellationRequested();
-            // Assigned only after a load that was not cancelled, so a cancelled load leaves the
-            // previous encode source in place.
+            // Assigned whenever the load ran, so the encode source always matches the image the
+            // pipeline holds.
             _imageData = imageData.AsBuffer();
+            token.ThrowIfCancellationRequested();
         }
 
         private void Load(IBuffer imageData)
@@ -173,6 +173,7 @@ namespace Lumia.CreativeStudio.FiltersPipeline
             // Previews are decoded at viewer size, not full resolution, to limit memory.
             var size = ImageUtils.CalculateImageSizeForImageViewer(jpeg);
 
+            _jpegDecodingStage.SafeDispose();
             _jpegDecodingStage = CreateJpegDecodingStage(jpeg, size);
             return new FiltersPipeline(_jpegDecodingStage, size);
         }
@@ -250,6 +251,7 @@ namespace Lumia.CreativeStudio.FiltersPipeline
         /// <param name="effect">Parameters</param>
         public void SetBlurEffect(BlurEffectInfo effect)
         {
+            _blurEffect = effect;
             _impl.SafeInvoke(obj => obj.SetBlurEffect(effect));
         }
 
