@@ -39,9 +39,17 @@ namespace Lumia.CreativeStudio.FiltersPipeline.Stages
         {
             if (_autofix)
             {
-                // Built once and then reused; later prepares keep the first source given to it,
-                // because the source is never reassigned.
-                return _autofixEffect ?? (_autofixEffect = CreateAutofixEffect(source));
+                // Built once and then reused; later prepares point it at the source they are given.
+                if (_autofixEffect == null)
+                {
+                    _autofixEffect = CreateAutofixEffect(source);
+                }
+                else if (_autofixEffect.Source != source)
+                {
+                    _autofixEffect.Source = source;
+                }
+
+                return _autofixEffect;
             }
 
             return source;
