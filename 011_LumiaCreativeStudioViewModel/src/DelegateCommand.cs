@@ -38,9 +38,9 @@ namespace Lumia.CreativeStudio.ViewModel
 
         public bool CanExecute(object parameter)
         {
-            // The is check yields false for null, so a null parameter disables the command even
+            // The is check yields false for null, so a null parameter is accepted separately
             // when T is a reference or nullable type.
-            return (parameter is T);
+            return (parameter is T) || (parameter == null && default(T) == null);
         }
 
         public void Execute(object parameter)
