@@ -209,15 +209,16 @@ namespace Lumia.CreativeStudio.ViewModel
         }
 
         /// <summary>
-        /// Ends only the Default-mode reason. Buttons are re-enabled only when no processing-ready
-        /// wait is active and the full-screen overlay is hidden.
+        /// Ends only the Default-mode reason. Buttons are re-enabled, and the full-screen overlay
+        /// hidden, only when no processing-ready wait is active.
         /// </summary>
         public void StopIsBusy()
         {
             IsDefaultModeBusy = false;
 
-            if (!IsUntilProsessingReadyModeBusy && !FullScreenOverlayIsVisible)
+            if (!IsUntilProsessingReadyModeBusy)
             {
+                FullScreenOverlayIsVisible = false;
                 FireButtonStateChangedEvent(true);
             }
         }

@@ -526,6 +526,13 @@ namespace Lumia.Tests.CreativeStudio
                 Assert.True(busy.IsBusy);
                 busy.StopIsBusy();
                 Assert.False(busy.IsBusy);
+
+                // Full screen until stopped: the stop hides the overlay and enables the buttons.
+                buttons.Clear();
+                busy.StartIsBusy(IsBusyMode.FullScreenUntilStopped);
+                busy.StopIsBusy();
+                Assert.False(busy.FullScreenOverlayIsVisible);
+                Assert.Equal(new[] { false, true }, buttons);
                 return Task.CompletedTask;
             });
         }
