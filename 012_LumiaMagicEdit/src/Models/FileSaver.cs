@@ -155,9 +155,10 @@ namespace Lumia.MagicEdit.Models
             }
             catch (Exception e)
             {
-                // Errors are traced and swallowed, so callers cannot tell whether the settings
-                // were saved.
+                // Errors are traced and rethrown, so callers can tell that the settings were not
+                // saved.
                 Tracer.Error(e);
+                throw;
             }
             finally
             {
