@@ -81,8 +81,8 @@ namespace Lumia.MagicEdit.UserControls
         /// </summary>
         private void UpdateTransformAndClip()
         {
-            // Does nothing until the image has a measured size, and leaves the last transform in
-            // place when the crop is the full image.
+            // Does nothing until the image has a measured size, and removes the transform and clip
+            // when the crop is the full image.
             if (HasLayoutParams() && !IsIdentityTransform())
             {
                 var transform = new CompositeTransform();
@@ -100,6 +100,11 @@ namespace Lumia.MagicEdit.UserControls
 
                 Image.RenderTransform = transform;
                 Image.Clip = clip;
+            }
+            else if (IsIdentityTransform())
+            {
+                Image.RenderTransform = null;
+                Image.Clip = null;
             }
         }
 
