@@ -156,48 +156,56 @@ namespace Lumia.MagicEdit.ViewModels
             byte[] data;
             
             IsBusy = true;
-
-            // Combine image data
-            blendedData = await ImageBlender.RenderAsync(jpegDataA, jpegDataB, Opacity);
-
-            data = blendedData;
-            var   highResPath = FileUtils.HighResPath(ImageProvider.JpegPath);
-
-            // Save the final image. If high resolution crop 
-            // image exists, save that also
-            if (await FileUtils.FileExists(highResPath))
+            try
             {
-                FileSaver.SaveImageToPath(blendedData, highResPath, ImageProvider.GetRois(), !ImageProvider.IsReframed);
-                data = await ImageScaler.ScaleAsync(blendedData, ImageProvider.GetRoiRect());
-            }
+                // Combine image data
+                blendedData = await ImageBlender.RenderAsync(jpegDataA, jpegDataB, Opacity);
 
-            FileSaver.SaveImageToPath(data, ImageProvider.JpegPath, null, !ImageProvider.IsReframed);
+                data = blendedData;
+                var   highResPath = FileUtils.HighResPath(ImageProvider.JpegPath);
 
-            var settings = RichSettings.CreateFromBuffer(ImageProvider.GetSettings());
-            // Persists the chosen blend value alongside the photo's other settings.
-            settings.SetRichEditorCustomBlend(this.Opacity);
-            FileSaver.UpdateSettingsInNar(ImageProvider.NarPath, settings.AsXmlBuffer());
+                // Save the final image. If high resolution crop 
+                // image exists, save that also
+                if (await FileUtils.FileExists(highResPath))
+                {
+                    FileSaver.SaveImageToPath(blendedData, highResPath, ImageProvider.GetRois(), !ImageProvider.IsReframed);
+                    data = await ImageScaler.ScaleAsync(blendedData, ImageProvider.GetRoiRect());
+                }
 
-            if (NavigationManager.CanGoBack)
-            {
-                // Removes the entry below this screen from the back stack before returning; the
-                // app exits when no page remains.
-                NavigationManager.RemoveLastFromBackStack();
+                FileSaver.SaveImageToPath(data, ImageProvider.JpegPath, null, !ImageProvider.IsReframed);
+
+                var settings = RichSettings.CreateFromBuffer(ImageProvider.GetSettings());
+                // Persists the chosen blend value alongside the photo's other settings.
+                settings.SetRichEditorCustomBlend(this.Opacity);
+                FileSaver.UpdateSettingsInNar(ImageProvider.NarPath, settings.AsXmlBuffer());
 
                 if (NavigationManager.CanGoBack)
                 {
-                    NavigationManager.GoBack();
+                    // Removes the entry below this screen from the back stack before returning; the
+                    // app exits when no page remains.
+                    NavigationManager.RemoveLastFromBackStack();
+
+                    if (NavigationManager.CanGoBack)
+                    {
+                        NavigationManager.GoBack();
+                    }
+                    else
+                    {
+                        Windows.UI.Xaml.Application.Current.Exit();
+                    }
                 }
-                else
-                {
-                    Windows.UI.Xaml.Application.Current.Exit();
-                }
+
+                TelemetryLogger.Current.IncreaseCounter(TelemetryCounterType.PostProcessingChanged);
             }
-
-            TelemetryLogger.Current.IncreaseCounter(TelemetryCounterType.PostProcessingChanged);
-
-            // An exception earlier in the method skips this, and the command remains disabled.
-            IsBusy = false;
+            catch (Exception)
+            {
+                // The save did not complete; the screen stays open so the user can try again.
+            }
+            finally
+            {
+                // Runs whether or not the save completed, so the command is enabled again.
+                IsBusy = false;
+            }
         }
     }
 }
