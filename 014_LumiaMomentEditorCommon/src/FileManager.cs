@@ -247,11 +247,9 @@ namespace Lumia.MomentEditor.Common
             var gpsPosition = await FilePropertyHelper.GetVideoGpsPosition(videoPath);
             await SaveFileWithProperties(finalJpegData, Path.GetFileName(jpegFilepath), gpsPosition, timestamp);
 
-            // The archive result is not checked, so this method returns true once the JPEG is
+            // The archive result is returned, so false means the metadata archive was not
             // saved.
-            await SaveRelieveContentAsync(narFilepath, reliveSequence);
-
-            return true;
+            return await SaveRelieveContentAsync(narFilepath, reliveSequence);
         }
         #endregion
 
