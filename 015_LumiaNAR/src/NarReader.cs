@@ -257,7 +257,8 @@ public sealed class NarReader : IDisposable
     
     public void Dispose()
     {
-        Close();
+        if (reader != null)
+            Close();
     }
 
     /// <summary>
