@@ -63,7 +63,7 @@ namespace Lumia.TracingLib
                 for (int i = 1; i < timestamps.Count; i++)
                 {
                     timestamps[i].TicksSinceStart += delta;
-                    timestamps[i].TicksSincePrev += delta;
+                    if (i == 1) timestamps[i].TicksSincePrev += delta;
                 }
             }
         }
