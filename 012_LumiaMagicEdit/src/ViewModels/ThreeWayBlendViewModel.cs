@@ -206,56 +206,64 @@ namespace Lumia.MagicEdit.ViewModels
             byte[] data;
             
             IsBusy = true;
-
-            // Combine image data
-            if(this.Opacity<0)
+            try
             {
-                blendedData = await ImageBlender.RenderAsync(jpegDataA, jpegDataB, this.Opacity+1);
-            }
-            else
-            {
-                blendedData = await ImageBlender.RenderAsync(jpegDataB, jpegDataC, this.Opacity);
-            }
-
-            data = blendedData;
-            var    highResPath = FileUtils.HighResPath(ImageProvider.JpegPath);
-
-            // Save the final image. If high resolution crop 
-            // image exists, save that also
-            if (await FileUtils.FileExists(highResPath))
-            {
-                FileSaver.SaveImageToPath(blendedData, highResPath, ImageProvider.GetRois(), !ImageProvider.IsReframed);
-                data = await ImageScaler.ScaleAsync(blendedData, ImageProvider.GetRoiRect());
-            }
-
-            // The main JPEG is written with no ROI list, unlike the full-resolution copy.
-            FileSaver.SaveImageToPath(data, ImageProvider.JpegPath, null, !ImageProvider.IsReframed);
-
-            // The blend value is stored in the settings so the photo keeps the chosen mix.
-            var settings = RichSettings.CreateFromBuffer(ImageProvider.GetSettings());
-            settings.SetRichEditorCustomBlend(this.Opacity);
-            FileSaver.UpdateSettingsInNar(ImageProvider.NarPath, settings.AsXmlBuffer());
-
-            if (NavigationManager.CanGoBack)
-            {
-                // Drops the entry below this screen from the back stack so going back skips it;
-                // with nothing left to return to, the app exits.
-                NavigationManager.RemoveLastFromBackStack();
-
-                if (NavigationManager.CanGoBack)
+                // Combine image data
+                if(this.Opacity<0)
                 {
-                    NavigationManager.GoBack();
+                    blendedData = await ImageBlender.RenderAsync(jpegDataA, jpegDataB, this.Opacity+1);
                 }
                 else
                 {
-                    Windows.UI.Xaml.Application.Current.Exit();
+                    blendedData = await ImageBlender.RenderAsync(jpegDataB, jpegDataC, this.Opacity);
                 }
+
+                data = blendedData;
+                var    highResPath = FileUtils.HighResPath(ImageProvider.JpegPath);
+
+                // Save the final image. If high resolution crop 
+                // image exists, save that also
+                if (await FileUtils.FileExists(highResPath))
+                {
+                    FileSaver.SaveImageToPath(blendedData, highResPath, ImageProvider.GetRois(), !ImageProvider.IsReframed);
+                    data = await ImageScaler.ScaleAsync(blendedData, ImageProvider.GetRoiRect());
+                }
+
+                // The main JPEG is written with no ROI list, unlike the full-resolution copy.
+                FileSaver.SaveImageToPath(data, ImageProvider.JpegPath, null, !ImageProvider.IsReframed);
+
+                // The blend value is stored in the settings so the photo keeps the chosen mix.
+                var settings = RichSettings.CreateFromBuffer(ImageProvider.GetSettings());
+                settings.SetRichEditorCustomBlend(this.Opacity);
+                FileSaver.UpdateSettingsInNar(ImageProvider.NarPath, settings.AsXmlBuffer());
+
+                if (NavigationManager.CanGoBack)
+                {
+                    // Drops the entry below this screen from the back stack so going back skips it;
+                    // with nothing left to return to, the app exits.
+                    NavigationManager.RemoveLastFromBackStack();
+
+                    if (NavigationManager.CanGoBack)
+                    {
+                        NavigationManager.GoBack();
+                    }
+                    else
+                    {
+                        Windows.UI.Xaml.Application.Current.Exit();
+                    }
+                }
+
+                TelemetryLogger.Current.IncreaseCounter(TelemetryCounterType.PostProcessingChanged);
             }
-
-            TelemetryLogger.Current.IncreaseCounter(TelemetryCounterType.PostProcessingChanged);
-
-            // Not reached if a step above throws, which leaves the save command disabled.
-            IsBusy = false;
+            catch (Exception)
+            {
+                // The save did not complete; the screen stays open so the user can try again.
+            }
+            finally
+            {
+                // Runs whether or not the save completed, so the command is enabled again.
+                IsBusy = false;
+            }
         }
     }
 }
