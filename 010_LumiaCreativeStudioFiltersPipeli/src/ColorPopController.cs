@@ -128,16 +128,16 @@ namespace Lumia.CreativeStudio.FiltersPipeline
         {
             using (Bitmap original = _filtersPipelineController.GetColorpopBaseProviderBitmap())
             {
-                var argbTask = ImageProcessing.ChangeBitmapColorMode(original, ColorMode.Bgra8888);
-                var bgraTask = ImageProcessing.ChangeBitmapColorMode(original, ColorMode.Argb8888);
+                var bgraTask = ImageProcessing.ChangeBitmapColorMode(original, ColorMode.Bgra8888);
+                var argbTask = ImageProcessing.ChangeBitmapColorMode(original, ColorMode.Argb8888);
 
                 // Both conversions run concurrently and must finish before the source is disposed.
-                await Task.WhenAll(argbTask, bgraTask);
+                await Task.WhenAll(bgraTask, argbTask);
 
                 // The Bgra8888 result is the bitmap shown in the viewer and used for flooding.
-                _originalBgraBitmap = argbTask.Result;
+                _originalBgraBitmap = bgraTask.Result;
                 // The Argb8888 result is used for finding colours and building the editing mask.
-                _originalArgbBitmap = bgraTask.Result;
+                _originalArgbBitmap = argbTask.Result;
             }
         }
 
