@@ -65,7 +65,7 @@ namespace Lumia.Tests.CreativeStudio
         }
 
         /// <summary>
-        /// The app's part that a later issue brings: the container, and the resources its App.xaml holds.
+        /// The app's part that the view models need: the container, and the resources its App.xaml holds.
         /// </summary>
         internal sealed class EditorApp : Application, IContainerProvider
         {
