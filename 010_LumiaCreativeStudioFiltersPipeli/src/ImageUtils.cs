@@ -30,7 +30,7 @@ namespace Lumia.CreativeStudio.FiltersPipeline
             // 1,000,000 pixels.
             var origSqMpx = (imageSize.Height * imageSize.Width);
 
-            if (origSqMpx > 1000000) //if the output image size increases over 1MPx...
+            if (origSqMpx > OneMpx) //if the output image size increases over 1MPx...
             {
                 // The square root keeps the aspect ratio. For example, 4000x3000 (12,000,000
                 // pixels) scales by about 0.2887 to about 1155x866, which rounds to 1154x866.
