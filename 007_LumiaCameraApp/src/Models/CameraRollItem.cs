@@ -227,21 +227,21 @@ namespace Lumia.CameraApp.Models
             {
                 if (this.m_isPlayLivingImages)
                 {
-                    // For "a.jpg" the living-image video thumbnail is "a.mp4.thm" and its optional
-                    // track is "a.mp4.tnl".
-                    string thumbnailFilePath = Path.ChangeExtension(this.FilePath, ".mp4.thm");
-                    if (CheckIfSidecarFileShouldBeShown(thumbnailFilePath))
+                    // For "a.jpg" the living-image video is "a.mp4.thm" and its optional thumbnail
+                    // is "a.mp4.tnl".
+                    string videoPath = Path.ChangeExtension(this.FilePath, ".mp4.thm");
+                    if (CheckIfSidecarFileShouldBeShown(videoPath))
                     {
                         bool showStereo = false;
-                        string trackFilePath = Path.ChangeExtension(this.FilePath, ".mp4.tnl");
-                        if (!FilesystemUtils.FileExists(trackFilePath))
+                        string videoPreviewPath = Path.ChangeExtension(this.FilePath, ".mp4.tnl");
+                        if (!FilesystemUtils.FileExists(videoPreviewPath))
                         {
-                            // A missing track file is passed as null rather than a nonexistent
-                            // path.
-                            trackFilePath = null;
+                            // A missing thumbnail file is passed as null rather than a
+                            // nonexistent path.
+                            videoPreviewPath = null;
                         }
 
-                        return new CameraRollVoodooItem(thumbnailFilePath, trackFilePath, this.m_originalOrientation, showStereo);
+                        return new CameraRollVoodooItem(videoPath, videoPreviewPath, this.m_originalOrientation, showStereo);
                     }
                 }
             }
