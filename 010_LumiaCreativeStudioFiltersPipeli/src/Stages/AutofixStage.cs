@@ -44,7 +44,7 @@ namespace Lumia.CreativeStudio.FiltersPipeline.Stages
                 {
                     _autofixEffect = CreateAutofixEffect(source);
                 }
-                else if (_autofixEffect.Source != source)
+                else
                 {
                     _autofixEffect.Source = source;
                 }
