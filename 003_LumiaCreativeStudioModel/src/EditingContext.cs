@@ -235,16 +235,16 @@ namespace Lumia.CreativeStudio.Model
 
                 case MasterFileType.Highress:
 
-                    // Checked before IsOriginal, so a change back to the original region with no
-                    // adjustments still reports OnlyReframed when the stored region differs.
-                    if (this.IsOnlyReframed)
-                    {
-                        return GenerateEditDetectionMode.Reframed;
-                    }
-
+                    // Checked before IsOnlyReframed, so a change back to the original region with
+                    // no adjustments reports Original even where the stored region differs.
                     if (this.IsOriginal)
                     {
                         return GenerateEditDetectionMode.Original;
+                    }
+
+                    if (this.IsOnlyReframed)
+                    {
+                        return GenerateEditDetectionMode.Reframed;
                     }
 
                     return GenerateEditDetectionMode.Edited;

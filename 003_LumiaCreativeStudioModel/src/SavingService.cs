@@ -42,7 +42,7 @@ namespace Lumia.CreativeStudio.Model
                 {
                     // The copy is taken from the ".orig" file, so saving an untouched image saves
                     // the original picture rather than the edited one.
-                    await SaveOriginalAsync(FileManager.FormDotOrigPath(FileManager.GetPathWithJpgExtension(filePath)));
+                    await SaveOriginalAsync(context.Photo.MasterPath);
                 }
                 else
                 {

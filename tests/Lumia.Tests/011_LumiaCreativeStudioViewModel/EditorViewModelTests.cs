@@ -15,6 +15,7 @@ using Lumia.CreativeStudio.Model;
 using Lumia.CreativeStudio.ViewModel;
 using Lumia.CreativeStudio.ViewModel.IoC;
 using Lumia.ImageViewer;
+using Lumia.JpegEditDetectionLibrary;
 using Lumia.Metadata;
 using SinglePhotoViewerUserControl;
 using StbImageSharp;
@@ -400,27 +401,63 @@ namespace Lumia.Tests.CreativeStudio
             Assert.Empty(AppSettings.GetLatestEditedPictures());
         }
 
-        [Fact]
-        public async Task RevertingASavedPictureAndSavingPutsTheOriginalBack()
+        [Theory]
+        [InlineData("WP_20260512_001.jpg")]
+        [InlineData("WP_20260512_002.JPG")]
+        public async Task RevertingASavedPictureAndSavingPutsTheOriginalBack(string name)
         {
+            string path = Path.Combine(m_folder.Roll, name);
+            var page = m_page;
+            if (path != m_path)
+            {
+                File.WriteAllBytes(path, m_jpeg);
+                await m_host.OnUi(MainViewModel.ReleaseFiltersPipelineAsync);
+                page = await OpenAsync(path);
+            }
             await m_host.OnUi(async () =>
             {
-                m_page.AdjustViewModel.BrightnessIsSelected = true;
-                await Shown(() => m_page.AdjustViewModel.SliderValue = 0.5);
-                await m_page.ViewModel.SaveJpegAsync(SavingMode.Replace, CancellationToken.None);
+                page.AdjustViewModel.BrightnessIsSelected = true;
+                await Shown(() => page.AdjustViewModel.SliderValue = 0.5);
+                await page.ViewModel.SaveJpegAsync(SavingMode.Replace, CancellationToken.None);
 
-                await m_page.ViewModel.RevertToOriginalAsync();
-                await Shown(m_page.ViewModel.RefreshEditingStateAsync);
-                Assert.True(m_page.ViewModel.IsOriginal);
-                Assert.True(m_page.ViewModel.IsImageModified);
-                Assert.True(m_page.AdjustViewModel.AllAdjusmentsUnselected);
+                await page.ViewModel.RevertToOriginalAsync();
+                await Shown(page.ViewModel.RefreshEditingStateAsync);
+                Assert.True(page.ViewModel.IsOriginal);
+                Assert.True(page.ViewModel.IsImageModified);
+                Assert.True(page.AdjustViewModel.AllAdjusmentsUnselected);
 
-                await m_page.ViewModel.SaveJpegAsync(SavingMode.Replace, CancellationToken.None);
-                await m_page.ViewModel.SaveJpegAsync(SavingMode.SaveAsCopy, CancellationToken.None);
+                await page.ViewModel.SaveJpegAsync(SavingMode.Replace, CancellationToken.None);
+                await page.ViewModel.SaveJpegAsync(SavingMode.SaveAsCopy, CancellationToken.None);
             });
 
-            Assert.Equal(m_jpeg, File.ReadAllBytes(m_path));
-            Assert.Equal(m_jpeg, File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(m_path), "WP_20260512_001 (2).jpg")));
+            Assert.Equal(m_jpeg, File.ReadAllBytes(path));
+            string copy = Path.GetFileNameWithoutExtension(name) + " (2)" + Path.GetExtension(name);
+            Assert.Equal(m_jpeg, File.ReadAllBytes(Path.Combine(m_folder.Roll, copy)));
+        }
+
+        [Fact]
+        public async Task APictureWithAHighResolutionMasterCroppedBackToItsOriginalRegionIsMarkedOriginal()
+        {
+            File.WriteAllBytes(FileManager.FormHighressPath(m_path), m_jpeg);
+            await m_host.OnUi(MainViewModel.ReleaseFiltersPipelineAsync);
+            var page = await OpenAsync(m_path);
+            var marks = new List<JpegEditDetection.EditDetectionResult>();
+            await m_host.OnUi(async () =>
+            {
+                Assert.Equal(MasterFileType.Highress, page.Ctx.Photo.MasterfileType);
+                var reframe = page.ViewModel.ReframeViewModel;
+                foreach (var roi in new[] { new RegionOfInterest(new Point(0.25, 0.5), new Size(0.5, 1), 0), page.Ctx.Photo.OriginalRegionOfInterest })
+                {
+                    reframe.OnRoiChanged(roi);
+                    await reframe.ProcessReframingAsync(() => { }, CancellationToken.None);
+                    await Shown(() => page.ViewModel.LoadImageToFilterPipeLineAsync(CancellationToken.None));
+                    await page.ViewModel.SaveJpegAsync(SavingMode.Replace, CancellationToken.None);
+                    using (var saved = File.OpenRead(m_path))
+                        marks.Add(JpegEditDetection.Detect(saved));
+                }
+            });
+
+            Assert.Equal(new[] { JpegEditDetection.EditDetectionResult.ReFrame, JpegEditDetection.EditDetectionResult.OriginalUnedited }, marks);
         }
 
         [Fact]
