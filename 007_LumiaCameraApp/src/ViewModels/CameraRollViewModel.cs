@@ -376,11 +376,12 @@ namespace Lumia.CameraApp.ViewModels
 			try
 			{
 				Monitor.Enter(m_mutex, ref lockTaken);
-				if (State == CameraRollViewModelState.Idle)
+				// With no item retrieved there is nothing to share.
+				if (State == CameraRollViewModelState.Idle && ActiveItem != null)
 				{
 					State = CameraRollViewModelState.Sharing;
-					// ActiveItem is read without a null check; the path is captured here because
-					// the share data is requested later, after the state has returned to Idle.
+					// The path is captured here because the share data is requested later, after
+					// the state has returned to Idle.
 					m_sharedFilePath = ActiveItem.FilePath;
 					CoreApplication.MainView.CoreWindow.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () => 
                     {
@@ -900,35 +901,41 @@ namespace Lumia.CameraApp.ViewModels
             // Delete the file without string manipulation so that these portal events
             // happen: IMediaContentItem.UpdateState(Deleted), CameraRollItemList.OnMediatemStoreContentChanged.
             // The handling is located in CameraRollItem.UpdateContentState() and CameraRollItemList.OnMediatemStoreContentChanged.
-            bool deleteWasDone = FilesystemUtils.RemoveMediaFile(filePath);
-            if(!deleteWasDone)
+            // The state goes back to Idle even when the file cannot be found or deleted.
+            try
             {
-                StorageFile file = await StorageFile.GetFileFromPathAsync(filePath);
-                if (file != null)
-                    await file.DeleteAsync();
+                bool deleteWasDone = FilesystemUtils.RemoveMediaFile(filePath);
+                if(!deleteWasDone)
+                {
+                    StorageFile file = await StorageFile.GetFileFromPathAsync(filePath);
+                    if (file != null)
+                        await file.DeleteAsync();
+                }
+
+                // Delete the possible assoziated files.
+                DeleteAssociatedFileAsync(associatedJpegFilePath); 	
+                DeleteAssociatedFileAsync(associatedNarFilePath);  	
+                DeleteAssociatedFileAsync(associatedVideoFilePath); 
+                DeleteAssociatedFileAsync(associatedSnapshotFilePath);
+                DeleteAssociatedFileAsync(associatedDNGFilePath);
             }
-
-            // Delete the possible assoziated files.
-            DeleteAssociatedFileAsync(associatedJpegFilePath); 	
-            DeleteAssociatedFileAsync(associatedNarFilePath);  	
-            DeleteAssociatedFileAsync(associatedVideoFilePath); 
-            DeleteAssociatedFileAsync(associatedSnapshotFilePath);
-            DeleteAssociatedFileAsync(associatedDNGFilePath);
-
-			bool lockTaken = false;
-			try
-			{
-				Monitor.Enter(m_mutex, ref lockTaken);
-				if (State == CameraRollViewModelState.Deleting)
+            finally
+            {
+				bool lockTaken = false;
+				try
 				{
-					State = CameraRollViewModelState.Idle;
-				}                
-			}
-			finally
-			{
-				if (lockTaken)
-					Monitor.Exit(m_mutex);
-			}
+					Monitor.Enter(m_mutex, ref lockTaken);
+					if (State == CameraRollViewModelState.Deleting)
+					{
+						State = CameraRollViewModelState.Idle;
+					}                
+				}
+				finally
+				{
+					if (lockTaken)
+						Monitor.Exit(m_mutex);
+				}
+            }
 
 			// The count is read after the state is back to Idle, so AllItemsRemoved fires only
 			// once the list reports zero items.

@@ -192,6 +192,37 @@ namespace Lumia.Tests.CameraApp
         }
 
         [Fact]
+        public void AnItemWhoseFileIsAlreadyGoneLeavesTheRoll_AndTheNextDeletionStillRuns()
+        {
+            string photo = Put("WP_20261201_10_00_00.jpg", 2);
+            string gone = Put("WP_20261201_10_00_01.jpg", 1);
+            using (var app = new HostedApp(() => new Application()))
+            {
+                OpenRoll(app);
+                Eventually(() => Text(app, "GalleryStatus").StartsWith("2 of 2"), "The roll opens at the newest photo.");
+                File.Delete(gone);
+
+                app.Send("tap DeleteButton");
+                Eventually(() => Text(app, "GalleryStatus").StartsWith("1 of 1"), "The roll shows the other photo.");
+                app.Send("tap DeleteButton");
+                Eventually(() => !File.Exists(photo), "The other photo is deleted.");
+            }
+        }
+
+        [Fact]
+        public void ShareDoesNothingWhileNoItemIsRetrieved()
+        {
+            using (var app = new HostedApp(() => new Application()))
+            {
+                OpenRoll(app);
+                app.Send("wait 300");
+
+                Assert.StartsWith("tap ShareButton", app.Send("tap ShareButton"));
+                Assert.DoesNotContain("share:", app.Printed);
+            }
+        }
+
+        [Fact]
         public void TheIndexMapperPlacesItemsStillProcessingByTheirTimes_InWhateverOrderTheyCome()
         {
             Func<int, string> name = second => "WP_20261201_10_00_0" + second + ".jpg";
