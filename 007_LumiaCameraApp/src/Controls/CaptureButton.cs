@@ -434,10 +434,13 @@ namespace Lumia.CameraApp.Controls
         private void OnInternalManipulationCompleted(object sender)
         {
             highlightMiddleIcon = false;
+            // A press that ends before the timer fires is no long press.
+            ClearPressTimer();
             // If the timer already fired, every release, cancel or capture loss ends the long
             // press, even after a drag.
             if (m_isLongPressed)
             {
+                m_isLongPressed = false;
                 if (LongPressStopped != null)
                     LongPressStopped(this, null);
                 SetGeometry();
@@ -590,6 +593,20 @@ namespace Lumia.CameraApp.Controls
 
         private void CreateIcons()
         {
+            // The icons of an earlier mode list go, so that index i names the icon of mode i.
+            foreach (var img in iconImages)
+            {
+                ButtonsContainer.Children.Remove((UIElement)img.Parent);
+            }
+            foreach (var anim in orientationAnimations)
+            {
+                StoryBoardOrientation.Children.Remove(anim);
+            }
+            iconTranslateTransforms.Clear();
+            iconImages.Clear();
+            iconBackgrounds.Clear();
+            orientationAnimations.Clear();
+
             for (int i = 0; i < modeAmount; i++)
             {
                 var grid = new Grid();

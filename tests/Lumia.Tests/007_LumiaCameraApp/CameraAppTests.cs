@@ -101,8 +101,14 @@ namespace Lumia.Tests.CameraApp
             using (var app = new HostedApp(() => new App()))
             {
                 var button = CaptureButtonOf(app);
-                int captures = 0, longPresses = 0;
-                app.OnUi(() => { button.CaptureRequested += (s, e) => captures++; button.LongPressStarted += (s, e) => longPresses++; return 0; });
+                int captures = 0, longPresses = 0, stops = 0;
+                app.OnUi(() =>
+                {
+                    button.CaptureRequested += (s, e) => captures++;
+                    button.LongPressStarted += (s, e) => longPresses++;
+                    button.LongPressStopped += (s, e) => stops++;
+                    return 0;
+                });
 
                 Assert.Contains("on TouchGridMiddle", app.Send("tap CaptureButton"));
                 Assert.Equal(1, captures);
@@ -110,6 +116,11 @@ namespace Lumia.Tests.CameraApp
 
                 app.Send("hold CaptureButton");
                 Assert.Equal(1, longPresses);
+                Assert.Equal(1, stops);
+
+                // A later tap on a side is no end of a long press.
+                Assert.Contains("on TouchGridRight", app.Send("tap TouchGridRight"));
+                Assert.Equal(1, stops);
             }
         }
 
@@ -167,6 +178,12 @@ namespace Lumia.Tests.CameraApp
                 app.OnUi(() => { button.SetModes(new List<string> { "/a.png", "/b.png" }); return 0; });
                 app.Send("tap TouchGridRight");
                 Assert.Equal(1, app.OnUi(() => button.GetMode()));
+
+                // The new list's icons alone are on the wheel, each moved to its place.
+                var icons = app.OnUi(() => ((Canvas)button.FindName("ButtonsContainer")).Children
+                    .Select(icon => ((Windows.UI.Xaml.Media.TranslateTransform)icon.RenderTransform).X).ToList());
+                Assert.Equal(2, icons.Count);
+                Assert.DoesNotContain(0.0, icons);
             }
         }
 
