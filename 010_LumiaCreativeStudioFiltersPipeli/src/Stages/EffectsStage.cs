@@ -49,6 +49,12 @@ namespace Lumia.CreativeStudio.FiltersPipeline.Stages
             }
         }
 
+        public override void Dispose()
+        {
+            base.Dispose();
+            _effectsManager.Dispose();
+        }
+
         protected internal override IImageProvider DoPrepareImageProvider(IImageProvider source)
         {
             Task<IImageProvider> effectImageProviderAsync = GetEffectImageProviderAsync(CreationPolicy.NewOrExistingInstance, source);
