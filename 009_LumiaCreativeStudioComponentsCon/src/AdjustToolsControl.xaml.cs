@@ -12,8 +12,8 @@ namespace Lumia.CreativeStudio.Components.Controls
         {
             InitializeComponent();
 
-            // AdjustViewModel has no setter call in this class, so DataContext is null here unless
-            // it is assigned elsewhere.
+            // AdjustViewModel is filled by the container in the base constructor
+            // (InjectableUserControl), before this line runs.
             DataContext = AdjustViewModel;
             SetRotationElementsAndContainers();
             Loaded += OnLoaded;
